@@ -1,0 +1,676 @@
+using iTextSharp.text;
+using iTextSharp.text.pdf;
+using MathNet.Numerics;
+using MathNet.Numerics.LinearAlgebra;
+using Microsoft.Win32;
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Diagnostics;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Drawing.Imaging;
+using System.IO;
+using System.IO.Ports;
+using System.Linq;
+using System.Management;
+using System.Windows.Forms;
+
+namespace AlneRel
+{
+    public partial class Form1 : Form
+    {
+        Graph gr;
+        int gBmX = 0;
+        int gBmY = 0;
+
+        public PROJECT_DATA pd;
+        private System.ComponentModel.IContainer components;
+        private TabControl tabControl1;
+        private TabPage tabPage1;
+        private TextBox txBxMix;
+        private TextBox txBxProjName;
+        private Label lblWaterTemp;
+        private Label lblPPM;
+        private Label lblDateTested;
+        private TextBox txBxTechnician;
+        private TextBox txBxDateSamp;
+        private TextBox txBxAirVoidLf;
+        private TextBox txBxThicknessLf;
+        private TextBox txBxSampIdLf;
+        private Label lblRightFront;
+        private Label lblRightBack;
+        private Label lblLeftBack;
+        private Label lblLeftFront;
+        private TextBox txBxStripInfPtR;
+        private TextBox txBxStripInfPtL;
+        private TextBox txBxRutDepthPfR;
+        private TextBox txBxRutDepthPfL;
+        private TextBox txBxPassesToFailR;
+        private TextBox txBxPassesToFailL;
+        private TextBox txBxTotPassesR;
+        private TextBox txBxFinRutR;
+        private TextBox txBxRutLimitR;
+        private TextBox txBxTotPassesL;
+        private TextBox txBxFinRutL;
+        private TextBox txBxRutLimitL;
+        private Label lblRight;
+        private Label lblLeft;
+        private TextBox txBxAirVoidRb;
+        private TextBox txBxThicknessRb;
+        private TextBox txBxSampIdRb;
+        private TextBox txBxAirVoidRf;
+        private TextBox txBxThicknessRf;
+        private TextBox txBxSampIdRf;
+        private TextBox txBxAirVoidLb;
+        private TextBox txBxThicknessLb;
+        private TextBox txBxSampIdLb;
+        private Label lblFileNameL;
+        private Label lblFileNameR;
+        private PictureBox pictureBox1;
+        private TextBox txBxStrSlopeR;
+        private TextBox txBxStrSlopeL;
+        private TextBox txBxCreapyR;
+        private TextBox txBxCreapyL;
+        private TextBox txBxRightTarget;
+        private TextBox txBxLeftTarget;
+        private TextBox TxBxCustNotes;
+        private SaveFileDialog saveFileDialog1;
+        private DataGridView dataGridView4;
+        private DataGridViewTextBoxColumn d4lp;
+        private DataGridViewTextBoxColumn d4lrd;
+        private DataGridViewTextBoxColumn d4lird;
+        private DataGridViewTextBoxColumn d4lt;
+        private DataGridViewTextBoxColumn d4rp;
+        private DataGridViewTextBoxColumn d4rrd;
+        private DataGridViewTextBoxColumn d4rird;
+        private DataGridViewTextBoxColumn d4rt;
+        private DataGridViewTextBoxColumn d4dif;
+        private TextBox txBxSpec;
+        private TextBox txBxMaxR;
+        private TextBox txBxMaxL;
+        private TextBox txBxAvgR;
+        private TextBox txBxAvgL;
+        private TextBox txBxMidR;
+        private TextBox txBxMidL;
+        private CheckBox ckBxForceIncreasingData;
+        private ProgressBar progressBar1;
+        private TextBox txBxWheelWidthR;
+        private TextBox txBxWheelWidthL;
+        private TextBox txBxWheelWeightR;
+        private TextBox txBxWheelWeightL;
+        private TextBox txBxWheelDiamR;
+        private TextBox txBxWheelDiamL;
+        private CheckBox CkBxFitData;
+        private ComboBox lblAASH;
+        private Timer timer1;
+
+        private FolderBrowserDialog folderBrowserDialog1;
+        private ComboBox cmBxAllFiles;
+        private int gBmStepX = 0;
+        private int gBmStepY = 0;
+
+        /// <summary>
+        /// Builds the PDF report from what the form shows: only visible fields are copied, hidden
+        /// ones stay blank or "N / A", then the user picks a path and the file is opened.
+        /// JustFirstPage is passed through to getPdf unchanged.
+        /// </summary>
+        private void SavePDF(bool JustFirstPage)
+        {
+            // Switches to the first tab before the report is built, so its controls are the ones
+            // shown while the PDF is generated.
+            tabControl1.SelectedTab = tabPage1;
+            CreatePdf mypdf = new CreatePdf(this, true);
+
+            string[] s1 = new string[4];
+
+            // Fixed slot layout read by getPdf: 0-1 wheel labels, 2-7 date/PPM/water temp pairs,
+            // 8-25 left/right result pairs, 26-37 left samples, 38-49 right samples, 50 spec.
+            // Changing an index here means changing getPdf too.
+            string[] s2 = new string[51];
+            // Wheel settings: 0-2 left diameter, width, weight; 3-5 right. Slots for hidden boxes
+            // stay null, not " ".
+            string[] s0 = new string[6];
+            progressBar1.Visible = true;
+            progressBar1.BringToFront();
+            progressBar1.Value = 0;
+            progressBar1.Refresh();
+
+            fillInReport(23);
+            s1[0] = txBxProjName.Text;
+            s1[1] = txBxTechnician.Text;
+            s1[2] = txBxMix.Text;
+            s1[3] = txBxDateSamp.Text;
+            // Every slot starts as a single space, so hidden fields print blank rather than null.
+            for (int i = 0; i < s2.Length; i++)
+            {
+                s2[i] = " ";
+            }
+            if (lblLeft.Visible)
+            {
+                s2[0] = lblLeft.Text;
+            }
+            else
+            {
+                s2[0] = "N / A";
+            }
+            if (lblRight.Visible)
+            {
+                s2[1] = lblRight.Text;
+            }
+            else
+            {
+                s2[1] = "N / A";
+            }
+
+            // The date label is split on single spaces. With more than 6 tokens both wheels are
+            // present and tokens 2 and 5 are the two dates. With fewer, token 2 goes to whichever
+            // wheel is shown.
+            string[] s3 = lblDateTested.Text.Split(' ');
+            if (s3.Length > 6)
+            {
+                if (lblLeft.Visible)
+                {
+                    s2[2] = s3[2];
+                    s2[3] = s3[5];
+                }
+                else
+                {
+                    s2[3] = s3[2];
+                    s2[2] = s3[5];
+                }
+            }
+            else if (s3.Length > 2)
+            {
+                if (lblLeft.Visible)
+                {
+                    s2[2] = s3[2];
+                }
+                else
+                {
+                    s2[3] = s3[2];
+                }
+            }
+
+            // Same token scheme for PPM: tokens 4 and 7 when both wheels are listed (more than 8
+            // tokens), else token 4 alone.
+            s3 = lblPPM.Text.Split(' ');
+            if (s3.Length > 8)
+            {
+                if (lblLeft.Visible)
+                {
+                    s2[4] = s3[4];
+                    s2[5] = s3[7];
+                }
+                else
+                {
+                    s2[4] = s3[7];
+                    s2[5] = s3[4];
+                }
+            }
+            else if (s3.Length > 4)
+            {
+                if (lblLeft.Visible)
+                {
+                    s2[4] = s3[4];
+                }
+                else
+                {
+                    s2[5] = s3[4];
+                }
+            }
+
+            // Each water temperature is two tokens, value then unit, so tokens 2+3 and 6+7 are
+            // joined back with a space.
+            s3 = lblWaterTemp.Text.Split(' ');
+            if (s3.Length > 8)
+            {
+                if (lblLeft.Visible)
+                {
+                    s2[6] = s3[2] + " " + s3[3];
+                    s2[7] = s3[6] + " " + s3[7];
+                }
+                else
+                {
+                    s2[6] = s3[6] + " " + s3[7];
+                    s2[7] = s3[2] + " " + s3[3];
+                }
+            }
+            else if (s3.Length > 3)
+            {
+                if (lblLeft.Visible)
+                {
+                    s2[6] = s3[2] + " " + s3[3];
+                }
+                else
+                {
+                    s2[7] = s3[2] + " " + s3[3];
+                }
+            }
+
+            if (txBxRutLimitL.Visible)
+            {
+                s2[8] = txBxRutLimitL.Text;
+            }
+            if (txBxRutLimitR.Visible)
+            {
+                s2[9] = txBxRutLimitR.Text;
+            }
+
+            if (txBxWheelDiamL.Visible)
+            {
+                s0[0] = txBxWheelDiamL.Text;
+            }
+            if (txBxWheelWidthL.Visible)
+            {
+                s0[1] = txBxWheelWidthL.Text;
+            }
+            if (txBxWheelWeightL.Visible)
+            {
+                s0[2] = txBxWheelWeightL.Text;
+            }
+
+            if (txBxWheelDiamR.Visible)
+            {
+                s0[3] = txBxWheelDiamR.Text;
+            }
+            if (txBxWheelWidthR.Visible)
+            {
+                s0[4] = txBxWheelWidthR.Text;
+            }
+            if (txBxWheelWeightR.Visible)
+            {
+                s0[5] = txBxWheelWeightR.Text;
+            }
+
+            if (txBxLeftTarget.Visible)
+            {
+                s2[10] = txBxLeftTarget.Text;
+            }
+            if (txBxRightTarget.Visible)
+            {
+                s2[11] = txBxRightTarget.Text;
+            }
+
+            if (txBxFinRutL.Visible)
+            {
+                s2[12] = txBxFinRutL.Text;
+            }
+            if (txBxFinRutR.Visible)
+            {
+                s2[13] = txBxFinRutR.Text;
+            }
+            if (txBxTotPassesL.Visible)
+            {
+                s2[14] = txBxTotPassesL.Text;
+            }
+            if (txBxTotPassesR.Visible)
+            {
+                s2[15] = txBxTotPassesR.Text;
+            }
+
+            if (txBxPassesToFailL.Visible)
+            {
+                s2[16] = txBxPassesToFailL.Text;
+            }
+            if (txBxPassesToFailR.Visible)
+            {
+                s2[17] = txBxPassesToFailR.Text;
+            }
+
+            if (txBxRutDepthPfL.Visible)
+            {
+                s2[18] = txBxRutDepthPfL.Text;
+            }
+            if (txBxRutDepthPfR.Visible)
+            {
+                s2[19] = txBxRutDepthPfR.Text;
+            }
+
+            if (txBxCreapyL.Visible)
+            {
+                s2[20] = txBxCreapyL.Text;
+            }
+            if (txBxCreapyR.Visible)
+            {
+                s2[21] = txBxCreapyR.Text;
+            }
+
+            if (txBxStrSlopeL.Visible)
+            {
+                s2[22] = txBxStrSlopeL.Text;
+            }
+            if (txBxStrSlopeR.Visible)
+            {
+                s2[23] = txBxStrSlopeR.Text;
+            }
+
+            if (txBxStripInfPtL.Visible)
+            {
+                s2[24] = txBxStripInfPtL.Text;
+            }
+            if (txBxStripInfPtR.Visible)
+            {
+                s2[25] = txBxStripInfPtR.Text;
+            }
+
+            // The front label's visibility decides whether the whole left sample block is copied.
+            // When it is hidden, only the two labels become "N / A" and the rest stay blank.
+            if (lblLeftFront.Visible)
+            {
+                s2[26] = lblLeftFront.Text;
+                s2[27] = lblLeftBack.Text;
+                s2[28] = txBxSampIdLf.Text;
+                s2[29] = txBxThicknessLf.Text;
+                s2[30] = txBxAirVoidLf.Text;
+                s2[31] = txBxSampIdLb.Text;
+                s2[32] = txBxThicknessLb.Text;
+                s2[33] = txBxAirVoidLb.Text;
+                s2[34] = lblFileNameL.Text;
+                s2[35] = txBxAvgL.Text;
+                s2[36] = txBxMaxL.Text;
+                s2[37] = txBxMidL.Text;
+            }
+            else
+            {
+                s2[26] = "N / A";
+                s2[27] = "N / A";
+            }
+
+            if (lblRightFront.Visible)
+            {
+                s2[38] = lblRightFront.Text;
+                s2[39] = lblRightBack.Text;
+                s2[40] = txBxSampIdRf.Text;
+                s2[41] = txBxThicknessRf.Text;
+                s2[42] = txBxAirVoidRf.Text;
+                s2[43] = txBxSampIdRb.Text;
+                s2[44] = txBxThicknessRb.Text;
+                s2[45] = txBxAirVoidRb.Text;
+                s2[46] = lblFileNameR.Text;
+                s2[47] = txBxAvgR.Text;
+                s2[48] = txBxMaxR.Text;
+                s2[49] = txBxMidR.Text;
+            }
+            else
+            {
+                s2[38] = "N / A";
+                s2[39] = "N / A";
+            }
+
+            s2[50] = txBxSpec.Text;
+
+            // Flattens the grid into a row-major list with exactly 7 cells per row: left passes,
+            // left depth, left temp, right passes, right depth, right temp, diff. getPdf relies on
+            // that stride, so every branch adds exactly one entry.
+            List<string> s4 = new List<string>();
+
+            for (int r = 0; r < dataGridView4.Rows.Count; r++)
+            {
+                if (dataGridView4.Columns["d4lp"].Visible)
+                {
+                    s4.Add(getValue(r, "d4lp"));
+                }
+                else
+                {
+                    s4.Add(" ");
+                }
+
+                // The depth cell uses the rd column if it is visible and falls back to the ird
+                // column. Only one of the two is ever written per row.
+                if (dataGridView4.Columns["d4lrd"].Visible)
+                {
+                    s4.Add(getValue(r, "d4lrd"));
+                }
+                else if (dataGridView4.Columns["d4lird"].Visible)
+                {
+                    s4.Add(getValue(r, "d4lird"));
+                }
+                else
+                {
+                    s4.Add(" ");
+                }
+
+                if (dataGridView4.Columns["d4lt"].Visible)
+                {
+                    s4.Add(getValue(r, "d4lt"));
+                }
+                else
+                {
+                    s4.Add(" ");
+                }
+
+                if (dataGridView4.Columns["d4rp"].Visible)
+                {
+                    s4.Add(getValue(r, "d4rp"));
+                }
+                else
+                {
+                    s4.Add(" ");
+                }
+
+                if (dataGridView4.Columns["d4rrd"].Visible)
+                {
+                    s4.Add(getValue(r, "d4rrd"));
+                }
+                else if (dataGridView4.Columns["d4rird"].Visible)
+                {
+                    s4.Add(getValue(r, "d4rird"));
+                }
+                else
+                {
+                    s4.Add(" ");
+                }
+
+                if (dataGridView4.Columns["d4rt"].Visible)
+                {
+                    s4.Add(getValue(r, "d4rt"));
+                }
+                else
+                {
+                    s4.Add(" ");
+                }
+
+                if (dataGridView4.Columns["d4dif"].Visible)
+                {
+                    s4.Add(getValue(r, "d4dif"));
+                }
+                else
+                {
+                    s4.Add(" ");
+                }
+            }
+            int i2 = GetComboBoxValue();
+            // "None" is replaced by a run of spaces, so the report shows a blank field rather than
+            // the word.
+            string s = lblAASH.Text;
+            if (s.Equals("None"))
+            {
+                s = "            ";
+            }
+            byte[] yy = mypdf.getPdf(s1, s2, s0, TxBxCustNotes.Text, s4.ToArray(), pd, ref progressBar1, i2, ckBxForceIncreasingData.Checked, CkBxFitData.Checked, s, JustFirstPage);
+            saveFileDialog1.DefaultExt = ".pdf";
+            saveFileDialog1.Filter = "PDF Files (*.pdf)|*.pdf";
+            // The default file name comes from the left file label. A label of 3 characters or
+            // fewer counts as empty, and the right label is used instead. The part after the first
+            // ':' is upper-cased, and "LEFT" and ".TXT" are stripped. Example: "File: Mix12
+            // LEFT.txt" becomes " MIX12 .pdf". A double space is reduced once.
+            string ayy = s2[34];
+            if (ayy.Length < 4)
+            {
+                ayy = s2[46];
+            }
+            if (ayy.Length > 4)
+            {
+                string[] strArrayayy = ayy.Split(':');
+                if (strArrayayy.Length > 1)
+                {
+                    ayy = strArrayayy[1].ToUpper().Replace("LEFT", "");
+                    ayy = ayy.Replace("LEFT", "");
+                    ayy = ayy.Replace(".TXT", "");
+                    saveFileDialog1.FileName = ayy.Replace("  ", " ") + ".pdf";
+                }
+                else
+                {
+                    saveFileDialog1.FileName = "*.pdf";
+                }
+            }
+            else
+            {
+                saveFileDialog1.FileName = "*.pdf";
+            }
+            if (saveFileDialog1.ShowDialog() == DialogResult.OK)
+            {
+                try
+                {
+                    // Any failure to write, such as the file being locked by a viewer, shows one
+                    // message. The bytes are then lost, and the user must save again.
+                    File.WriteAllBytes(saveFileDialog1.FileName, yy);
+                    try
+                    {
+                        // Opening the saved PDF is best effort. If no viewer is registered, the
+                        // save still counts as done.
+                        Process.Start(saveFileDialog1.FileName);
+                    }
+                    catch
+                    {
+                        //ignore
+                    }
+                }
+                catch
+                {
+                    MessageBox.Show("Close any apps that may be using the file", "Unable to acess the file!");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Returns the cell text, or " " for a null value or a bad row/column. The report never
+        /// receives null.
+        /// </summary>
+        private string getValue(int row, string column)
+        {
+            string str;
+            try
+            {
+                if (dataGridView4.Rows[row].Cells[column].Value == null)
+                {
+                    return " ";
+                }
+                str = dataGridView4.Rows[row].Cells[column].Value.ToString();
+            }
+            catch
+            {
+                str = " ";
+            }
+            return str;
+        }
+
+        private void print1PageReportToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            SavePDF(true);
+        }
+
+        private void CbPolyOrder_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            RedrawGraph();
+        }
+
+        private void lblAASH_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            pd.testType = lblAASH.SelectedIndex;
+        }
+
+        private void button4_Click(object sender, EventArgs e)
+        {
+            
+        }
+
+        /// <summary>
+        /// The timer is stopped while the bitmap is updated, so a slow UpdateBitmap cannot make
+        /// ticks overlap. UpdateBitmap returns the next step sizes through the ref parameters.
+        /// </summary>
+        private void timer1_Tick(object sender, EventArgs e)
+        {
+            this.timer1.Enabled = false;
+            if (gr != null)
+            {
+                this.gBmX += this.gBmStepX;
+                this.gBmY += this.gBmStepY;
+                this.pictureBox1.Image = gr.UpdateBitmap(Properties.Resources.xp2, this.gBmX, this.gBmY, ref this.gBmStepX, ref this.gBmStepY);
+            }
+            this.timer1.Enabled = true;
+        }
+
+        private void rdBtnWindow_CheckedChanged(object sender, EventArgs e)
+        {
+            // CheckedChanged fires for both the button being cleared and the one being set. Only
+            // the newly checked button regraphs, so the graph is drawn once.
+            RadioButton rdBtn = sender as RadioButton;
+            if (rdBtn.Checked == true)
+            {
+                GraphData();
+            }
+        }
+
+        private void importPDFLogoToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            ImportImage i = new ImportImage();
+            i.Show();
+        }
+
+        private void button5_Click(object sender, EventArgs e)
+        {
+            var result = folderBrowserDialog1.ShowDialog();
+            if (result == DialogResult.OK)
+            {
+                // Searches all subfolders. Paths are appended, so picking another folder adds to
+                // the list and does not replace it.
+                var files = Directory.GetFiles(folderBrowserDialog1.SelectedPath, "*.txt", SearchOption.AllDirectories);
+                if (files.Length > 0)
+                {
+                    cmBxAllFiles.Items.AddRange(files);
+                    // Widens the drop-down to the longest full path so entries are not cut off.
+                    // This is computed only when files exist, because Max throws on an empty list.
+                    cmBxAllFiles.DropDownWidth =
+                        cmBxAllFiles.Items.Cast<string>().Max(x => TextRenderer.MeasureText(x, cmBxAllFiles.Font).Width);
+                    // Selecting index 0 raises SelectedIndexChanged.
+                    cmBxAllFiles.SelectedIndex = 0;
+                }
+            }
+        }
+
+        private void cmBxAllFiles_SelectedIndexChanged(object sender, EventArgs e)
+        {
+
+        }
+
+        private void RadioButton1_CheckedChanged(object sender, EventArgs e)
+        {
+            RadioButton rdBtn = sender as RadioButton;
+            if (rdBtn.Checked == true)
+            {
+                RedrawGraph();
+            }
+        }
+
+        private void BtnFitDefaults_Click(object sender, EventArgs e)
+        {
+            // The graph is redrawn only when the settings dialog returns OK.
+            FitSettings frm = new FitSettings();
+            if (frm.ShowDialog() == DialogResult.OK)
+            {
+                RedrawGraph();
+            }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+    }
+}
