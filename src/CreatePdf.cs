@@ -1455,7 +1455,7 @@ namespace AlneRel
         {
             if (s == null || s.Length < 1) { s = " "; }
             iTextSharp.text.BaseColor black = new iTextSharp.text.BaseColor(0, 0, 0);
-            Phrase phrase = new Phrase(s, FontFactory.GetFont("C:\\WINDOWS\\Fonts\\micross.ttf", fontSize, 0, iTextSharp.text.BaseColor.BLACK));
+            Phrase phrase = new Phrase(s, FontFactory.GetFont("C:\\WINDOWS\\Fonts\\micross.ttf", fontSize, 0, iTextSharp.text.BaseColor.Black));
             return phrase.Chunks[0].GetWidthPoint();
         }
 

@@ -26,6 +26,10 @@ namespace AlneRel
 {
     public partial class Form1 : Form
     {
+        private ExcelApplication xlApp = new ExcelApplication();
+        private Workbook xlWorkBook;
+        private Microsoft.Office.Interop.Excel.Worksheet ws;
+
         public struct EQ_LINE
         {
             public double shift,

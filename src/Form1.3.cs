@@ -10,7 +10,6 @@ using Excel = Microsoft.Office.Interop.Excel;
 using System.Globalization;
 using System.Management;
 using Microsoft.Win32;
-using iTextSharp.text.io;
 using MathNet.Numerics.LinearAlgebra;
 using MathNet.Numerics.LinearAlgebra.Double;
 
@@ -262,6 +261,11 @@ namespace AlneRel
             return retVal;
         }//ParseWorksheet
 
+
+        private void Form1_Load(object sender, EventArgs e)
+        {
+            GetID();
+        }
 
         private string GetID()
         {

@@ -571,6 +571,17 @@ namespace AlneRel
             SavePDF(true);
         }
 
+        /// <summary>
+        /// Recomputes passes to failure and PASS/FAIL, the grid, the graph, the 1000-pass summary
+        /// and the spec boxes from what the boxes and options now hold.
+        /// </summary>
+        private void RedrawGraph()
+        {
+            calBothPass2Fail();
+            fillInReport(0);
+            FillSpecs();
+        }
+
         private void CbPolyOrder_SelectedIndexChanged(object sender, EventArgs e)
         {
             RedrawGraph();
@@ -583,7 +594,9 @@ namespace AlneRel
 
         private void button4_Click(object sender, EventArgs e)
         {
-            
+            // Starts or stops the logo moving over the graph.
+            gBmStepX = gBmStepY = 10;
+            timer1.Enabled = !timer1.Enabled;
         }
 
         /// <summary>
@@ -642,7 +655,100 @@ namespace AlneRel
 
         private void cmBxAllFiles_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (cmBxAllFiles.SelectedItem == null)
+                return;
+            openFileDialog1.FileName = cmBxAllFiles.SelectedItem.ToString();
+            LoadChosenFiles();
+        }
 
+        private void openToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            if (openFileDialog1.ShowDialog() == DialogResult.OK)
+            {
+                LoadChosenFiles();
+            }
+        }
+
+        /// <summary>
+        /// Loads what openFileDialog1 holds: a workbook of profile readings, or one or two test
+        /// files (left and right wheel) with the profile logs found beside them.
+        /// </summary>
+        private void LoadChosenFiles()
+        {
+            string ext = Path.GetExtension(openFileDialog1.FileName).ToLower();
+            if (ext == ".xls" || ext == ".xlsx")
+            {
+                xlWorkBook = xlApp.Workbooks.Open(openFileDialog1.FileName);
+                ws = xlWorkBook.Worksheets[1];
+                ParseWorksheet(openFileDialog1.FileName);
+                xlWorkBook.Close();
+                return;
+            }
+
+            ClearAll();
+            pd = new PROJECT_DATA(2);
+            for (int i = 0; i < 2; i++)
+            {
+                if (ParseFile(i) == 0)
+                {
+                    if (pd.td[i].lr == "Right")
+                        pd.right = i;
+                    else
+                        pd.left = i;
+                }
+            }
+            TxBxInvisLeft(pd.left >= 0);
+            TxBxInvisRight(pd.right >= 0);
+            if (pd.left < 0 && pd.right < 0)
+                return;
+
+            lblLeft.Text = "Left";
+            lblRight.Text = "Right";
+            string[] dates = new string[2], speeds = new string[2], temps = new string[2];
+            int[] sides = { pd.left, pd.right };
+            TextBox[][] boxes = {
+                new[] { txBxRutLimitL, txBxFinRutL, txBxTotPassesL, txBxLeftTarget },
+                new[] { txBxRutLimitR, txBxFinRutR, txBxTotPassesR, txBxRightTarget } };
+            for (int s = 0; s < 2; s++)
+            {
+                if (sides[s] < 0)
+                    continue;
+                TEST_DATA td = pd.td[sides[s]];
+                pd.td[sides[s]].tb = boxes[s][0];
+                (s == 0 ? lblFileNameL : lblFileNameR).Text = (s == 0 ? "Left: " : "Right: ") + td.filename;
+                boxes[s][0].Text = td.expectedRutDepth.ToString();
+                boxes[s][1].Text = td.finalRutDepth;
+                boxes[s][2].Text = td.passes.ToString();
+                boxes[s][3].Text = td.target.ToString();
+                dates[s] = td.dateTested;
+                speeds[s] = td.ppm.ToString();
+                temps[s] = td.temp;
+            }
+            // SavePDF reads these labels back token by token, so the layout must stay as it is.
+            if (pd.left >= 0 && pd.right >= 0)
+            {
+                lblDateTested.Text = "Date Tested: " + dates[0] + " (Left) / " + dates[1] + " (Right)";
+                lblPPM.Text = "Passes Per Minute (PPM): " + speeds[0] + " (Left) / " + speeds[1] + " (Right)";
+                lblWaterTemp.Text = "Water Temperature: " + temps[0] + " (Left) / " + temps[1] + " (Right)";
+            }
+            else
+            {
+                int s = pd.left >= 0 ? 0 : 1;
+                lblDateTested.Text = "Date Tested: " + dates[s];
+                lblPPM.Text = "Passes Per Minute (PPM): " + speeds[s];
+                lblWaterTemp.Text = "Water Temperature: " + temps[s];
+            }
+
+            calBothPass2Fail();
+            for (int s = 0; s < 2; s++)
+            {
+                if (sides[s] < 0)
+                    continue;
+                DataGridView dv = s == 0 ? dataGridView2 : dataGridView3;
+                parseLogFile(tryLogFile(pd.td[sides[s]].filename, openFileDialog1.FileNames[sides[s]]), ref dv, sides[s]);
+            }
+            fillInReport(0);
+            FillSpecs();
         }
 
         private void RadioButton1_CheckedChanged(object sender, EventArgs e)

@@ -130,6 +130,11 @@ namespace AlneRel
             pnlSpec.Visible = pnlCalBtn.Visible = true;
         }
 
+        private void printCoverPageToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            printCoverPage(true);
+        }
+
         public void GetPrintArea(Panel pnl)
         {
 
@@ -438,7 +443,7 @@ namespace AlneRel
             List<string> f;
             string prevPath, subString = "";
 
-            string[] pathSubStrings = p.Split('\\');
+            string[] pathSubStrings = p.Split('\\', '/');
             for (int i = 0; i < pathSubStrings.Length - 1; i++)
                 subString += pathSubStrings[i] + '\\';
             prevPath = subString;
@@ -470,7 +475,7 @@ namespace AlneRel
                 mightyMatch.Clear();
                 foreach (string z in allFiles)
                 {
-                    string[] b = z.Split('\\');
+                    string[] b = z.Split('\\', '/');
                     q = b[b.Length - 1];
 
                     if (q.ToUpper().Contains(".LOG"))
@@ -684,6 +689,20 @@ namespace AlneRel
                     dv.Rows[rr].Cells["Average"].Value = avgCalc2.ToString("0.00");
                 }
             }
+        }
+
+        private void CalcAverage()
+        {
+            ReCalcAvg(ref dataGridView2, pd.left);
+            ReCalcAvg(ref dataGridView3, pd.right);
+        }
+
+        private void FillSpecs()
+        {
+            if (pd.left >= 0 && dataGridView2.Rows.Count > 1)
+                FillSpecificationBoxes(ref dataGridView2, true);
+            if (pd.right >= 0 && dataGridView3.Rows.Count > 1)
+                FillSpecificationBoxes(ref dataGridView3, false);
         }
 
         private void btnAvgCalc_Click(object sender, EventArgs e)

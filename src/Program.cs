@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using itext = iTextSharp.text;
 using pdf = iTextSharp.text.pdf;
 using draw = System.Drawing;
-using helper = DesignHelperMethods;
 using System.Numerics;
 using System.Diagnostics.Eventing.Reader;
 using Label = System.Windows.Forms.Label;
@@ -18,6 +17,17 @@ using Timer = System.Windows.Forms.Timer;
 
 namespace AlneRel
 {
+    static class Program
+    {
+        [STAThread]
+        static void Main()
+        {
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+            Application.Run(new Form1());
+        }
+    }
+
     public partial class Form1 : Form
     {
         private void AddData(int r1, int l1, int a1, int pn, int t)
