@@ -776,6 +776,13 @@ namespace AlneRel
             {
                 components.Dispose();
             }
+            if (disposing)
+            {
+                // Mono cannot dispose a grid whose columns are still selected.
+                DATASELECTIONCHANGE = false;
+                dataGridView2.ClearSelection();
+                dataGridView3.ClearSelection();
+            }
             base.Dispose(disposing);
         }
     }

@@ -33,7 +33,9 @@ namespace AlneRel.Tests
             {
                 foreach (Form w in Application.OpenForms.Cast<Form>().Where(w => !before.Contains(w) && w.Visible).ToList())
                 {
-                    seen.Add(w.Text + ": " + string.Join(" ", Texts(w)));
+                    // Mono draws a message box's text itself and keeps it in a field.
+                    object message = w.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(w);
+                    seen.Add(w.Text + ": " + message + string.Join(" ", Texts(w)));
                     if (answer != null) answer(w); else w.Close();
                 }
             };
@@ -41,6 +43,24 @@ namespace AlneRel.Tests
             try { action(); }
             finally { t.Stop(); t.Dispose(); }
             return seen;
+        }
+
+        public static string Data(string name) => System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", name);
+
+        /// <summary>
+        /// File > Open..., answered as a user would: the names typed into the file name box of the
+        /// dialog, then Open. Message boxes that follow are closed; their texts are returned.
+        /// </summary>
+        public static List<string> Open(Form1 f, string folder, params string[] names)
+        {
+            f.Get<OpenFileDialog>("openFileDialog1").InitialDirectory = folder;
+            return Answering(() => f.Call("openToolStripMenuItem_Click", null, EventArgs.Empty), w =>
+            {
+                if (w.Text != "Open") { w.Close(); return; }
+                w.Controls.Cast<Control>().First(c => c.GetType() == typeof(ComboBox) && !c.Text.Contains("*.")).Text =
+                    string.Join(" ", names.Select(n => "\"" + n + "\""));
+                w.Controls.OfType<Button>().First(b => b.Text == "Open").PerformClick();
+            });
         }
 
         public static IEnumerable<string> Texts(Control c) =>
