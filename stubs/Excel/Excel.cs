@@ -35,7 +35,8 @@ namespace Microsoft.Office.Interop.Excel
                     while (reader.Read())
                     {
                         object[] row = new object[reader.FieldCount];
-                        reader.GetValues(row);
+                        for (int i = 0; i < row.Length; i++)
+                            row[i] = reader.GetValue(i);
                         rows.Add(row);
                     }
                     sheets.Add(new Worksheet(rows));
