@@ -336,7 +336,7 @@ namespace AlneRel
         private List<EQ_LINE> FitLine(double[] aryX, double[] aryY, System.Drawing.Color c, double expectedRutDepth)
         {
             List<EQ_LINE> myModel = new List<EQ_LINE>();
-            EQ_LINE[] myLine = new EQ_LINE[2];
+            EQ_LINE[] myLine = { new EQ_LINE(0, "Both"), new EQ_LINE(0, "Both") };
 
             if (txBxProjName.Text.ToLower().Equals("brimeto"))
             {
