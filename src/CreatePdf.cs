@@ -1720,7 +1720,9 @@ namespace AlneRel
         {
             System.Drawing.Rectangle destRect = new System.Drawing.Rectangle(0, 0, width, height);
             Bitmap bitmap = new Bitmap(width, height);
-            bitmap.SetResolution(bm.HorizontalResolution, bm.VerticalResolution);
+            // libgdiplus reads a BMP's resolution as 0, which SetResolution refuses.
+            if (bm.HorizontalResolution > 0 && bm.VerticalResolution > 0)
+                bitmap.SetResolution(bm.HorizontalResolution, bm.VerticalResolution);
             using (Graphics graphics = Graphics.FromImage(bitmap))
             {
                 graphics.CompositingMode = System.Drawing.Drawing2D.CompositingMode.SourceCopy;

@@ -47,7 +47,8 @@ namespace AlneRel
             if (preview.Image == null || !new CreatePdf(null, true).CheckBrimeToFolder(out path))
                 return "";
             path = Path.Combine(path, "Logo.bmp");
-            preview.Image.Save(path, ImageFormat.Bmp);
+            using (FileStream fs = new FileStream(path, FileMode.Create))
+                preview.Image.Save(fs, ImageFormat.Bmp);
             return path;
         }
     }

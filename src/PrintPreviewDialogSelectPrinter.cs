@@ -1,5 +1,4 @@
 using System;
-using System.Drawing.Printing;
 using System.Windows.Forms;
 
 namespace AlneRel
@@ -9,36 +8,39 @@ namespace AlneRel
     /// </summary>
     public class PrintPreviewDialogSelectPrinter : PrintPreviewDialog
     {
-        public new PrintDocument Document
+        protected override void OnLoad(EventArgs e)
         {
-            get { return base.Document; }
-            set
+            base.OnLoad(e);
+            // Mono's preview has a ToolBar whose print button prints nothing; .NET's has a ToolStrip
+            // whose print button prints at once. Either way the first button is print.
+            foreach (Control c in Controls)
             {
-                if (base.Document != null)
-                    base.Document.BeginPrint -= SelectPrinter;
-                base.Document = value;
-                if (value != null)
-                    value.BeginPrint += SelectPrinter;
+                if (c is ToolBar bar)
+                {
+                    bar.ButtonClick += (s, a) => { if (a.Button == bar.Buttons[0]) PrintWithPrinterChoice(); };
+                }
+                else if (c is ToolStrip strip)
+                {
+                    ToolStripItem print = strip.Items[0];
+                    print.Visible = false;
+                    strip.Items.Insert(0, new ToolStripButton(print.Text, print.Image, (s, a) => PrintWithPrinterChoice()) { DisplayStyle = print.DisplayStyle, ToolTipText = print.ToolTipText });
+                }
             }
         }
 
-        private void SelectPrinter(object sender, PrintEventArgs e)
+        private void PrintWithPrinterChoice()
         {
-            // The preview itself prints to the preview controller; only real printing asks.
-            if (e.PrintAction != PrintAction.PrintToPrinter)
-                return;
             using (PrintDialog dlg = new PrintDialog())
             {
-                dlg.Document = base.Document;
+                dlg.Document = Document;
                 dlg.UseEXDialog = true;
-                e.Cancel = dlg.ShowDialog(this) != DialogResult.OK;
+                if (dlg.ShowDialog(this) == DialogResult.OK)
+                {
+                    // Mono leaves the preview's controller on the document; print to the printer.
+                    Document.PrintController = new System.Drawing.Printing.StandardPrintController();
+                    Document.Print();
+                }
             }
-        }
-
-        protected override void OnFormClosed(FormClosedEventArgs e)
-        {
-            Document = null;
-            base.OnFormClosed(e);
         }
     }
 }

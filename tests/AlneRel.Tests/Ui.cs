@@ -21,7 +21,7 @@ namespace AlneRel.Tests
             o.GetType().GetMethods(All).First(m => m.Name == name && m.GetParameters().Length == args.Length).Invoke(o, args);
 
         /// <summary>
-        /// Runs action while a timer answers every other window that opens, as a user would: answer
+        /// Runs action while a timer answers each window that opens, once, as a user would: answer
         /// gets the window and does something to it, else it is closed. Returns the windows' texts.
         /// </summary>
         public static List<string> Answering(Action action, Action<Form> answer = null)
@@ -36,6 +36,7 @@ namespace AlneRel.Tests
                     // Mono draws a message box's text itself and keeps it in a field.
                     object message = w.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(w);
                     seen.Add(w.Text + ": " + message + string.Join(" ", Texts(w)));
+                    before.Add(w);
                     if (answer != null) answer(w); else w.Close();
                 }
             };
@@ -57,13 +58,19 @@ namespace AlneRel.Tests
             return Answering(() => f.Call("openToolStripMenuItem_Click", null, EventArgs.Empty), w =>
             {
                 if (w.Text != "Open") { w.Close(); return; }
-                w.Controls.Cast<Control>().First(c => c.GetType() == typeof(ComboBox) && !c.Text.Contains("*.")).Text =
-                    string.Join(" ", names.Select(n => "\"" + n + "\""));
-                w.Controls.OfType<Button>().First(b => b.Text == "Open").PerformClick();
+                FileName(w, string.Join(" ", names.Select(n => "\"" + n + "\"")), "Open");
             });
         }
 
-        public static IEnumerable<string> Texts(Control c) =>
-            c.Controls.Cast<Control>().SelectMany(x => new[] { x.Text }.Concat(Texts(x))).Where(x => !string.IsNullOrEmpty(x));
+        /// <summary>Types into a file dialog's name box (the upper of its two lists) and presses button.</summary>
+        public static void FileName(Form w, string text, string button)
+        {
+            w.Controls.Cast<Control>().Where(c => c.GetType() == typeof(ComboBox)).OrderBy(c => c.Top).First().Text = text;
+            w.Controls.OfType<Button>().First(b => b.Text == button).PerformClick();
+        }
+
+        public static IEnumerable<Control> Descendants(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(Descendants(x)));
+
+        public static IEnumerable<string> Texts(Control c) => Descendants(c).Select(x => x.Text).Where(x => !string.IsNullOrEmpty(x));
     }
 }
