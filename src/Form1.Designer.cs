@@ -97,45 +97,46 @@ namespace AlneRel
             progressBar1.Visible = false;
 
             // report tab: the panel that the cover page prints
-            pnlPrnt = Put(tabPage1, new Panel(), 0, 0, 1185, 780);
+            pnlPrnt = Put(tabPage1, new Panel(), 0, 0, 790, 1040);
+            tabPage1.AutoScroll = true;
             pnlPrnt.BackColor = Color.FromArgb(35, 64, 142);
             lblSmarTrac = Put(pnlPrnt, new Label(), 10, 8, 280, 30, "HWT-Report");
             lblSmarTrac.Font = new Font("Arial", 16F, FontStyle.Bold);
-            lblAASH = Put(pnlPrnt, new ComboBox(), 300, 10, 160, 24);
+            lblAASH = Put(pnlPrnt, new ComboBox(), 290, 10, 170, 24);
             lblAASH.DropDownStyle = ComboBoxStyle.DropDownList;
             lblAASH.BackColor = pnlPrnt.BackColor;
             lblAASH.Items.AddRange(new object[] { "None", "AASHTO T 324" });
             lblAASH.SelectedIndex = 0;
             lblAASH.SelectedIndexChanged += lblAASH_SelectedIndexChanged;
 
-            panel3 = Put(pnlPrnt, new Panel(), 10, 45, 560, 270);
-            panel3.BackColor = pnlPrnt.BackColor;
-            label1 = Put(panel3, new Label(), 5, 8, 110, 20, "Project:");
-            txBxProjName = Put(panel3, new TextBox(), 120, 5, 430, 22);
-            label4 = Put(panel3, new Label(), 5, 35, 110, 20, "Technician:");
-            txBxTechnician = Put(panel3, new TextBox(), 120, 32, 430, 22);
-            label5 = Put(panel3, new Label(), 5, 62, 110, 20, "Mix:");
-            txBxMix = Put(panel3, new TextBox(), 120, 59, 430, 22);
-            lblDateSampled = Put(panel3, new Label(), 5, 89, 110, 20, "Date Sampled:");
-            txBxDateSamp = Put(panel3, new TextBox(), 120, 86, 430, 22);
-            lblDateTested = Put(panel3, new Label(), 5, 113, 545, 20, "Date Tested: ");
-            lblPPM = Put(panel3, new Label(), 5, 135, 545, 20, " Passes Per Minute (PPM): ");
-            lblWaterTemp = Put(panel3, new Label(), 5, 157, 545, 20, "Water Temperature: ");
-            label6 = Put(panel3, new Label(), 5, 185, 110, 20, "Notes:");
-            TxBxCustNotes = Put(panel3, new TextBox(), 120, 182, 430, 80);
+            panel1 = Put(pnlPrnt, new Panel(), 5, 45, 780, 190);
+            panel1.BackColor = pnlPrnt.BackColor;
+            label1 = Put(panel1, new Label(), 5, 8, 110, 20, "Project:");
+            txBxProjName = Put(panel1, new TextBox(), 120, 5, 260, 22);
+            label4 = Put(panel1, new Label(), 395, 8, 110, 20, "Technician:");
+            txBxTechnician = Put(panel1, new TextBox(), 510, 5, 260, 22);
+            label5 = Put(panel1, new Label(), 5, 35, 110, 20, "Mix:");
+            txBxMix = Put(panel1, new TextBox(), 120, 32, 260, 22);
+            lblDateSampled = Put(panel1, new Label(), 395, 35, 110, 20, "Date Sampled:");
+            txBxDateSamp = Put(panel1, new TextBox(), 510, 32, 260, 22);
+            lblDateTested = Put(panel1, new Label(), 5, 62, 770, 20, "Date Tested: ");
+            lblPPM = Put(panel1, new Label(), 5, 84, 770, 20, " Passes Per Minute (PPM): ");
+            lblWaterTemp = Put(panel1, new Label(), 5, 106, 770, 20, "Water Temperature: ");
+            label6 = Put(panel1, new Label(), 5, 132, 110, 20, "Notes:");
+            TxBxCustNotes = Put(panel1, new TextBox(), 120, 130, 650, 55);
             TxBxCustNotes.Multiline = true;
             TxBxCustNotes.ScrollBars = ScrollBars.Vertical;
 
-            // results: captions on panel4, left wheel on panel1, right wheel on panel2
-            panel4 = Put(pnlPrnt, new Panel(), 10, 320, 560, 450);
+            // results: captions on panel4, left wheel on panel3, right wheel on panel2; the graph below
+            panel4 = Put(pnlPrnt, new Panel(), 5, 240, 780, 450);
             panel4.BackColor = pnlPrnt.BackColor;
-            panel1 = Put(panel4, new Panel(), 210, 0, 170, 450);
-            panel2 = Put(panel4, new Panel(), 385, 0, 170, 450);
-            panel1.BackColor = panel2.BackColor = pnlPrnt.BackColor;
-            lblLeft = Put(panel1, new Label(), 0, 2, 170, 20, "Left");
-            lblFileNameL = Put(panel1, new Label(), 0, 24, 170, 20, "Left: ");
-            lblRight = Put(panel2, new Label(), 0, 2, 170, 20, "Right");
-            lblFileNameR = Put(panel2, new Label(), 0, 24, 170, 20, "Right: ");
+            panel3 = Put(panel4, new Panel(), 250, 0, 260, 450);
+            panel2 = Put(panel4, new Panel(), 515, 0, 260, 450);
+            panel3.BackColor = panel2.BackColor = pnlPrnt.BackColor;
+            lblLeft = Put(panel3, new Label(), 0, 2, 260, 20, "Left");
+            lblFileNameL = Put(panel3, new Label(), 0, 24, 260, 20, "Left: ");
+            lblRight = Put(panel2, new Label(), 0, 2, 260, 20, "Right");
+            lblFileNameR = Put(panel2, new Label(), 0, 24, 260, 20, "Right: ");
             string[] captions = { "Rut Limit (mm):", "Target Passes:", "Final Rut Depth (mm):", "Total Passes:",
                 "Passes to Failure:", "Result:", "Creep Slope:", "Strip Slope:", "Strip Inflection Point:",
                 "Average Depth (mm):", "Max Depth (mm):", "Middle Depth (mm):", "Wheel Diam./Width/Weight:",
@@ -146,11 +147,11 @@ namespace AlneRel
                 label23 = new Label(), label34 = new Label() };
             for (int i = 0; i < captions.Length; i++)
                 if (captionLabels[i] != null)
-                    Put(panel4, captionLabels[i], 5, 50 + 23 * i, 200, i == 15 ? 44 : 20, captions[i]);
+                    Put(panel4, captionLabels[i], 5, 50 + 23 * i, 240, i == 15 ? 44 : 20, captions[i]);
             TextBox[][] sides = new TextBox[2][];
             for (int side = 0; side < 2; side++)
             {
-                sides[side] = new TextBox[26];
+                sides[side] = new TextBox[21];
                 for (int i = 0; i < sides[side].Length; i++)
                     sides[side][i] = new TextBox();
             }
@@ -164,8 +165,8 @@ namespace AlneRel
                 new[] { txBxMaxL = l[10], txBxMaxR = r[10] }, new[] { txBxMidL = l[11], txBxMidR = r[11] } };
             for (int i = 0; i < rows.Length; i++)
             {
-                Put(panel1, rows[i][0], 0, 48 + 23 * i, 170, 22);
-                Put(panel2, rows[i][1], 0, 48 + 23 * i, 170, 22);
+                Put(panel3, rows[i][0], 0, 48 + 23 * i, 255, 22);
+                Put(panel2, rows[i][1], 0, 48 + 23 * i, 255, 22);
             }
             TextBox[][] triples = {
                 new[] { txBxWheelDiamL = l[12], txBxWheelWidthL = l[13], txBxWheelWeightL = l[14] },
@@ -173,27 +174,27 @@ namespace AlneRel
             TextBox[][] samples = {
                 new[] { txBxSampIdLf = l[15], txBxSampIdLb = l[16], txBxThicknessLf = l[17], txBxThicknessLb = l[18], txBxAirVoidLf = l[19], txBxAirVoidLb = l[20] },
                 new[] { txBxSampIdRf = r[15], txBxSampIdRb = r[16], txBxThicknessRf = r[17], txBxThicknessRb = r[18], txBxAirVoidRf = r[19], txBxAirVoidRb = r[20] } };
-            Panel[] sidePanels = { panel1, panel2 };
+            Panel[] sidePanels = { panel3, panel2 };
             for (int side = 0; side < 2; side++)
             {
                 for (int i = 0; i < 3; i++)
-                    Put(sidePanels[side], triples[side][i], 57 * i, 48 + 23 * 12, 55, 22);
+                    Put(sidePanels[side], triples[side][i], 87 * i, 48 + 23 * 12, 81, 22);
                 for (int i = 0; i < 6; i++)
-                    Put(sidePanels[side], samples[side][i], 85 * (i % 2), 48 + 23 * (14 + i / 2), 83, 22);
+                    Put(sidePanels[side], samples[side][i], 130 * (i % 2), 48 + 23 * (14 + i / 2), 125, 22);
             }
-            lblLeftFront = Put(panel1, new Label(), 0, 50 + 23 * 13, 83, 20, "Left-Front");
-            lblLeftBack = Put(panel1, new Label(), 85, 50 + 23 * 13, 83, 20, "Left-Back");
-            lblRightFront = Put(panel2, new Label(), 0, 50 + 23 * 13, 83, 20, "Right-Back");
-            lblRightBack = Put(panel2, new Label(), 85, 50 + 23 * 13, 83, 20, "Right-Front");
+            lblLeftFront = Put(panel3, new Label(), 0, 50 + 23 * 13, 125, 20, "Left-Front");
+            lblLeftBack = Put(panel3, new Label(), 130, 50 + 23 * 13, 125, 20, "Left-Back");
+            lblRightFront = Put(panel2, new Label(), 0, 50 + 23 * 13, 125, 20, "Right-Back");
+            lblRightBack = Put(panel2, new Label(), 130, 50 + 23 * 13, 125, 20, "Right-Front");
             txBxRutLimitL.Text = txBxRutLimitR.Text = "12.5";
 
-            pictureBox1 = Put(pnlPrnt, new PictureBox(), 580, 45, 595, 500);
+            pictureBox1 = Put(pnlPrnt, new PictureBox(), 5, 695, 780, 340);
             pictureBox1.BackColor = Color.White;
-            pnlSpec = Put(pnlPrnt, new Panel(), 580, 555, 280, 30);
-            Put(pnlSpec, new Label(), 0, 5, 150, 20, "Spec Pass:");
-            txBxSpec = Put(pnlSpec, new TextBox(), 150, 2, 120, 22, "10000");
-            pnlCalBtn = Put(pnlPrnt, new Panel(), 870, 555, 130, 30);
-            btnCalculate = Put(pnlCalBtn, new Button(), 0, 0, 125, 28, "Calculate");
+            pnlSpec = Put(pnlPrnt, new Panel(), 470, 8, 200, 28);
+            Put(pnlSpec, new Label(), 0, 5, 80, 20, "Spec Pass:");
+            txBxSpec = Put(pnlSpec, new TextBox(), 80, 2, 110, 22, "10000");
+            pnlCalBtn = Put(pnlPrnt, new Panel(), 680, 6, 105, 30);
+            btnCalculate = Put(pnlCalBtn, new Button(), 0, 0, 100, 28, "Calculate");
             btnCalculate.ForeColor = Color.Black;
             btnCalculate.BackColor = SystemColors.Control;
             btnCalculate.Click += (s, e) => RedrawGraph();
