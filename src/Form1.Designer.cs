@@ -57,6 +57,11 @@ namespace AlneRel
                 parent.Controls.Add(c);
                 return c;
             }
+            void Mirror(TextBox source, TextBox copy)
+            {
+                copy.Text = source.Text;
+                source.TextChanged += (s, e) => copy.Text = source.Text;
+            }
             components = new System.ComponentModel.Container();
             SuspendLayout();
             Text = "HWT-Report";
@@ -236,7 +241,7 @@ namespace AlneRel
             dataGridView1.AllowUserToAddRows = dataGridView4.AllowUserToAddRows = false;
             dataGridView4.Rows.Add(20);
 
-            // the result boxes again beside the grids, bound to the report's boxes
+            // the result boxes again beside the grids, following the report's boxes
             label48 = Put(tabPage2, new Label(), 10, 615, 60, 20, "Left");
             label46 = Put(tabPage2, new Label(), 10, 645, 60, 20, "Right");
             TextBox[] mirrorL = { txBxRutLimitL1 = new TextBox(), txBxLeftTarget1 = new TextBox(), txBxFinRutL1 = new TextBox(),
@@ -250,8 +255,8 @@ namespace AlneRel
                 Put(tabPage2, new Label(), 80 + 122 * i, 595, 120, 18, captions[i].TrimEnd(':'));
                 Put(tabPage2, mirrorL[i], 80 + 122 * i, 612, 118, 22).ReadOnly = true;
                 Put(tabPage2, mirrorR[i], 80 + 122 * i, 642, 118, 22).ReadOnly = true;
-                mirrorL[i].DataBindings.Add("Text", l[i], "Text");
-                mirrorR[i].DataBindings.Add("Text", r[i], "Text");
+                Mirror(l[i], mirrorL[i]);
+                Mirror(r[i], mirrorR[i]);
             }
 
             // profile logs tab

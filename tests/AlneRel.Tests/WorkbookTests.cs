@@ -16,7 +16,7 @@ namespace AlneRel.Tests
             using (Form1 f = new Form1())
             {
                 var seen = Ui.Open(f, Folder, "profiles.xlsx");
-                Assert.Empty(seen.Where(s => !s.StartsWith("Open")));
+                Assert.DoesNotContain(seen, s => !s.StartsWith("Open"));
                 Assert.Equal("Main St (42) ", f.Get<TextBox>("txBxProjName").Text);
                 Assert.Equal("J. Smith", f.Get<TextBox>("txBxTechnician").Text);
                 Assert.Contains("Max Depth:12.5", f.Get<TextBox>("TxBxCustNotes").Text);
