@@ -2,6 +2,7 @@ using System;
 using System.Configuration;
 using System.Drawing;
 using System.Globalization;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace AlneRel
@@ -20,7 +21,7 @@ namespace AlneRel
             table.Bounds = new Rectangle(10, 10, 340, 500);
             table.ColumnCount = 2;
             table.AutoScroll = true;
-            foreach (SettingsProperty p in Properties.Settings.Default.Properties)
+            foreach (SettingsProperty p in Properties.Settings.Default.Properties.Cast<SettingsProperty>().OrderBy(x => x.Name))
             {
                 table.Controls.Add(new Label { Text = p.Name, AutoSize = true, Anchor = AnchorStyles.Left });
                 table.Controls.Add(new TextBox { Name = p.Name, Width = 150, Text = Convert.ToString(Properties.Settings.Default[p.Name], CultureInfo.InvariantCulture) });
