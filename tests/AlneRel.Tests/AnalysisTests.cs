@@ -10,8 +10,6 @@ namespace AlneRel.Tests
 {
     public class AnalysisTests
     {
-        static string Folder => Path.GetDirectoryName(Ui.Data("Mix12 LEFT.txt"));
-
         static string Box(Form1 f, string name) => f.Get<TextBox>(name).Text;
 
         static void Calculate(Form1 f) => f.Get<Button>("btnCalculate").Call("OnClick", EventArgs.Empty);
@@ -21,7 +19,7 @@ namespace AlneRel.Tests
         {
             using (Form1 f = new Form1())
             {
-                Ui.Open(f, Folder, "Mix12 LEFT.txt", "Mix12 RIGHT.txt");
+                Ui.Open(f, Ui.DataFolder, "Mix12 LEFT.txt", "Mix12 RIGHT.txt");
                 Assert.Equal("FAIL", Box(f, "txBxRutDepthPfL"));
                 f.Get<TextBox>("txBxRutLimitL").Text = "14";
                 Calculate(f);
@@ -46,7 +44,7 @@ namespace AlneRel.Tests
         {
             using (Form1 f = new Form1())
             {
-                Ui.Open(f, Folder, "Mix12 LEFT.txt", "Mix12 RIGHT.txt");
+                Ui.Open(f, Ui.DataFolder, "Mix12 LEFT.txt", "Mix12 RIGHT.txt");
                 f.Get<TextBox>("txBxRutLimitR").Text = "0";
                 f.Get<TextBox>("txBxLeftTarget").Text = "";
                 f.Get<TextBox>("txBxRightTarget").Text = "-5";
@@ -62,7 +60,7 @@ namespace AlneRel.Tests
         {
             using (Form1 f = new Form1())
             {
-                Ui.Open(f, Folder, "Mix12 LEFT.txt", "Mix12 RIGHT.txt");
+                Ui.Open(f, Ui.DataFolder, "Mix12 LEFT.txt", "Mix12 RIGHT.txt");
                 CheckBox force = f.Get<CheckBox>("ckBxForceIncreasingData");
                 force.Call("OnClick", EventArgs.Empty);
                 Assert.True(force.Checked);
@@ -83,7 +81,7 @@ namespace AlneRel.Tests
         {
             using (Form1 f = new Form1())
             {
-                Ui.Open(f, Folder, "Mix12 LEFT.txt", "Mix12 RIGHT.txt");
+                Ui.Open(f, Ui.DataFolder, "Mix12 LEFT.txt", "Mix12 RIGHT.txt");
                 f.Get<RadioButton>(method).Checked = true;
                 Assert.Equal(0.0003, double.Parse(Box(f, "txBxCreapyL")), 5);
                 Assert.Equal(0.001, double.Parse(Box(f, "txBxStrSlopeL")), 5);
@@ -103,7 +101,7 @@ namespace AlneRel.Tests
         {
             using (Form1 f = new Form1())
             {
-                Ui.Open(f, Folder, "Ncat LEFT.txt");
+                Ui.Open(f, Ui.DataFolder, "Ncat LEFT.txt");
                 f.Get<RadioButton>(solver).Checked = true;
                 f.Get<RadioButton>("RdBtnUseNcatMethod").Checked = true;
                 string report = Box(f, "TxtBxNCAT");
@@ -126,7 +124,7 @@ namespace AlneRel.Tests
             {
                 using (Form1 f = new Form1())
                 {
-                    Ui.Open(f, Folder, "Ncat LEFT.txt");
+                    Ui.Open(f, Ui.DataFolder, "Ncat LEFT.txt");
                     f.Get<RadioButton>("RdBtnUseNcatMethod").Checked = true;
                     Ui.Answering(() => f.Call("BtnFitDefaults_Click", null, EventArgs.Empty), w =>
                     {

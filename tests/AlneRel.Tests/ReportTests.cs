@@ -10,7 +10,6 @@ namespace AlneRel.Tests
 {
     public class ReportTests : IDisposable
     {
-        static string Folder => Path.GetDirectoryName(Ui.Data("Mix12 LEFT.txt"));
         readonly string dir = Path.Combine(Path.GetTempPath(), "hwt-out-" + Guid.NewGuid().ToString("N"));
 
         public ReportTests() { Directory.CreateDirectory(dir); }
@@ -40,7 +39,7 @@ namespace AlneRel.Tests
         static Form1 Loaded()
         {
             Form1 f = new Form1();
-            Ui.Open(f, Folder, "Mix12 LEFT.txt", "Mix12 RIGHT.txt");
+            Ui.Open(f, Ui.DataFolder, "Mix12 LEFT.txt", "Mix12 RIGHT.txt");
             f.Get<TextBox>("txBxProjName").Text = "Main Street";
             return f;
         }

@@ -46,7 +46,9 @@ namespace AlneRel.Tests
             return seen;
         }
 
-        public static string Data(string name) => System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", name);
+        public static string DataFolder => System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data");
+
+        public static string Data(string name) => System.IO.Path.Combine(DataFolder, name);
 
         /// <summary>
         /// File > Open..., answered as a user would: the names typed into the file name box of the

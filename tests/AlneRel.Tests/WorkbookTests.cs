@@ -8,14 +8,12 @@ namespace AlneRel.Tests
 {
     public class WorkbookTests
     {
-        static string Folder => Path.GetDirectoryName(Ui.Data("profiles.xlsx"));
-
         [Fact]
         public void OpeningAWorkbookFillsBothProfileGridsAndTheReport()
         {
             using (Form1 f = new Form1())
             {
-                var seen = Ui.Open(f, Folder, "profiles.xlsx");
+                var seen = Ui.Open(f, Ui.DataFolder, "profiles.xlsx");
                 Assert.DoesNotContain(seen, s => !s.StartsWith("Open"));
                 Assert.Equal("Main St (42) ", f.Get<TextBox>("txBxProjName").Text);
                 Assert.Equal("J. Smith", f.Get<TextBox>("txBxTechnician").Text);
@@ -47,7 +45,7 @@ namespace AlneRel.Tests
         {
             using (Form1 f = new Form1())
             {
-                var seen = Ui.Open(f, Folder, "noheaders.xlsx");
+                var seen = Ui.Open(f, Ui.DataFolder, "noheaders.xlsx");
                 Assert.Contains(seen, s => s.StartsWith("PMW File Error!: Unable to Parse file"));
                 Assert.Equal(0, f.Get<DataGridView>("dataGridView2").Rows.Count);
                 Assert.Equal(0, f.Get<DataGridView>("dataGridView1").Rows.Count);
