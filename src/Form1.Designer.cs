@@ -134,7 +134,6 @@ namespace AlneRel
 
             // results: captions on panel4, left wheel on panel3, right wheel on panel2; the graph below
             panel4 = Put(pnlPrnt, new Panel(), 5, 240, 780, 450);
-            panel4.BackColor = pnlPrnt.BackColor;
             panel3 = Put(panel4, new Panel(), 250, 0, 260, 450);
             panel2 = Put(panel4, new Panel(), 515, 0, 260, 450);
             panel3.BackColor = panel2.BackColor = pnlPrnt.BackColor;

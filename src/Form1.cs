@@ -142,6 +142,28 @@ namespace AlneRel
             // scaled down.
             MemoryImage = new Bitmap(pnl.Width, pnl.Height);
             pnl.DrawToBitmap(MemoryImage, new Rectangle(0, 0, pnl.Width, pnl.Height));
+
+            // Mono's DrawToBitmap paints the panel alone, none of its child controls, so there
+            // the visible ones are drawn over it, each at its place in the panel.
+            if (Type.GetType("Mono.Runtime") != null)
+                using (Graphics g = Graphics.FromImage(MemoryImage))
+                    DrawChildren(g, pnl, 0, 0);
+        }
+
+        private static void DrawChildren(Graphics g, System.Windows.Forms.Control parent, int x, int y)
+        {
+            // Drawn from the back of the z-order to the front, each control before its children.
+            for (int i = parent.Controls.Count - 1; i >= 0; i--)
+            {
+                System.Windows.Forms.Control c = parent.Controls[i];
+                if (!c.Visible || c.Width <= 0 || c.Height <= 0) continue;
+                using (Bitmap b = new Bitmap(c.Width, c.Height))
+                {
+                    c.DrawToBitmap(b, new Rectangle(0, 0, c.Width, c.Height));
+                    g.DrawImage(b, new Rectangle(x + c.Left, y + c.Top, c.Width, c.Height));
+                }
+                DrawChildren(g, c, x + c.Left, y + c.Top);
+            }
         }
 
         protected override void OnPaint(PaintEventArgs e)

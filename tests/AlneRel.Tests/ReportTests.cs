@@ -118,6 +118,9 @@ namespace AlneRel.Tests
             int jobs = Directory.Exists(printed) ? Directory.GetFiles(printed).Length : 0;
             using (Form1 f = Loaded())
             {
+                // shown, as a user sees it past the activation check: only a shown form's controls are Visible
+                f.Load -= (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), f, "Form1_Load");
+                f.Show();
                 string printDialog = null;
                 var seen = Ui.Answering(() => f.Call("printCoverPageToolStripMenuItem_Click", null, EventArgs.Empty), w =>
                 {
@@ -132,8 +135,16 @@ namespace AlneRel.Tests
                 for (int i = 0; i < 100 && (!Directory.Exists(printed) || Directory.GetFiles(printed).Length == jobs); i++)
                     System.Threading.Thread.Sleep(100);
                 Assert.Equal(jobs + 1, Directory.GetFiles(printed).Length);
+                // the printed snapshot holds the report, dark on paper white: project name, a result, the graph
                 Panel panel = f.Get<Panel>("pnlPrnt");
-                Assert.Equal(panel.Size, f.Get<System.Drawing.Bitmap>("MemoryImage").Size);
+                System.Drawing.Bitmap page = f.Get<System.Drawing.Bitmap>("MemoryImage");
+                Assert.Equal(panel.Size, page.Size);
+                foreach (Control c in new Control[] { f.Get<TextBox>("txBxProjName"), f.Get<TextBox>("txBxFinRutL"), f.Get<PictureBox>("pictureBox1") })
+                {
+                    System.Drawing.Rectangle r = panel.RectangleToClient(c.RectangleToScreen(c.ClientRectangle));
+                    Assert.Contains(Enumerable.Range(r.Left, r.Width).SelectMany(x => Enumerable.Range(r.Top, r.Height).Select(y => page.GetPixel(x, y))),
+                        p => p.R + p.G + p.B < 200);
+                }
             }
         }
 
