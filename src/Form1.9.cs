@@ -577,9 +577,14 @@ namespace AlneRel
         /// </summary>
         private void RedrawGraph()
         {
+            // fillInReport shows the result boxes by the report's own boxes' Visible, which holds
+            // only while the report tab is selected; the user's tab is selected again after.
+            TabPage shown = tabControl1.SelectedTab;
+            tabControl1.SelectedTab = tabPage1;
             calBothPass2Fail();
             fillInReport(0);
             FillSpecs();
+            tabControl1.SelectedTab = shown;
         }
 
         private void CbPolyOrder_SelectedIndexChanged(object sender, EventArgs e)
@@ -685,6 +690,8 @@ namespace AlneRel
                 return;
             }
 
+            // As in SavePDF: the report tab is selected, so fillInReport sees its boxes shown.
+            tabControl1.SelectedTab = tabPage1;
             ClearAll();
             pd = new PROJECT_DATA(2);
             for (int i = 0; i < 2; i++)

@@ -74,6 +74,26 @@ namespace AlneRel.Tests
             }
         }
 
+        [Fact]
+        public void AnOptionTickedOnTheAnalysisTabKeepsEveryResultBox()
+        {
+            using (Form1 f = new Form1())
+            {
+                f.Load -= (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), f, "Form1_Load");
+                f.Show();
+                Ui.Open(f, Ui.DataFolder, "Mix12 LEFT.txt", "Mix12 RIGHT.txt");
+                TabControl tabs = f.Get<TabControl>("tabControl1");
+                TabPage analysis = f.Get<TabPage>("tabPage4");
+                tabs.SelectedTab = analysis;
+                f.Get<CheckBox>("ckBoxAddLogAvg").Call("OnClick", EventArgs.Empty);
+                Assert.Same(analysis, tabs.SelectedTab);
+                tabs.SelectedTab = f.Get<TabPage>("tabPage1");
+                Assert.All(new[] { "txBxAvgL", "txBxMaxL", "txBxMidR", "txBxWheelDiamR" }, n => Assert.True(f.Get<TextBox>(n).Visible, n));
+                tabs.SelectedTab = f.Get<TabPage>("tabPage2");
+                Assert.All(new[] { "txBxRutLimitL1", "txBxStripInfPtR1" }, n => Assert.True(f.Get<TextBox>(n).Visible, n));
+            }
+        }
+
         [Theory]
         [InlineData("rdBtnWindow")]
         [InlineData("rdBtnBoth")]
