@@ -48,9 +48,27 @@ namespace AlneRel
             Properties.Settings s = Properties.Settings.Default;
             double[] start = { s.NeldInitA, s.NeldInitB, s.NeldInitC, s.NeldInitD };
             NelderMeadSimplex solver = new NelderMeadSimplex(s.NelderConvTol, s.NelderIter);
-            MinimizationResult result = solver.FindMinimum(ObjectiveFunction.Value(p => Residual(p.ToArray())),
-                Vector<double>.Build.DenseOfArray(start));
-            return Keep(result.MinimizingPoint.ToArray(), result.Iterations);
+            // NelderIter caps the search: when it is reached, the best point evaluated is kept.
+            double[] best = start;
+            double least = Residual(start);
+            try
+            {
+                MinimizationResult result = solver.FindMinimum(ObjectiveFunction.Value(p =>
+                {
+                    double sum = Residual(p.ToArray());
+                    if (sum < least)
+                    {
+                        least = sum;
+                        best = p.ToArray();
+                    }
+                    return sum;
+                }), Vector<double>.Build.DenseOfArray(start));
+                return Keep(result.MinimizingPoint.ToArray(), result.Iterations);
+            }
+            catch (MaximumIterationsException)
+            {
+                return Keep(best, s.NelderIter);
+            }
         }
 
         private double[] Keep(double[] found, int iterations)

@@ -136,6 +136,25 @@ namespace AlneRel.Tests
         }
 
         [Fact]
+        public void NelderMeadAtItsIterationLimitKeepsItsBestPoint()
+        {
+            using (Form1 f = new Form1())
+            {
+                // the file's rut grows 0.0003 mm a pass to 7000 passes and 0.0014 after: the
+                // simplex does not meet NelderConvTol within NelderIter
+                Ui.Open(f, Ui.DataFolder, "Knee LEFT.txt");
+                f.Get<RadioButton>("RdBtnNelder").Checked = true;
+                f.Get<RadioButton>("RdBtnUseNcatMethod").Checked = true;
+                Assert.True(double.Parse(Box(f, "txBxCreapyL")) > 0);
+                Assert.True(double.Parse(Box(f, "txBxStrSlopeL")) > 0);
+                Assert.InRange(int.Parse(Box(f, "txBxStripInfPtL")), 7000, 12000);
+                string report = Box(f, "TxtBxNCAT");
+                Assert.Contains("\r\nIter.:1000 ", report);
+                Assert.True(Coef(report, "D") > 0);
+            }
+        }
+
+        [Fact]
         public void AChangedFitSettingReachesTheNextFit()
         {
             var settings = (System.Configuration.ApplicationSettingsBase)typeof(Form1).Assembly
