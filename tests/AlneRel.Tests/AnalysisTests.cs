@@ -79,8 +79,7 @@ namespace AlneRel.Tests
         {
             using (Form1 f = new Form1())
             {
-                f.Load -= (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), f, "Form1_Load");
-                f.Show();
+                Ui.Show(f);
                 Ui.Open(f, Ui.DataFolder, "Mix12 LEFT.txt", "Mix12 RIGHT.txt");
                 TabControl tabs = f.Get<TabControl>("tabControl1");
                 TabPage analysis = f.Get<TabPage>("tabPage4");

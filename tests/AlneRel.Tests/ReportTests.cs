@@ -118,9 +118,7 @@ namespace AlneRel.Tests
             int jobs = Directory.Exists(printed) ? Directory.GetFiles(printed).Length : 0;
             using (Form1 f = Loaded())
             {
-                // shown, as a user sees it past the activation check: only a shown form's controls are Visible
-                f.Load -= (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), f, "Form1_Load");
-                f.Show();
+                Ui.Show(f);
                 string printDialog = null;
                 var seen = Ui.Answering(() => f.Call("printCoverPageToolStripMenuItem_Click", null, EventArgs.Empty), w =>
                 {

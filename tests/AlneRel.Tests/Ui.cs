@@ -46,6 +46,16 @@ namespace AlneRel.Tests
             return seen;
         }
 
+        /// <summary>
+        /// Shows the form as a user sees it past the activation check (only a shown form's controls
+        /// are Visible); the test detaches the Load handler, the program keeps it.
+        /// </summary>
+        public static void Show(Form1 f)
+        {
+            f.Load -= (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), f, "Form1_Load");
+            f.Show();
+        }
+
         public static string DataFolder => System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data");
 
         public static string Data(string name) => System.IO.Path.Combine(DataFolder, name);
