@@ -654,6 +654,9 @@ namespace AlneRel
             List<string> list = new List<string>();
             iTextSharp.text.BaseColor borderColor = new iTextSharp.text.BaseColor(System.Drawing.Color.Black);
             int num2 = 0;
+            // The criteria table already took its 5 points off the shared label width (see
+            // below), so they are given back before the labels here are measured against it.
+            widths[0] += 5f;
             list.Add("Evaluation Pass:");
             widths[0] = gWidth(num, widths[0], list[num2++]);
             list.Add(data[50]);
@@ -1077,7 +1080,7 @@ namespace AlneRel
                 num2++;
             }
             // When the summed widths would run past the right page edge from x, the widths are
-            // dropped. addTable then sizes the table itself and caps it at the page width.
+            // dropped. addTable then sizes the table itself and caps it at the space right of x.
             if (num3 > cb.PdfDocument.PageSize.Width - x)
             {
                 array = null;
@@ -1263,9 +1266,10 @@ namespace AlneRel
                 if (!bw)
                 {
                     CellColors[num2][(int)CellColr.fg] = borderColor;
-                    // In colour mode, the value cells use the same colour for text and fill.
-                    CellColors[num2 + 1][(int)CellColr.fg] = new iTextSharp.text.BaseColor(System.Drawing.Color.Blue);
-                    CellColors[num2 + 2][(int)CellColr.fg] = new iTextSharp.text.BaseColor(System.Drawing.Color.Red);
+                    // In colour mode, the value cells take white text on a blue (left) or red
+                    // (right) fill, as in the evaluation table.
+                    CellColors[num2 + 1][(int)CellColr.fg] = new iTextSharp.text.BaseColor(System.Drawing.Color.White);
+                    CellColors[num2 + 2][(int)CellColr.fg] = new iTextSharp.text.BaseColor(System.Drawing.Color.White);
                     CellColors[num2 + 1][(int)CellColr.bg] = new iTextSharp.text.BaseColor(System.Drawing.Color.Blue);
                     CellColors[num2 + 2][(int)CellColr.bg] = new iTextSharp.text.BaseColor(System.Drawing.Color.Red);
                 }
@@ -1558,17 +1562,19 @@ namespace AlneRel
             }
             else
             {
-                // Without widths, every column is sized as though each cell were as wide as the
-                // widest text.
-                pdfPTable.TotalWidth = maxLen * ls.Count;
+                // Without widths, every column is sized as though it were as wide as the widest
+                // text.
+                pdfPTable.TotalWidth = maxLen * numCol;
             }
             if (widths != null)
             {
                 pdfPTable.SetWidths(widths);
             }
-            if (pdfPTable.TotalWidth > cb.PdfDocument.PageSize.Width)
+            // A table placed at x is capped at the space right of x, a centred one at the page
+            // width.
+            if (pdfPTable.TotalWidth > cb.PdfDocument.PageSize.Width - Math.Max(x, 0f))
             {
-                pdfPTable.TotalWidth = cb.PdfDocument.PageSize.Width;
+                pdfPTable.TotalWidth = cb.PdfDocument.PageSize.Width - Math.Max(x, 0f);
             }
             pdfPTable.LockedWidth = false;
             for (int j = 0; j < ls.Count; j++)
@@ -1642,9 +1648,12 @@ namespace AlneRel
             iTextSharp.text.BaseColor baseColor = new iTextSharp.text.BaseColor(0, 0, 0);
             if (File.Exists(path))
             {
+                // The bitmap is copied out of the image, which needs its stream for as long as it
+                // lives, so it stays usable once the file is closed.
                 using (FileStream fileStream = new FileStream(path, FileMode.Open, FileAccess.Read))
+                using (System.Drawing.Image logo = Bitmap.FromStream(fileStream))
                 {
-                    bitmap = (Bitmap)Bitmap.FromStream(fileStream);
+                    bitmap = new Bitmap(logo);
                     fileStream.Dispose();
                 }
             }
@@ -1657,6 +1666,7 @@ namespace AlneRel
                 image.SetAbsolutePosition(0f, y);
                 cb.PdfDocument.Add(image);
                 bitmap2.Dispose();
+                bitmap.Dispose();
             }
         }
         

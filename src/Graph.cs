@@ -18,8 +18,8 @@ namespace AlneRel
         int yDiv = 15;
         int xDiv = 20;
         /// <summary>
-        /// getMaxMin switches these to "0.0" when the axis maximum does not divide evenly into the
-        /// division count, so fractional tick labels still show.
+        /// getMaxMin sets these to "0", or to "0.0" when the axis maximum does not divide evenly
+        /// into the division count, so fractional tick labels still show.
         /// </summary>
         string yAxisFromat = "0";
         string xAxisFromat = "0";
@@ -75,6 +75,7 @@ namespace AlneRel
             }
 
             conDot=connectDots;
+            bm.Dispose();
             bm = new Bitmap(width, height);
             using (Graphics g = Graphics.FromImage(bm))
             {
@@ -82,6 +83,8 @@ namespace AlneRel
 
                
             }
+            // A new graph starts its legend lines at the bottom again.
+            lineIncr = 0;
             // The range must be set before drawAxis, because the axis scaling divides by it.
             getMaxMin(data, rutLimit, fitData);
             drawAxis(titles, pens, false, fontSize,true);
@@ -234,6 +237,7 @@ namespace AlneRel
                 bpen.Dispose();
                 pen.Dispose();
                 f.Dispose();
+                sf.Dispose();
             }
                #endregion
         }
@@ -256,6 +260,7 @@ namespace AlneRel
 
 
             }
+            lineIncr = 0;
             getMaxMin(data, rutLimit, fitData);
             drawAxisGridLInes(titles, pens, Color.White, fontSize);
 
@@ -442,7 +447,8 @@ namespace AlneRel
                             // the colour of their entry.
                             if (i > 1)
                             {
-                                pp = new Pen(new SolidBrush(Color.LimeGreen), 2);
+                                pp.Dispose();
+                                pp = new Pen(Color.LimeGreen, 2);
                             }
 
                             g.DrawLine(pp, ptsUsed0, ptsUsed1);
@@ -501,12 +507,13 @@ namespace AlneRel
                     g.FillRectangle(blk, re);
 
                     // When connecting, the segment runs from the last plotted point. If points in
-                    // between were skipped, it bridges across them.
-                    if ((i != 0) && (conDot == true))
+                    // between were skipped, it bridges across them. ptLast stays empty until a
+                    // point is plotted, as a plotted point lies right of origin.X.
+                    if ((!ptLast.IsEmpty) && (conDot == true))
                         g.DrawLine(pen, ptLast, pt);
                     ptLast = pt;
                 }
-
+                pen.Dispose();
             }
             blk.Dispose();
             return bm;
@@ -579,6 +586,7 @@ namespace AlneRel
                 pt.Y -= (((float)size.Height) - 3) * lineIncr;
                 ++lineIncr;
                 g.DrawString(s, f, blk, pt.X, pt.Y);
+                f.Dispose();
             }
             blk.Dispose();
             return bm;
@@ -612,6 +620,7 @@ namespace AlneRel
             {
                 Font f = new Font("Arial", 14, FontStyle.Bold);
                 g.DrawString(s, f, blk, x + offsetX, y + offsetY);
+                f.Dispose();
             }
             blk.Dispose();
             return bm;
@@ -640,6 +649,7 @@ namespace AlneRel
                 {
                     Font f = new Font("Arial", size, FontStyle.Bold);
                     g.DrawString(s, f, blk, x + offsetX, y + offsetY);
+                    f.Dispose();
                 }
             }
             blk.Dispose();
@@ -700,7 +710,7 @@ namespace AlneRel
                 }
 
                 g.DrawEllipse(pen, re);
-
+                pen.Dispose();
             }
             blk.Dispose();
             return bm;
@@ -750,7 +760,7 @@ namespace AlneRel
                 }
 
                 g.DrawEllipse(pen, re);
-
+                pen.Dispose();
             }
             blk.Dispose();
             return bm;
@@ -759,7 +769,8 @@ namespace AlneRel
         #region private functions
         /// <summary>
         /// Draws series 1..n against data[0]. Out-of-range points are skipped, and a series is
-        /// never connected to the last point of the previous series, because of the i != 0 check.
+        /// never connected to the last point of the previous series, because ptLast is emptied
+        /// for each series and a line is drawn only from a point already plotted.
         /// </summary>
         private void plotPoints(double[][] data, Pen[] pns)
         {
@@ -782,6 +793,7 @@ namespace AlneRel
                 for (int m = 1; m < data.Count(); m++)
                 {
                     Brush b = new SolidBrush(pns[m].Color);
+                    ptLast = new PointF();
 
                     for (i = 0; i < data[m].Length; i++)
                     {
@@ -808,13 +820,14 @@ namespace AlneRel
                         re.Y = pt.Y - sizeW;
                         g.FillRectangle(b, re);
 
-                        if ((i != 0) && (conDot == true))
+                        if ((!ptLast.IsEmpty) && (conDot == true))
                             g.DrawLine(pns[m], ptLast, pt);
                         ptLast = pt;
                     }
                     b.Dispose();
                 }
                 #endregion
+                f.Dispose();
             }
         }
 
@@ -1000,6 +1013,7 @@ namespace AlneRel
                 bpen.Dispose();
                 pen.Dispose();
                 f.Dispose();
+                sf.Dispose();
             }
             #endregion
         }
@@ -1010,6 +1024,7 @@ namespace AlneRel
         /// </summary>
         private void getMaxMin(double[][] data,double rutLimit,bool fitData)
         {
+            yAxisFromat = xAxisFromat = "0";
             maxX = data[0].Max();
             minX = data[0].Min();
             minY = data[1].Min();

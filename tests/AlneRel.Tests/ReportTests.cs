@@ -1,7 +1,9 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using iTextSharp.text.pdf;
 using Xunit;
@@ -79,6 +81,48 @@ namespace AlneRel.Tests
                 using (System.Drawing.Bitmap saved = new System.Drawing.Bitmap(bmp + ".bmp"))
                     Assert.Equal(f.Get<PictureBox>("pictureBox1").Size, saved.Size);
             }
+        }
+
+        [Fact]
+        public void ColourTablesShowTheirValuesAndStayOnThePage()
+        {
+            Type creator = typeof(Form1).Assembly.GetType("AlneRel.CreatePdf");
+            object colour = Activator.CreateInstance(creator, null, false);
+            MemoryStream ms = new MemoryStream();
+            iTextSharp.text.Document doc = new iTextSharp.text.Document(iTextSharp.text.PageSize.A4);
+            PdfWriter writer = PdfWriter.GetInstance(doc, ms);
+            doc.Open();
+            PdfContentByte cb = writer.DirectContent;
+            colour.Call("putCriteriaTable", cb, Enumerable.Range(0, 51).Select(i => "v" + i).ToArray(), new string[6], 700f, 20f, null, 9f, null);
+            // placed where its own widths don't fit, the values table is sized by addTable
+            colour.Call("putValues", cb, Enumerable.Range(0, 21).Select(i => (1000 * i).ToString()).ToArray(), 400f, 450f, "Left", "Right", false);
+            doc.Close();
+            string page = Text(new PdfReader(ms.ToArray()));
+            // the first value row's text is not drawn in its cell's fill colour, blue left and red right
+            Assert.NotEqual("0 0 1", Regex.Match(page, @"(\S+ \S+ \S+) rg[^()]*\(v2\)Tj").Groups[1].Value);
+            Assert.NotEqual("1 0 0", Regex.Match(page, @"(\S+ \S+ \S+) rg[^()]*\(v3\)Tj").Groups[1].Value);
+            Assert.All(Regex.Matches(page, @"([\d.]+) [\d.]+ ([\d.]+) [\d.]+ re\b").Cast<Match>(),
+                m => Assert.InRange(float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture) + float.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture), 0f, 595.5f));
+        }
+
+        [Fact]
+        public void RedrawnGraphRestartsItsLegendAndJoinsOnlyPlottedPoints()
+        {
+            object graph = Activator.CreateInstance(typeof(Form1).Assembly.GetType("AlneRel.Graph"));
+            graph.Call("setBackGroundColor", System.Drawing.Color.White);
+            double[][] data = { new double[] { 0, 1000, 2000 }, new double[] { 1, 2, 3 } };
+            Func<System.Drawing.Bitmap> draw = () =>
+            {
+                graph.Call("drawGraph", data, 300, 400, new[] { System.Drawing.Pens.Black, System.Drawing.Pens.Blue }, new[] { "Passes", "Left" }, true, true, 10f, 10.0, true);
+                return (System.Drawing.Bitmap)graph.Call("AddString2", System.Drawing.Color.Green, "1.5", 1, 10f, true);
+            };
+            System.Drawing.Bitmap first = new System.Drawing.Bitmap(draw()), second = draw();
+            Assert.All(Enumerable.Range(0, 400).SelectMany(x => Enumerable.Range(0, 300).Select(y => (x, y))),
+                p => Assert.Equal(first.GetPixel(p.x, p.y), second.GetPixel(p.x, p.y)));
+            // a series whose first value is off the axis starts at its first plotted point: no line
+            // crosses the left margin from the bitmap's corner
+            graph.Call("AddPoints", new double[] { -5, 2 }, new double[] { 0, 1000 }, System.Drawing.Color.Red);
+            Assert.All(Enumerable.Range(0, 300), y => Assert.Equal(first.GetPixel(2, y), second.GetPixel(2, y)));
         }
 
         [Fact]
