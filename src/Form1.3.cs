@@ -210,6 +210,7 @@ namespace AlneRel
 
             AddColumns(Math.Abs(l1 - r1));
             AddData( r1,  l1,  a1,  pn,  t);
+            retVal = true;
 
             return retVal;
             

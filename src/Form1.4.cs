@@ -305,7 +305,7 @@ namespace AlneRel
 
         private CultureInfo CheckCultureInfo(CultureInfo ci) {
             if (ci == null) {
-                CultureInfo.CreateSpecificCulture("es");
+                ci = CultureInfo.CreateSpecificCulture("es");
                 if (ci == null) {
                     ci = CultureInfo.InvariantCulture;
                 }
@@ -315,7 +315,7 @@ namespace AlneRel
 
         private bool parseTestDate(string s, int which, CultureInfo ci) {
             ci = CheckCultureInfo(ci);
-            s.Trim();
+            s = s.Trim();
             string[] element = s.Split(' ');
             pd.td[which].dateTested = element[element.Length - 1].Trim();
             return true;
@@ -365,12 +365,13 @@ namespace AlneRel
             ci = CheckCultureInfo(ci);
 
             // If the last token contains "m", as in AM or PM, it is joined with the token before
-            // it so the 12-hour time parses.
-            if (!DateTime.TryParse((element[element.Length - 1].Trim().ToLower().Contains("m") ? element[element.Length - 2].Trim() + " " + element[element.Length - 1] : element[element.Length - 1].Trim()), ci, DateTimeStyles.None, out DateTime dt)) {
+            // it so the 12-hour time parses. The time is stored as it was parsed.
+            string time = element[element.Length - 1].Trim().ToLower().Contains("m") ? element[element.Length - 2].Trim() + " " + element[element.Length - 1] : element[element.Length - 1].Trim();
+            if (!DateTime.TryParse(time, ci, DateTimeStyles.None, out DateTime dt)) {
                 pd.td[which].timeTested = "::";
                 showMessageBox("Could Not Parse Test Time:\n" + s + " in " + pd.td[which].filename, "Header Error");
             } else {
-                pd.td[which].timeTested = element[element.Length - 1].Trim() + " " + element[element.Length - 1].Trim();
+                pd.td[which].timeTested = time;
             }
         }
 
@@ -418,7 +419,7 @@ namespace AlneRel
             pd.td[which].passes = tPasses;
             if (pd.td[which].target < 0) {
                 pd.td[which].target = tPasses;
-            } else if (tPasses > pd.td[which].passes) {
+            } else if (tPasses > pd.td[which].target) {
                 pd.td[which].target = tPasses;
             } else {
                 pd.td[which].passes = tPasses;

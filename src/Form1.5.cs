@@ -104,7 +104,7 @@ namespace AlneRel
                                 return 1; // Failure
                             }
                         }
-                        else if ((XII[0] | ((char)32)) == (int)'č')
+                        else if (char.ToLowerInvariant(XII[0]) == (int)'č')
                         {
                             if (XII.StartsWith("Čas testu:"))
                             {
@@ -502,7 +502,7 @@ namespace AlneRel
                         {
                             culture = System.Globalization.CultureInfo.CreateSpecificCulture("el");
                         }
-                        else if ((XII[0] | ((char)32)) == 0x03C4)// τ
+                        else if (char.ToLowerInvariant(XII[0]) == 0x03C4)// τ
                         {
                             if (XII.StartsWith("Τύπος δοκιμής:") || XII.StartsWith("ΤΥΠΟΣ ΔΟΚΙΜΗΣ:"))
                             {
@@ -524,7 +524,7 @@ namespace AlneRel
                                 return 1; // Failure
                             }
                         }
-                        else if ((XII[0] | ((char)32)) == 0x03C7)// χ
+                        else if (char.ToLowerInvariant(XII[0]) == 0x03C7)// χ
                         {
                                 // Every line starting with 'χ' or 'Χ' is handed to parseTestTime
                                 // without a prefix check.
@@ -541,7 +541,7 @@ namespace AlneRel
                                 return 1; // Failure
                             }
                         }
-                        else if ((XII[0] | ((char)32)) == 0x0442)// т
+                        else if (char.ToLowerInvariant(XII[0]) == 0x0442)// т
                         {
                             if (XII.StartsWith("Тип теста:"))
                             {
@@ -584,7 +584,7 @@ namespace AlneRel
                             if (XII.StartsWith("Проходы:"))
                             { isNextLineToBeIgnored = true; }
                         }
-                        else if ((XII[0] | ((char)32)) == 0x0441)// с
+                        else if (char.ToLowerInvariant(XII[0]) == 0x0441)// с
                         {
                             if (XII.StartsWith("Скорость:") && (!parseSpeed(XII, which)))
                             {
@@ -598,7 +598,7 @@ namespace AlneRel
                                 return 1; // Failure
                             }
                         }
-                        else if ((XII[0] | ((char)32)) == 0x03C0)// π
+                        else if (char.ToLowerInvariant(XII[0]) == 0x03C0)// π
                         {
                             if (XII.StartsWith("Περνάει -"))
                             {

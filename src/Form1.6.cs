@@ -85,6 +85,8 @@ namespace AlneRel
 			// Half of the remaining progress range is given to this fill; the caller's range
 			// covers more steps.
 			int pbCount = (pbEnd - progressBar1.Value) / 2;
+			// The bar moves on from where the caller left it.
+			int pbStart = progressBar1.Value;
 			// Running maxima behind the forced-increasing depths start below any real depth, so
 			// the first sample always sets them.
 			double newhPl = double.MinValue;
@@ -150,7 +152,7 @@ namespace AlneRel
 				//for larger sets of data we need to not add more rows that necessary
 				for (int i = 0; i < totalRows; i++) {
 					if (pbEnd != 0){
-						progressBar1.Value = (int)(((float)i / (float)totalRows) * (pbCount));
+						progressBar1.Value = pbStart + (int)(((float)i / (float)totalRows) * (pbCount));
 					}
 					progressBar1.Refresh();
 					// Set to 1 when the left lane opened a row at this index, so the right lane
@@ -212,7 +214,7 @@ namespace AlneRel
 				//we have 2 lanes of data that need to be processed,
 				for(int i = 0; i < totalRows; i++){
 					if (pbEnd != 0){
-						progressBar1.Value = (int)(((float)i / (float)totalRows) * (pbCount));
+						progressBar1.Value = pbStart + (int)(((float)i / (float)totalRows) * (pbCount));
 					}
 					progressBar1.Refresh();
 
@@ -226,13 +228,13 @@ namespace AlneRel
 			} else {
 				//only one lane of data
 				if (totalRows == 0){return;}
-				// All rows are made up front so the parallel fill below can write by index into
-				// rows that exist.
+				// All rows are made up front so the fill below can write by index into rows that
+				// exist.
 				dataGridView1.Rows.Add(totalRows);
 
 				for (int i = 0; i < totalRows; i++) {
 					if (pbEnd != 0){
-						progressBar1.Value = (int)(((float)i / (float)totalRows) * (pbCount));
+						progressBar1.Value = pbStart + (int)(((float)i / (float)totalRows) * (pbCount));
 					}
 					progressBar1.Refresh();
 					// Only td[0] is read and written here, even when the loaded lane is the right
@@ -249,8 +251,8 @@ namespace AlneRel
 					pd.td[0].adjRutDepth[i] = newhPl;
 					pd.td[0].RutTemp100.Add(pd.td[0].RutTemp[i]);
 				}
-				// Parallel.For writes grid cells from worker threads.
-				Parallel.For(0, totalRows, delegate(int i) {
+				// The grid is the form's control, so its cells are written on the form's thread.
+				for (int i = 0; i < totalRows; i++) {
 					if (pd.left >= 0) {							
 						dataGridView1.Rows[i].Cells[colPassL.Name].Value = pd.td[pd.left].pass[i];
 						dataGridView1.Rows[i].Cells[colRutDepthL.Name].Value = pd.td[pd.left].RutDepth[i];
@@ -270,7 +272,7 @@ namespace AlneRel
 							dataGridView1.Rows[i].Cells[colTempR.Name].Value = pd.td[pd.right].RutTemp[i];
 						}
 					}
-				});
+				}
 			}
 			GraphData();
 		}

@@ -188,7 +188,7 @@ namespace AlneRel
                         // value afterwards. Later code depends on index being the first side
                         // again.
                         index ^= 1;
-                        eqTemp = CalcCreepyStripper2(ary[0], ary[2], ref gr, Color.Red, RutIndex, 1, true, 10, out pd.td[index].sipFound, index == pd.left, pd.td[index].expectedRutDepth);
+                        eqTemp = CalcCreepyStripper2(ary[0], ary[2], ref gr, Color.Red, maxPassCount, 1, true, 10, out pd.td[index].sipFound, index == pd.left, pd.td[index].expectedRutDepth);
                         if (index == pd.left) //index was swapped
                         {
                             txBxCreapyL.Text = eqTemp[0].ToString("G4");
@@ -734,6 +734,7 @@ namespace AlneRel
                 System.Drawing.Font font = new Font("Arial", 8.0F, FontStyle.Bold
                     , GraphicsUnit.Point);
                 retVal = g.MeasureString(s, font);
+                font.Dispose();
             }
             return retVal;
         }

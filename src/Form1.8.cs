@@ -573,6 +573,7 @@ namespace AlneRel
                 else
                 {
                     add += "Not Found";
+                    gr.setPixelWidth(PixelWidth);
                     if (ckBxShowBiLines.Checked)
                     {
                         if (myModel.Count > 0)
@@ -683,7 +684,7 @@ namespace AlneRel
                 {
                     saveFileDialog1.FileName += ".bmp";
                 }
-                pictureBox1.Image.Save(saveFileDialog1.FileName);
+                pictureBox1.Image.Save(saveFileDialog1.FileName, System.Drawing.Imaging.ImageFormat.Bmp);
             }
         }
 

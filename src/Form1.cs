@@ -140,6 +140,8 @@ namespace AlneRel
 
             // Fixed to the panel's current size. A panel wider than the printable area is not
             // scaled down.
+            if (MemoryImage != null)
+                MemoryImage.Dispose();
             MemoryImage = new Bitmap(pnl.Width, pnl.Height);
             pnl.DrawToBitmap(MemoryImage, new Rectangle(0, 0, pnl.Width, pnl.Height));
 
@@ -353,11 +355,15 @@ namespace AlneRel
                 // the fit below use these values, not the per-row averages over all depths.
                 btnAvgCalc_Click(null, null);
 
-                rs[1] = pd.td[which].logAvgRut.Max().ToString();
-                // IndexOf picks the first pass that reaches the peak when several rows share the
-                // same maximum.
-                int im = pd.td[which].logAvgRut.IndexOf(pd.td[which].logAvgRut.Max());
-                rs[0] = pd.td[which].logPasses[im].ToString();
+                // A log whose first data row was refused has no averages, and no peak.
+                if (pd.td[which].logAvgRut.Count > 0)
+                {
+                    rs[1] = pd.td[which].logAvgRut.Max().ToString();
+                    // IndexOf picks the first pass that reaches the peak when several rows share
+                    // the same maximum.
+                    int im = pd.td[which].logAvgRut.IndexOf(pd.td[which].logAvgRut.Max());
+                    rs[0] = pd.td[which].logPasses[im].ToString();
+                }
 
                 double[] de = CalcCreepyStripper3(pd.td[which].logPasses.ToArray(),
                     pd.td[which].logAvgRut.ToArray(), out gotCoeff,pd.td[which].expectedRutDepth);
@@ -697,12 +703,12 @@ namespace AlneRel
                         // With force-increasing on, a value lower than the previous row keeps the
                         // previous value. For example, 2.1 then 2.0 gives 2.1, 2.1. The Average
                         // cell still shows the raw average.
-                        if (ckBxForceIncreasingData.Checked && rr > 0 && pd.td[which].logAvgRut[rr] < pd.td[which].logAvgRut[rr - 1])
+                        if (ckBxForceIncreasingData.Checked && rr > 0 && avgCalc2 < pd.td[which].logAvgRut[rr - 1])
                             pd.td[which].logAvgRut[rr] = pd.td[which].logAvgRut[rr - 1];
                         else
                             pd.td[which].logAvgRut[rr] = avgCalc2;
 
-                        if (ckBxForceIncreasingData.Checked && rr > 0 && pd.td[which].logMaxRut[rr] < pd.td[which].logMaxRut[rr - 1])
+                        if (ckBxForceIncreasingData.Checked && rr > 0 && maxVal < pd.td[which].logMaxRut[rr - 1])
                             pd.td[which].logMaxRut[rr] = pd.td[which].logMaxRut[rr - 1];
                         else
                             pd.td[which].logMaxRut[rr] = maxVal;

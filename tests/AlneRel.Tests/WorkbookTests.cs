@@ -37,6 +37,7 @@ namespace AlneRel.Tests
                 Assert.Equal("10.00", f.Get<TextBox>("txBxFinRutR").Text);
                 Assert.Equal("20000", f.Get<TextBox>("txBxTotPassesL").Text);
                 Assert.NotNull(f.Get<PictureBox>("pictureBox1").Image);
+                Assert.True((bool)f.Call("ParseWorksheet", Ui.Data("profiles.xlsx")));
             }
         }
 
