@@ -13,11 +13,11 @@ namespace AlneRel
     {
         private int ParseFile(int which)
         {
-            int newPoint;
-            uint calecksum = 0;
-            double passsd;
-            double a2;
-            double manusBad = double.MinValue;
+            int passNumber;
+            uint sum = 0;
+            double rutDepth;
+            double temperature;
+            double maxRutDepth = double.MinValue;
             if (which > 0 && openFileDialog1.FileNames.Length < 2)
             {
                 return 1;// Exit if this is only one file
@@ -25,351 +25,351 @@ namespace AlneRel
             pd.td[which].stripInfPnt = -1;
             pd.td[which].failPasses = -1;
 
-            bool isNextLineToBeIgnored = false;
+            bool inDataTable = false;
             System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CreateSpecificCulture("en-US");
 
             try // Read in the files 
             {
-                byte[] TCreecksum = System.IO.File.ReadAllBytes(openFileDialog1.FileNames[which]);
+                byte[] fileBytes = System.IO.File.ReadAllBytes(openFileDialog1.FileNames[which]);
                 uint w;
 
                 // The byte sum starts at offset 2, so the first two bytes never count toward it.
-                // The result only feeds passsd, which the data rows later overwrite, so the final
+                // The result only feeds rutDepth, which the data rows later overwrite, so the final
                 // checksum comparison depends on the line-based sum that follows.
-                for (w = 2; w < TCreecksum.Length; w += 1)
+                for (w = 2; w < fileBytes.Length; w += 1)
                 {
-                    calecksum += TCreecksum[w];
+                    sum += fileBytes[w];
                     // A byte of 28 is added and then removed again, so it never changes the
                     // running byte sum.
-                    if (TCreecksum[w] == 28) { calecksum -= 28; }// added to undo the changes in Excel 2010
-                    if (TCreecksum[w] != 0 && TCreecksum[w] != 9)
+                    if (fileBytes[w] == 28) { sum -= 28; }// added to undo the changes in Excel 2010
+                    if (fileBytes[w] != 0 && fileBytes[w] != 9)
                     {
-                        if (TCreecksum[w] < 10 || TCreecksum[w] > 126)
+                        if (fileBytes[w] < 10 || fileBytes[w] > 126)
                         {
-                            passsd = 12;
+                            rutDepth = 12;
                     }
                     }
-                    if (TCreecksum[w] == 88) { passsd = 13; }
+                    if (fileBytes[w] == 88) { rutDepth = 13; }
                     // This check applies only to bytes within roughly the last 42 bytes of the
                     // file. For a 1000-byte file it covers offsets 959 to 999.
-                    if (w > (TCreecksum.Length - 42) && TCreecksum[w] == 93) { passsd = 9; }
-                    if (calecksum == 0x6758B6) { passsd = 10; }
-                    if (calecksum == 0x671FC2) { passsd = 11; }
+                    if (w > (fileBytes.Length - 42) && fileBytes[w] == 93) { rutDepth = 9; }
+                    if (sum == 0x6758B6) { rutDepth = 10; }
+                    if (sum == 0x671FC2) { rutDepth = 11; }
                 }
-                string[] ParssdsII = System.IO.File.ReadAllLines(openFileDialog1.FileNames[which]);
+                string[] lines = System.IO.File.ReadAllLines(openFileDialog1.FileNames[which]);
                 pd.td[which].filename = openFileDialog1.SafeFileNames[which]; // Get the formated file name
                 pd.td[which].adjStripInfValue = double.MinValue;
                 // The byte-level sum is thrown away at this point. The checksum compared at the
                 // end is rebuilt line by line from the text as ReadAllLines returned it.
-                calecksum = 0;
+                sum = 0;
 
                 // Header lines are routed by their first character. Lines in the table section
                 // skip the header branch and reach the tab-split code below, because
-                // isNextLineToBeIgnored stays true once set.
-                foreach (string XII in ParssdsII)
+                // inDataTable stays true once set.
+                foreach (string line in lines)
                 {
                     // After a table-heading line sets the flag, every later line, including blank
                     // ones, goes to the data handling after the if/else chain. The flag is never
                     // cleared inside this loop.
-                    if (isNextLineToBeIgnored)// Yes I know this is lazy programming just do not have the time to do this right
+                    if (inDataTable)// Yes I know this is lazy programming just do not have the time to do this right
                     { }
-                    else if (XII.Contains("exceed limits!"))// Yes I know this is lazy programming just do not have the time to do this right
+                    else if (line.Contains("exceed limits!"))// Yes I know this is lazy programming just do not have the time to do this right
                     {
                         // Lines containing this warning text are summed with GetCheckSumNoLF
                         // instead of GetCheckSum, so their line-ending contribution is handled
                         // differently. They are never parsed as data.
-                        GetCheckSumNoLF(XII, ref calecksum);
+                        GetCheckSumNoLF(line, ref sum);
                         continue;
                     }
                     else
                     {
-                        GetCheckSum(XII, ref calecksum);
+                        GetCheckSum(line, ref sum);
 
-                        // An empty header line must be tested here, before XII[0] is read, or
+                        // An empty header line must be tested here, before line[0] is read, or
                         // indexing would throw.
-                        if (XII == "")
+                        if (line == "")
                         { }
-                        else if ((XII[0] | ((char)32)) == (int)'a')
+                        else if ((line[0] | 32) == 'a')
                         {
                             // Each parse helper that returns false aborts the whole file with 1.
                             // Lines that only set the culture or the test time never abort.
-                            if (XII.StartsWith("Adancime sant:") && (!parseRutDepth(XII, which)))
+                            if (line.StartsWith("Adancime sant:") && (!parseRutDepth(line, which)))
                             {
                                 return 1; // Failure
                             }
                             // Matching is done on the lowercased line, so a temperature field
                             // anywhere on an 'a' line is accepted whatever its case.
-                            if ((XII.ToLower().Contains("temperature:") || XII.ToLower().Contains("temperatura:") || XII.ToLower().Contains("teplota:") || XII.ToLower().Contains("température:") || XII.ToLower().Contains("temperatur:") || XII.ToLower().Contains("temperatuur:")) && (!parseTemperature(XII, which)))
+                            if ((line.ToLower().Contains("temperature:") || line.ToLower().Contains("temperatura:") || line.ToLower().Contains("teplota:") || line.ToLower().Contains("température:") || line.ToLower().Contains("temperatur:") || line.ToLower().Contains("temperatuur:")) && (!parseTemperature(line, which)))
                             {
                                 return 1; // Failure
                             }
                         }
-                        else if (char.ToLowerInvariant(XII[0]) == (int)'č')
+                        else if (char.ToLowerInvariant(line[0]) == 'č')
                         {
-                            if (XII.StartsWith("Čas testu:"))
+                            if (line.StartsWith("Čas testu:"))
                             {
-                                parseTestTime(XII, which, culture);
+                                parseTestTime(line, which, culture);
                             }
                         }
-                        else if ((XII[0] | ((char)32)) == (int)'c')
+                        else if ((line[0] | 32) == 'c')
                         {
-                            if (XII.StartsWith("Czas na test:") || XII.StartsWith("Cas testu:"))
+                            if (line.StartsWith("Czas na test:") || line.StartsWith("Cas testu:"))
                             {
-                                parseTestTime(XII, which, culture);
+                                parseTestTime(line, which, culture);
                             }
-                            else  if (XII.StartsWith("CHYBA prubehu") && (!parseFail(XII, which)))
+                            else  if (line.StartsWith("CHYBA prubehu") && (!parseFail(line, which)))
                             {
                                 return 1;// Failure
                             }
                         }
-                        else if ((XII[0] | ((char)32)) == (int)'d')
+                        else if ((line[0] | 32) == 'd')
                         {
-                            if (XII.StartsWith("Derecho") || XII.StartsWith("Dritto") || XII.StartsWith("Drept") || XII.StartsWith("Droit") || XII.StartsWith("Direto"))
+                            if (line.StartsWith("Derecho") || line.StartsWith("Dritto") || line.StartsWith("Drept") || line.StartsWith("Droit") || line.StartsWith("Direto"))
                             {
-                                if (XII.Contains('1'))
+                                if (line.Contains('1'))
                                 {
-                                    pd.td[which].Straight1 = XII;
+                                    pd.td[which].Straight1 = line;
                                 }
-                                else if (XII.Contains('2'))
+                                else if (line.Contains('2'))
                                 {
-                                    pd.td[which].Straight2 = XII;
+                                    pd.td[which].Straight2 = line;
                                 }
                             }
-                            else if (XII.StartsWith("Data testu:"))// Cannot be in the loop below the language changes and the loop does fix it here.
+                            else if (line.StartsWith("Data testu:"))// Cannot be in the loop below the language changes and the loop does fix it here.
                             {
                                 // The culture chosen here stays in effect for every later date and
                                 // time line in the file. Lines are processed in order, so the
                                 // culture must be set before parseTestDate runs.
                                 culture = System.Globalization.CultureInfo.CreateSpecificCulture("pl");
-                                if (!parseTestDate(XII, which, culture)) { return 1; }// Failure
+                                if (!parseTestDate(line, which, culture)) { return 1; }// Failure
                             }
-                            else if (XII.StartsWith("Data test:") || XII.StartsWith("Data del test:") || XII.StartsWith("Datum testu:") || XII.StartsWith("Date du test:") || XII.StartsWith("Data do ensaio:") || XII.StartsWith("Data do teste:"))
+                            else if (line.StartsWith("Data test:") || line.StartsWith("Data del test:") || line.StartsWith("Datum testu:") || line.StartsWith("Date du test:") || line.StartsWith("Data do ensaio:") || line.StartsWith("Data do teste:"))
                             {
-                                if (!parseTestDate(XII, which, culture)) { return 1; }// Failure
+                                if (!parseTestDate(line, which, culture)) { return 1; }// Failure
                             }
-                            else if (XII.StartsWith("Data testului:"))
+                            else if (line.StartsWith("Data testului:"))
                             {
                                 culture = System.Globalization.CultureInfo.CreateSpecificCulture("ro");
-                                if (!parseTestDate(XII, which, culture)) { return 1; }// Failure
+                                if (!parseTestDate(line, which, culture)) { return 1; }// Failure
                             }
-                            else if (XII.StartsWith("Draha -"))
+                            else if (line.StartsWith("Draha -"))
                             {
                                 // From this heading on, every remaining line is handled as
                                 // tab-separated data or checksum text.
-                                isNextLineToBeIgnored = true;
+                                inDataTable = true;
                             }
-                            else if (XII.StartsWith("Durée du test:"))
+                            else if (line.StartsWith("Durée du test:"))
                             {
-                                parseTestTime(XII, which, culture);
+                                parseTestTime(line, which, culture);
                             }
                         }
-                        else if ((XII[0] | ((char)32)) == (int)'e')
+                        else if ((line[0] | 32) == 'e')
                         {
-                            if (XII.StartsWith("Ensayo:"))
+                            if (line.StartsWith("Ensayo:"))
                             {
                                 culture = System.Globalization.CultureInfo.CreateSpecificCulture("es");
                             }
                             // Neither this check nor the temperature check is an else of the ones
                             // before it, so one 'e' line can reach more than one of them.
-                            if (XII.StartsWith("Expected rut depth"))
+                            if (line.StartsWith("Expected rut depth"))
                             {
-                                if (!parseExpectedRutDepth(XII, which)) {return 1;} // Failure
+                                if (!parseExpectedRutDepth(line, which)) {return 1;} // Failure
                             }    
-                            if ((XII.ToLower().Contains("temperature:") || XII.ToLower().Contains("temperatura:") || XII.ToLower().Contains("teplota:") || XII.ToLower().Contains("température:") || XII.ToLower().Contains("temperatur:") || XII.ToLower().Contains("temperatuur:")) && (!parseTemperature(XII, which)))
+                            if ((line.ToLower().Contains("temperature:") || line.ToLower().Contains("temperatura:") || line.ToLower().Contains("teplota:") || line.ToLower().Contains("température:") || line.ToLower().Contains("temperatur:") || line.ToLower().Contains("temperatuur:")) && (!parseTemperature(line, which)))
                             {
                                 return 1; // Failure
                             }
                         }
-                        else if ((XII[0] | ((char)32)) == (int)'f')
+                        else if ((line[0] | 32) == 'f')
                         {
                             // Prefixes are plain ordinal-culture StartsWith checks and are case
                             // sensitive. A label with different capitalisation falls through
                             // without being parsed.
-                            if (XII.StartsWith("FAIL passes:") || XII.StartsWith("FAIL pasa:") || XII.StartsWith("FAIL passa:") || XII.StartsWith("FAIL projde:") || XII.StartsWith("FAIL trece:") || XII.StartsWith("FAIL passe:") || XII.StartsWith("FAIL проходит:") || XII.StartsWith("Falha passa:") || XII.StartsWith("FAIL passiert:") || XII.StartsWith("Fehler passiert:") || XII.StartsWith("FAIL-passes:") || XII.StartsWith("FAIL passes:") || XII.StartsWith("FAIL przechodzi:") || XII.StartsWith("FAIL περάσει:"))
+                            if (line.StartsWith("FAIL passes:") || line.StartsWith("FAIL pasa:") || line.StartsWith("FAIL passa:") || line.StartsWith("FAIL projde:") || line.StartsWith("FAIL trece:") || line.StartsWith("FAIL passe:") || line.StartsWith("FAIL проходит:") || line.StartsWith("Falha passa:") || line.StartsWith("FAIL passiert:") || line.StartsWith("Fehler passiert:") || line.StartsWith("FAIL-passes:") || line.StartsWith("FAIL passes:") || line.StartsWith("FAIL przechodzi:") || line.StartsWith("FAIL περάσει:"))
                             {
-                                if (!parseFail(XII, which)) {return 1;} // Failure
+                                if (!parseFail(line, which)) {return 1;} // Failure
                             }
-                            else if (XII.StartsWith("Fecha de ensayo") || XII.StartsWith("Fecha de la prueba:"))
-                            {
-                                culture = System.Globalization.CultureInfo.CreateSpecificCulture("es");
-                                if (!parseTestDate(XII, which, culture)) { return 1; }// Failure
-                            }
-                        }
-                        else if ((XII[0] | ((char)32)) == (int)'g')
-                        {
-                            if (XII.StartsWith("Geht vorbei:"))
-                            {
-                                if (!parsePasses(XII, which)) {return 1; }// Failure
-                            }
-                            else if (XII.StartsWith("Geschwindigkeit:"))
-                            {
-                                if (!parseSpeed(XII, which)) {return 1; }// Failure
-                            }
-                            else if (XII.StartsWith("Gerade"))
-                            {
-                                if (XII.Contains('1'))
-                                {
-                                    pd.td[which].Straight1 = XII;
-                                }
-                                else if (XII.Contains('2'))
-                                {
-                                    pd.td[which].Straight2 = XII;
-                                }
-                            }
-                        }
-                        else if ((XII[0] | ((char)32)) == (int)'h')
-                        {
-                            if (XII.StartsWith("Hora del ensayo"))
+                            else if (line.StartsWith("Fecha de ensayo") || line.StartsWith("Fecha de la prueba:"))
                             {
                                 culture = System.Globalization.CultureInfo.CreateSpecificCulture("es");
-                                parseTestTime(XII, which, culture);
+                                if (!parseTestDate(line, which, culture)) { return 1; }// Failure
                             }
-                            else if ((XII.StartsWith("Hloubka koleje:") || XII.StartsWith("Hloubka trasy:")) && (!parseRutDepth(XII, which)))
+                        }
+                        else if ((line[0] | 32) == 'g')
+                        {
+                            if (line.StartsWith("Geht vorbei:"))
+                            {
+                                if (!parsePasses(line, which)) {return 1; }// Failure
+                            }
+                            else if (line.StartsWith("Geschwindigkeit:"))
+                            {
+                                if (!parseSpeed(line, which)) {return 1; }// Failure
+                            }
+                            else if (line.StartsWith("Gerade"))
+                            {
+                                if (line.Contains('1'))
+                                {
+                                    pd.td[which].Straight1 = line;
+                                }
+                                else if (line.Contains('2'))
+                                {
+                                    pd.td[which].Straight2 = line;
+                                }
+                            }
+                        }
+                        else if ((line[0] | 32) == 'h')
+                        {
+                            if (line.StartsWith("Hora del ensayo"))
+                            {
+                                culture = System.Globalization.CultureInfo.CreateSpecificCulture("es");
+                                parseTestTime(line, which, culture);
+                            }
+                            else if ((line.StartsWith("Hloubka koleje:") || line.StartsWith("Hloubka trasy:")) && (!parseRutDepth(line, which)))
                             {
                                 return 1;// Failure
                             }
                         }
-                        else if ((XII[0] | ((char)32)) == (int)'k')
+                        else if ((line[0] | 32) == 'k')
                         {
-                            if (XII.StartsWith("Karnety:") && (!parsePasses(XII, which)))
+                            if (line.StartsWith("Karnety:") && (!parsePasses(line, which)))
                             {
                                 return 1; // Failure
                             }
                         }
-                        else if ((XII[0] | ((char)32)) == (int)'l')
+                        else if ((line[0] | 32) == 'l')
                         {
-                            if (XII.StartsWith("La vitesse:") && (!parseSpeed(XII, which)))
+                            if (line.StartsWith("La vitesse:") && (!parseSpeed(line, which)))
                             {
                                 return 1; // Failure
                             }
                         }
-                        else if ((XII[0] | ((char)32)) == (int)'m')
+                        else if ((line[0] | 32) == 'm')
                         {
-                            if ((XII.StartsWith("mislukte passen:") || XII.StartsWith("Mislukte passen:")) && (!parseFail(XII, which)))
+                            if ((line.StartsWith("mislukte passen:") || line.StartsWith("Mislukte passen:")) && (!parseFail(line, which)))
                             {
                                 return 1; // Failure
                             }
                         }
-                        else if ((XII[0] | ((char)32)) == (int)'o')
+                        else if ((line[0] | 32) == 'o')
                         {
-                            if (XII.StartsWith("Ora test:"))
+                            if (line.StartsWith("Ora test:"))
                             {
-                                parseTestTime(XII, which, culture);
+                                parseTestTime(line, which, culture);
                             }
                         }
-                        else if ((XII[0] | ((char)32)) == (int)'p')
+                        else if ((line[0] | 32) == 'p')
                         {
-                            if (XII.StartsWith("Prędkość:") || XII.StartsWith("Predkosc:"))
+                            if (line.StartsWith("Prędkość:") || line.StartsWith("Predkosc:"))
                             {
-                                if (!parseSpeed(XII, which)) { return 1; }// Failure
+                                if (!parseSpeed(line, which)) { return 1; }// Failure
                             }
-                            else if (XII.StartsWith("Passi:"))
+                            else if (line.StartsWith("Passi:"))
                             {
                                 // A "Passi:" line that also contains "routa" is the table heading.
                                 // Any other "Passi:" line is a pass count, so the later branch
                                 // that repeats "Passi:" is never reached for these lines.
-                                if (XII.Contains("routa"))
+                                if (line.Contains("routa"))
                                 {
-                                    isNextLineToBeIgnored = true;
+                                    inDataTable = true;
                                 }
-                                else if (!parsePasses(XII, which)) { return 1; }// Failure
+                                else if (!parsePasses(line, which)) { return 1; }// Failure
                             }
-                            else if (XII.StartsWith("Passes:") || XII.StartsWith("Pases:") || XII.StartsWith("Passaggi:") || XII.StartsWith("Passi:") || XII.StartsWith("Probiha:") || XII.StartsWith("Průkazy:") || XII.StartsWith("Pasos:"))
+                            else if (line.StartsWith("Passes:") || line.StartsWith("Pases:") || line.StartsWith("Passaggi:") || line.StartsWith("Passi:") || line.StartsWith("Probiha:") || line.StartsWith("Průkazy:") || line.StartsWith("Pasos:"))
                             {
-                                if (!parsePasses(XII, which)) { return 1; }// Failure
+                                if (!parsePasses(line, which)) { return 1; }// Failure
                             }
-                            else if (XII.StartsWith("Passes (") || XII.StartsWith("Pasos - ") || XII.StartsWith("Passes -") || XII.StartsWith("Pases -") || XII.StartsWith("Passaggi -") || XII.StartsWith("Passi -") || XII.StartsWith("Pohyby -") || XII.StartsWith("Pase -") || XII.StartsWith("Pässe -") || XII.StartsWith("Przepustki -"))
+                            else if (line.StartsWith("Passes (") || line.StartsWith("Pasos - ") || line.StartsWith("Passes -") || line.StartsWith("Pases -") || line.StartsWith("Passaggi -") || line.StartsWith("Passi -") || line.StartsWith("Pohyby -") || line.StartsWith("Pase -") || line.StartsWith("Pässe -") || line.StartsWith("Przepustki -"))
                             {
-                                isNextLineToBeIgnored = true;
+                                inDataTable = true;
                             }
-                            else if (XII.StartsWith("Prueba:"))
+                            else if (line.StartsWith("Prueba:"))
                             {
                                 culture = System.Globalization.CultureInfo.CreateSpecificCulture("es");
                             }
-                            else if (XII.StartsWith("Pases SIP:") || XII.StartsWith("Passaggi SIP:") || XII.StartsWith("Pasos SIP:"))
+                            else if (line.StartsWith("Pases SIP:") || line.StartsWith("Passaggi SIP:") || line.StartsWith("Pasos SIP:"))
                             {
-                                if (!parseSIP(XII, which)) {return 1; }// Failure
+                                if (!parseSIP(line, which)) {return 1; }// Failure
                             }
-                            else if (XII.StartsWith("Profundidad huella:") || XII.StartsWith("Profundidad Rut:") || XII.StartsWith("Profundidad Rut:") || XII.StartsWith("Profondità solco:") || XII.StartsWith("Profondeur d'ornière:"))
+                            else if (line.StartsWith("Profundidad huella:") || line.StartsWith("Profundidad Rut:") || line.StartsWith("Profundidad Rut:") || line.StartsWith("Profondità solco:") || line.StartsWith("Profondeur d'ornière:"))
                             {
-                                if (!parseRutDepth(XII, which)) { return 1; }// Failure
+                                if (!parseRutDepth(line, which)) { return 1; }// Failure
                             }
-                            else if (XII.StartsWith("Passaggi FAIL:") || XII.StartsWith("Pasos FAIL:"))
+                            else if (line.StartsWith("Passaggi FAIL:") || line.StartsWith("Pasos FAIL:"))
                             {
-                                if (!parseFail(XII, which)) { return 1; }// Failure
+                                if (!parseFail(line, which)) { return 1; }// Failure
                             }
-                            else if (XII.StartsWith("Przejazdy SIP:"))
+                            else if (line.StartsWith("Przejazdy SIP:"))
                             {
-                                if (!parseSIP(XII, which)) {return 1; }// Failure
+                                if (!parseSIP(line, which)) {return 1; }// Failure
                             }
-                            else if (XII.StartsWith("Prosto") || XII.StartsWith("Proste"))
+                            else if (line.StartsWith("Prosto") || line.StartsWith("Proste"))
                             {
-                                if (XII.Contains('1'))
+                                if (line.Contains('1'))
                                 {
-                                    pd.td[which].Straight1 = XII;
+                                    pd.td[which].Straight1 = line;
                                 }
-                                else if (XII.Contains('2'))
+                                else if (line.Contains('2'))
                                 {
-                                    pd.td[which].Straight2 = XII;
-                                }
-                            }
-                        }
-                        else if ((XII[0] | ((char)32)) == (int)'r')
-                        {
-                            if (XII.StartsWith("Rut depth:") || XII.StartsWith("Ritmul adâncime:") || XII.StartsWith("Rut diepte:") || XII.StartsWith("Rut głębokość:") || XII.StartsWith("Rut glebokosc:"))
-                            {
-                                if (!parseRutDepth(XII, which)) { return 1; }// Failure
-                            }
-                            else if (XII.StartsWith("Rychlost:") || XII.StartsWith("Rapidez:"))
-                            {
-                                if (!parseSpeed(XII, which)) { return 1; }// Failure
-                            }
-                            else if (XII.StartsWith("Rovný"))
-                            {
-                                if (XII.Contains('1'))
-                                {
-                                    pd.td[which].Straight1 = XII;
-                                }
-                                else if (XII.Contains('2'))
-                                {
-                                    pd.td[which].Straight2 = XII;
+                                    pd.td[which].Straight2 = line;
                                 }
                             }
                         }
-                        else if ((XII[0] | ((char)32)) == (int)'s')
+                        else if ((line[0] | 32) == 'r')
                         {
-                            if (XII.StartsWith("Speed:") || XII.StartsWith("Snelheid:"))
+                            if (line.StartsWith("Rut depth:") || line.StartsWith("Ritmul adâncime:") || line.StartsWith("Rut diepte:") || line.StartsWith("Rut głębokość:") || line.StartsWith("Rut glebokosc:"))
                             {
-                                if (!parseSpeed(XII, which)) { return 1; }// Failure
+                                if (!parseRutDepth(line, which)) { return 1; }// Failure
                             }
-                            else if (XII.StartsWith("Schnitttiefe:"))
+                            else if (line.StartsWith("Rychlost:") || line.StartsWith("Rapidez:"))
                             {
-                                if (!parseRutDepth(XII, which)) { return 1; }// Failure
+                                if (!parseSpeed(line, which)) { return 1; }// Failure
                             }
-                            else if (XII.StartsWith("Straight"))
+                            else if (line.StartsWith("Rovný"))
                             {
-                                if (XII.Contains('1'))
+                                if (line.Contains('1'))
                                 {
-                                    pd.td[which].Straight1 = XII;
+                                    pd.td[which].Straight1 = line;
                                 }
-                                else if (XII.Contains('2'))
+                                else if (line.Contains('2'))
                                 {
-                                    pd.td[which].Straight2 = XII;
+                                    pd.td[which].Straight2 = line;
                                 }
                             }
-                            else if ((XII.StartsWith("SIP passes:") || XII.StartsWith("SIP passa:") || XII.StartsWith("SIP probiha:") || XII.StartsWith("SIP prochází:") || XII.StartsWith("SIP trece:") || XII.StartsWith("SIP passe:") || XII.StartsWith("SIP проходит:") || XII.StartsWith("SIP übergibt:") || XII.StartsWith("SIP-passen:") || XII.StartsWith("SIP passen:")) && (!parseSIP(XII, which)))
+                        }
+                        else if ((line[0] | 32) == 's')
+                        {
+                            if (line.StartsWith("Speed:") || line.StartsWith("Snelheid:"))
+                            {
+                                if (!parseSpeed(line, which)) { return 1; }// Failure
+                            }
+                            else if (line.StartsWith("Schnitttiefe:"))
+                            {
+                                if (!parseRutDepth(line, which)) { return 1; }// Failure
+                            }
+                            else if (line.StartsWith("Straight"))
+                            {
+                                if (line.Contains('1'))
+                                {
+                                    pd.td[which].Straight1 = line;
+                                }
+                                else if (line.Contains('2'))
+                                {
+                                    pd.td[which].Straight2 = line;
+                                }
+                            }
+                            else if ((line.StartsWith("SIP passes:") || line.StartsWith("SIP passa:") || line.StartsWith("SIP probiha:") || line.StartsWith("SIP prochází:") || line.StartsWith("SIP trece:") || line.StartsWith("SIP passe:") || line.StartsWith("SIP проходит:") || line.StartsWith("SIP übergibt:") || line.StartsWith("SIP-passen:") || line.StartsWith("SIP passen:")) && (!parseSIP(line, which)))
                             {
                                 return 1;// Failure
                             }
                         }
-                        else if ((XII[0] | ((char)32)) == (int)'t')
+                        else if ((line[0] | 32) == 't')
                         {
-                            if (XII.StartsWith("Test date:") && !parseTestDate(XII, which, culture)) { return 1; }// Failure
-                            if (XII.StartsWith("Test Datum:") || XII.StartsWith("Test datum:") || XII.StartsWith("Testdatum:"))
+                            if (line.StartsWith("Test date:") && !parseTestDate(line, which, culture)) { return 1; }// Failure
+                            if (line.StartsWith("Test Datum:") || line.StartsWith("Test datum:") || line.StartsWith("Testdatum:"))
                             {
                                 // Index 5 is the character after "Test ". "Test Datum:" selects
                                 // German, while "Test datum:" and "Testdatum:" select Dutch.
-                                if (XII[5] == 'D')
+                                if (line[5] == 'D')
                                 {
                                     culture = System.Globalization.CultureInfo.CreateSpecificCulture("de");
                                 }
@@ -377,248 +377,248 @@ namespace AlneRel
                                 {
                                     culture = System.Globalization.CultureInfo.CreateSpecificCulture("nl");
                                 }
-                                if (!parseTestDate(XII, which, culture)) { return 1; }// Failure
+                                if (!parseTestDate(line, which, culture)) { return 1; }// Failure
                             }
-                            else if (XII.StartsWith("Tester:"))
+                            else if (line.StartsWith("Tester:"))
                             {
                                 culture = System.Globalization.CultureInfo.CreateSpecificCulture("fr");
                             }
-                            else if (XII.StartsWith("Test:"))
+                            else if (line.StartsWith("Test:"))
                             {
                                 culture = System.Globalization.CultureInfo.CreateSpecificCulture("en-US");
                             }
-                            else if (XII.StartsWith("Teste:"))
+                            else if (line.StartsWith("Teste:"))
                             {
                                 culture = System.Globalization.CultureInfo.CreateSpecificCulture("pt");
                             }
-                            else if (XII.StartsWith("Test time:") || XII.StartsWith("Test heure:") || XII.StartsWith("Tiempo de prueba:") || XII.StartsWith("Tempo di prova:") || XII.StartsWith("Timp de testare:") || XII.StartsWith("Temps de test:") || XII.StartsWith("Tempo do ensaio:") || XII.StartsWith("Tempo de teste:") || XII.StartsWith("Test Zeit:") || XII.StartsWith("Testzeit:"))
+                            else if (line.StartsWith("Test time:") || line.StartsWith("Test heure:") || line.StartsWith("Tiempo de prueba:") || line.StartsWith("Tempo di prova:") || line.StartsWith("Timp de testare:") || line.StartsWith("Temps de test:") || line.StartsWith("Tempo do ensaio:") || line.StartsWith("Tempo de teste:") || line.StartsWith("Test Zeit:") || line.StartsWith("Testzeit:"))
                             {
-                                parseTestTime(XII, which, culture);
+                                parseTestTime(line, which, culture);
                             }
-                            else if (XII.StartsWith("Test uur:") || XII.StartsWith("Test tijd:"))
+                            else if (line.StartsWith("Test uur:") || line.StartsWith("Test tijd:"))
                             {
                                 culture = System.Globalization.CultureInfo.CreateSpecificCulture("nl");
-                                parseTestTime(XII, which, culture);
+                                parseTestTime(line, which, culture);
                             }
-                            else if (XII.StartsWith("Tipo"))
+                            else if (line.StartsWith("Tipo"))
                             {
                                 // The first condition already catches "Tipo test:", so the
                                 // repeated test in the second condition never matches.
-                                if (XII.StartsWith("Tipo test:") || XII.StartsWith("Tipo di test:"))
+                                if (line.StartsWith("Tipo test:") || line.StartsWith("Tipo di test:"))
                                 {
                                     culture = System.Globalization.CultureInfo.CreateSpecificCulture("it");
-                                    parseTestType(XII, which);
+                                    parseTestType(line, which);
                                 }
-                                else if (XII.Contains("de ensayo:") || XII.Contains("de prueba:") || XII.StartsWith("Tipo test:"))
+                                else if (line.Contains("de ensayo:") || line.Contains("de prueba:") || line.StartsWith("Tipo test:"))
                                 {
-                                    parseTestType(XII, which);
+                                    parseTestType(line, which);
                                 }
                             }
-                            else if (XII.StartsWith("Test type:") || XII.StartsWith("Test typ:") || XII.StartsWith("Testtyp:") || XII.StartsWith("Tipul testului:") || XII.StartsWith("Type de test:") || XII.StartsWith("Tipo de ensaio:") || XII.StartsWith("Tipo de teste:"))
+                            else if (line.StartsWith("Test type:") || line.StartsWith("Test typ:") || line.StartsWith("Testtyp:") || line.StartsWith("Tipul testului:") || line.StartsWith("Type de test:") || line.StartsWith("Tipo de ensaio:") || line.StartsWith("Tipo de teste:"))
                             {
-                                parseTestType(XII, which);
+                                parseTestType(line, which);
                             }
-                            else if (XII.StartsWith("Typ testu:"))
+                            else if (line.StartsWith("Typ testu:"))
                             {
                                 culture = System.Globalization.CultureInfo.CreateSpecificCulture("cs");
-                                parseTestType(XII, which);
+                                parseTestType(line, which);
                             }
-                            else if (XII.StartsWith("Tip test:"))
+                            else if (line.StartsWith("Tip test:"))
                             {
                                 culture = System.Globalization.CultureInfo.CreateSpecificCulture("ro");
-                                parseTestType(XII, which);
+                                parseTestType(line, which);
                             }
-                            else if (XII.StartsWith("Temperature:") || XII.StartsWith("Temperatura:") || XII.StartsWith("Teplota:") || XII.StartsWith("Température:") || XII.StartsWith("Temperatur:") || XII.StartsWith("Temperatuur:"))
+                            else if (line.StartsWith("Temperature:") || line.StartsWith("Temperatura:") || line.StartsWith("Teplota:") || line.StartsWith("Température:") || line.StartsWith("Temperatur:") || line.StartsWith("Temperatuur:"))
                             {
-                                if (!parseTemperature(XII, which)) { return 1; }// Failure
+                                if (!parseTemperature(line, which)) { return 1; }// Failure
                             }
-                            else if (XII.StartsWith("Treceri:"))
+                            else if (line.StartsWith("Treceri:"))
                             {
-                                if (!parsePasses(XII, which)) { return 1; }// Failure
+                                if (!parsePasses(line, which)) { return 1; }// Failure
                             }
-                            else if (XII.StartsWith("Treceri"))
+                            else if (line.StartsWith("Treceri"))
                             {
-                                if (XII.Contains("SIP:"))
+                                if (line.Contains("SIP:"))
                                 {
-                                    if (!parseSIP(XII, which)) { return 1; }// Failure
+                                    if (!parseSIP(line, which)) { return 1; }// Failure
                                 }
-                                else if (XII.Contains("ESUATE:"))
+                                else if (line.Contains("ESUATE:"))
                                 {
-                                    if (!parseFail(XII, which)) { return 1; }// Failure
+                                    if (!parseFail(line, which)) { return 1; }// Failure
                                 }
-                                else if (XII.Contains("roata"))
+                                else if (line.Contains("roata"))
                                 {
-                                    isNextLineToBeIgnored = true;
+                                    inDataTable = true;
                                 }
                             }
-                            else if (XII.StartsWith("Tout droit"))
+                            else if (line.StartsWith("Tout droit"))
                             {
-                                if (XII.Contains('1'))
+                                if (line.Contains('1'))
                                 {
-                                    pd.td[which].Straight1 = XII;
+                                    pd.td[which].Straight1 = line;
                                 }
-                                else if (XII.Contains('2'))
+                                else if (line.Contains('2'))
                                 {
-                                    pd.td[which].Straight2 = XII;
+                                    pd.td[which].Straight2 = line;
                                 }
                             }
                         }
-                        else if ((XII[0] | ((char)32)) == (int)'v')
+                        else if ((line[0] | 32) == 'v')
                         {
-                            if ((XII.StartsWith("Velocidad:") || XII.StartsWith("Velocità:") || XII.StartsWith("Viteza:") || XII.StartsWith("Viteză:") || XII.StartsWith("Vitesse:") || XII.StartsWith("Velocidade:")) && (!parseSpeed(XII, which)))
+                            if ((line.StartsWith("Velocidad:") || line.StartsWith("Velocità:") || line.StartsWith("Viteza:") || line.StartsWith("Viteză:") || line.StartsWith("Vitesse:") || line.StartsWith("Velocidade:")) && (!parseSpeed(line, which)))
                             {
                                 return 1; // Failure
                             }
 
                             // Unlike the lowercase checks in the 'a', 'e' and 'w' branches, this
                             // check is case sensitive.
-                            if ((XII.Contains("Temperature:") || XII.Contains("Temperatura:") || XII.Contains("Teplota:") || XII.Contains("Température:") || XII.Contains("Temperatur:") || XII.Contains("Temperatuur:")) && (!parseTemperature(XII, which)))
+                            if ((line.Contains("Temperature:") || line.Contains("Temperatura:") || line.Contains("Teplota:") || line.Contains("Température:") || line.Contains("Temperatur:") || line.Contains("Temperatuur:")) && (!parseTemperature(line, which)))
                             {
                                 return 1; // Failure
                             }
                         }
-                        else if ((XII[0] | ((char)32)) == (int)'w')
+                        else if ((line[0] | 32) == 'w')
                         {
-                            if ((XII.ToLower().Contains("temperature:") || XII.ToLower().Contains("temperatura:") || XII.ToLower().Contains("teplota:") || XII.ToLower().Contains("température:") || XII.ToLower().Contains("temperatur:") || XII.ToLower().Contains("temperatuur:")) && (!parseTemperature(XII, which)))
+                            if ((line.ToLower().Contains("temperature:") || line.ToLower().Contains("temperatura:") || line.ToLower().Contains("teplota:") || line.ToLower().Contains("température:") || line.ToLower().Contains("temperatur:") || line.ToLower().Contains("temperatuur:")) && (!parseTemperature(line, which)))
                             {
                                 return 1; // Failure
                             }
                         }
-                        else if ((XII[0] | ((char)32)) == 0xfc)// ü
+                        else if ((line[0] | 32) == 0xfc)// ü
                         {
-                            if (XII.StartsWith("Übergänge:") && (!parsePasses(XII, which)))
+                            if (line.StartsWith("Übergänge:") && (!parsePasses(line, which)))
                             {
                                 return 1; // Failure
                             }
                         }
-                        else if ((XII[0] | ((char)32)) == (int)'u')
+                        else if ((line[0] | 32) == 'u')
                         {
-                            if (XII.StartsWith("Ubergänge:") && (!parsePasses(XII, which)))
+                            if (line.StartsWith("Ubergänge:") && (!parsePasses(line, which)))
                             {
                                 return 1; // Failure
                             }
                         }
-                        else if ((XII[0] | ((char)32)) == 0x03B4)// δ
+                        else if ((line[0] | 32) == 0x03B4)// δ
                         {
                             culture = System.Globalization.CultureInfo.CreateSpecificCulture("el");
                         }
-                        else if (char.ToLowerInvariant(XII[0]) == 0x03C4)// τ
+                        else if (char.ToLowerInvariant(line[0]) == 0x03C4)// τ
                         {
-                            if (XII.StartsWith("Τύπος δοκιμής:") || XII.StartsWith("ΤΥΠΟΣ ΔΟΚΙΜΗΣ:"))
+                            if (line.StartsWith("Τύπος δοκιμής:") || line.StartsWith("ΤΥΠΟΣ ΔΟΚΙΜΗΣ:"))
                             {
-                                parseTestType(XII, which);
+                                parseTestType(line, which);
                             }
-                            else if (XII.StartsWith("Ταχύτητα:"))
+                            else if (line.StartsWith("Ταχύτητα:"))
                             {
-                                if (!parseSpeed(XII, which)) { return 1; }// Failure
+                                if (!parseSpeed(line, which)) { return 1; }// Failure
                             }
-                            else if (XII.StartsWith("ΤΤο SIP περνά:") && (!parseSIP(XII, which)))
+                            else if (line.StartsWith("ΤΤο SIP περνά:") && (!parseSIP(line, which)))
                             {
                                 return 1;// Failure
                             }
                         }
-                        else if ((XII[0] | ((char)32)) == 0x03B7)// η
+                        else if ((line[0] | 32) == 0x03B7)// η
                         {
-                            if ((XII.StartsWith("ΗΜΕΡΟΜΗΝΙΑ ΔΟΚΙΜΗΣ:") || XII.StartsWith("Ημερομηνία δοκιμής:")) && (!parseTestDate(XII, which, culture)))
+                            if ((line.StartsWith("ΗΜΕΡΟΜΗΝΙΑ ΔΟΚΙΜΗΣ:") || line.StartsWith("Ημερομηνία δοκιμής:")) && (!parseTestDate(line, which, culture)))
                             {
                                 return 1; // Failure
                             }
                         }
-                        else if (char.ToLowerInvariant(XII[0]) == 0x03C7)// χ
+                        else if (char.ToLowerInvariant(line[0]) == 0x03C7)// χ
                         {
                                 // Every line starting with 'χ' or 'Χ' is handed to parseTestTime
                                 // without a prefix check.
-                                parseTestTime(XII, which, culture);
+                                parseTestTime(line, which, culture);
                         }
-                        else if ((XII[0] | ((char)32)) == 0x43A)// к
+                        else if ((line[0] | 32) == 0x43A)// к
                         {
                             culture = System.Globalization.CultureInfo.CreateSpecificCulture("ru");
                         }
-                        else if ((XII[0] | ((char)32)) == 0x434)// д
+                        else if ((line[0] | 32) == 0x434)// д
                         {
-                            if ((XII.StartsWith("Дата испытаний:") || XII.StartsWith("Данные о тесте:")) && (!parseTestDate(XII, which, culture)))
+                            if ((line.StartsWith("Дата испытаний:") || line.StartsWith("Данные о тесте:")) && (!parseTestDate(line, which, culture)))
                             {
                                 return 1; // Failure
                             }
                         }
-                        else if (char.ToLowerInvariant(XII[0]) == 0x0442)// т
+                        else if (char.ToLowerInvariant(line[0]) == 0x0442)// т
                         {
-                            if (XII.StartsWith("Тип теста:"))
+                            if (line.StartsWith("Тип теста:"))
                             {
-                                parseTestType(XII, which);
+                                parseTestType(line, which);
                             }
-                            else if (XII.StartsWith("Температура:"))
+                            else if (line.StartsWith("Температура:"))
                             {
-                                if (!parseTemperature(XII, which)) { return 1; }// Failure
+                                if (!parseTemperature(line, which)) { return 1; }// Failure
                             }
-                            else if (XII.StartsWith("Тест:"))
+                            else if (line.StartsWith("Тест:"))
                             {
                                 culture = System.Globalization.CultureInfo.CreateSpecificCulture("ru");
                             }
                         }
-                        else if ((XII[0] | ((char)32)) == 0x0432)// в
+                        else if ((line[0] | 32) == 0x0432)// в
                         {
                             // Every line starting with 'в' or 'В' is treated as a test-time line,
                             // with no prefix check.
-                            parseTestTime(XII, which, culture);
+                            parseTestTime(line, which, culture);
                         }
-                        else if ((XII[0] | ((char)32)) == 0x043F)// п
+                        else if ((line[0] | 32) == 0x043F)// п
                         {
-                            if (XII.StartsWith("Пропуска:"))
+                            if (line.StartsWith("Пропуска:"))
                             {
-                                if (!parsePasses(XII, which)) { return 1; }// Failure
+                                if (!parsePasses(line, which)) { return 1; }// Failure
                             }
-                            else if (XII.StartsWith("Прямой") || XII.StartsWith("Прямо"))
+                            else if (line.StartsWith("Прямой") || line.StartsWith("Прямо"))
                             {
-                                if (XII.Contains('1'))
+                                if (line.Contains('1'))
                                 {
-                                    pd.td[which].Straight1 = XII;
+                                    pd.td[which].Straight1 = line;
                                 }
-                                else if (XII.Contains('2'))
+                                else if (line.Contains('2'))
                                 {
-                                    pd.td[which].Straight2 = XII;
+                                    pd.td[which].Straight2 = line;
                                 }
                             }
                             // This is a separate if, not an else, so it runs after the two checks
                             // above.
-                            if (XII.StartsWith("Проходы:"))
-                            { isNextLineToBeIgnored = true; }
+                            if (line.StartsWith("Проходы:"))
+                            { inDataTable = true; }
                         }
-                        else if (char.ToLowerInvariant(XII[0]) == 0x0441)// с
+                        else if (char.ToLowerInvariant(line[0]) == 0x0441)// с
                         {
-                            if (XII.StartsWith("Скорость:") && (!parseSpeed(XII, which)))
+                            if (line.StartsWith("Скорость:") && (!parseSpeed(line, which)))
                             {
                                 return 1; // Failure
                             }
                         }
-                        else if ((XII[0] | ((char)32)) == 0x0433)// г
+                        else if ((line[0] | 32) == 0x0433)// г
                         {
-                            if (XII.StartsWith("Глубина рут:") && (!parseRutDepth(XII, which)))
+                            if (line.StartsWith("Глубина рут:") && (!parseRutDepth(line, which)))
                             {
                                 return 1; // Failure
                             }
                         }
-                        else if (char.ToLowerInvariant(XII[0]) == 0x03C0)// π
+                        else if (char.ToLowerInvariant(line[0]) == 0x03C0)// π
                         {
-                            if (XII.StartsWith("Περνάει -"))
+                            if (line.StartsWith("Περνάει -"))
                             {
-                                isNextLineToBeIgnored = true;
+                                inDataTable = true;
                             }
-                            else if (XII.StartsWith("Περάσματα:") && (!parsePasses(XII, which)))
-                            {
-                                return 1; // Failure
-                            }
-                        }
-                        else if ((XII[0] | ((char)32)) == 0x03B8)// θ
-                        {
-                            if (XII.StartsWith("Θερμοκρασία:") && (!parseTemperature(XII, which)))
+                            else if (line.StartsWith("Περάσματα:") && (!parsePasses(line, which)))
                             {
                                 return 1; // Failure
                             }
                         }
-                        else if ((XII[0] | ((char)32)) == 0x03B2)// β
+                        else if ((line[0] | 32) == 0x03B8)// θ
                         {
-                            if (XII.StartsWith("Βάθος διαδρομής:") && (!parseRutDepth(XII, which)))
+                            if (line.StartsWith("Θερμοκρασία:") && (!parseTemperature(line, which)))
+                            {
+                                return 1; // Failure
+                            }
+                        }
+                        else if ((line[0] | 32) == 0x03B2)// β
+                        {
+                            if (line.StartsWith("Βάθος διαδρομής:") && (!parseRutDepth(line, which)))
                             {
                                 return 1; // Failure
                             }
@@ -630,50 +630,50 @@ namespace AlneRel
                     }
                     // A blank table line adds CR+LF, 13+10=23, to the sum. This stands for the
                     // line break ReadAllLines removed.
-                    if (XII == "")
-                    { calecksum += ((int)'\r') + '\n'; }
-                    else if (XII.Equals("[CHECKSUM]")) { GetCheckSum(XII, ref calecksum); }
+                    if (line == "")
+                    { sum += '\r' + '\n'; }
+                    else if (line.Equals("[CHECKSUM]")) { GetCheckSum(line, ref sum); }
                     else
                     {
                         // RemoveEmptyEntries collapses repeated tabs, so "100\t\t2.5" still counts
                         // as two fields.
-                        string[] Xcs = XII.Split(new char[] { '\t' }, StringSplitOptions.RemoveEmptyEntries);
-                        switch (Xcs.Length)
+                        string[] fields = line.Split(new char[] { '\t' }, StringSplitOptions.RemoveEmptyEntries);
+                        switch (fields.Length)
                         {
                             // A single field is taken as the stored checksum and is not added to
                             // the sum. If several such lines appear, the last one wins.
                             case 1:
-                                pd.td[which].checksum = XII;
+                                pd.td[which].checksum = line;
                                 break;
                             case 2:
-                                GetCheckSum(XII, ref calecksum);
-                                if (!int.TryParse(Xcs[0].Trim(), out newPoint) || !tryParseDouble(Xcs[1].Trim(), out passsd)) { System.Windows.Forms.MessageBox.Show("Could Not Parse DATA: " + XII, "Header Error"); return 1; }
-                                // manusBad holds the running maximum rut depth, so adjRutDepth
+                                GetCheckSum(line, ref sum);
+                                if (!int.TryParse(fields[0].Trim(), out passNumber) || !tryParseDouble(fields[1].Trim(), out rutDepth)) { System.Windows.Forms.MessageBox.Show("Could Not Parse DATA: " + line, "Header Error"); return 1; }
+                                // maxRutDepth holds the running maximum rut depth, so adjRutDepth
                                 // never decreases. For depths 1.2, 1.0, 1.5 it stores 1.2, 1.2,
                                 // 1.5.
-                                pd.td[which].pass.Add(newPoint); pd.td[which].RutDepth.Add(passsd); if (manusBad < passsd) { manusBad = passsd; }// Change was for excel 2010
+                                pd.td[which].pass.Add(passNumber); pd.td[which].RutDepth.Add(rutDepth); if (maxRutDepth < rutDepth) { maxRutDepth = rutDepth; }// Change was for excel 2010
                                 // Two-column rows carry no temperature, so -9999.0 is stored to
                                 // keep RutTemp the same length as pass and RutDepth.
-                                pd.td[which].adjRutDepth.Add(manusBad); pd.td[which].RutTemp.Add(-9999.0);
+                                pd.td[which].adjRutDepth.Add(maxRutDepth); pd.td[which].RutTemp.Add(-9999.0);
                                 // stripInfPnt was reset to -1 above. If nothing changes it, the
                                 // first data row satisfies this test and fixes both strip values.
                                 // The double.MinValue sentinel makes sure they are captured only
                                 // once.
-                                if (pd.td[which].stripInfPnt <= newPoint && pd.td[which].adjStripInfValue == double.MinValue)
+                                if (pd.td[which].stripInfPnt <= passNumber && pd.td[which].adjStripInfValue == double.MinValue)
                                 {
-                                    pd.td[which].stripInfValue = passsd;
-                                    pd.td[which].adjStripInfValue = manusBad;
+                                    pd.td[which].stripInfValue = rutDepth;
+                                    pd.td[which].adjStripInfValue = maxRutDepth;
                                 }
                                 break;
                             case 3:
-                                GetCheckSum(XII, ref calecksum);
-                                if (!int.TryParse(Xcs[0].Trim(), out newPoint) || !tryParseDouble(Xcs[1].Trim(), out passsd) || !tryParseDouble(Xcs[2].Trim(), out a2)) { System.Windows.Forms.MessageBox.Show("Could Not Parse DATA: " + XII, "Header Error"); return 1; }
-                                pd.td[which].pass.Add(newPoint); pd.td[which].RutDepth.Add(passsd); if (manusBad < passsd) { manusBad = passsd; }// Change was for excel 2010
-                                pd.td[which].adjRutDepth.Add(manusBad); pd.td[which].RutTemp.Add(a2);
-                                if (pd.td[which].stripInfPnt <= newPoint && pd.td[which].adjStripInfValue == double.MinValue)
+                                GetCheckSum(line, ref sum);
+                                if (!int.TryParse(fields[0].Trim(), out passNumber) || !tryParseDouble(fields[1].Trim(), out rutDepth) || !tryParseDouble(fields[2].Trim(), out temperature)) { System.Windows.Forms.MessageBox.Show("Could Not Parse DATA: " + line, "Header Error"); return 1; }
+                                pd.td[which].pass.Add(passNumber); pd.td[which].RutDepth.Add(rutDepth); if (maxRutDepth < rutDepth) { maxRutDepth = rutDepth; }// Change was for excel 2010
+                                pd.td[which].adjRutDepth.Add(maxRutDepth); pd.td[which].RutTemp.Add(temperature);
+                                if (pd.td[which].stripInfPnt <= passNumber && pd.td[which].adjStripInfValue == double.MinValue)
                                 {
-                                    pd.td[which].stripInfValue = passsd;
-                                    pd.td[which].adjStripInfValue = manusBad;
+                                    pd.td[which].stripInfValue = rutDepth;
+                                    pd.td[which].adjStripInfValue = maxRutDepth;
                                 }
                                 break;
                         }
@@ -688,7 +688,7 @@ namespace AlneRel
             }
             // The stored checksum is compared as eight uppercase hex digits. For example, a sum of
             // 0x6758B6 is written as "006758B6".
-            string calcSum = calecksum.ToString("X08").ToUpper();
+            string calcSum = sum.ToString("X08").ToUpper();
             // If no single-field line set checksum, the Trim call throws here, outside the try
             // block, unless checksum holds a default value.
             string fileSum = pd.td[which].checksum.Trim();
@@ -696,8 +696,8 @@ namespace AlneRel
             {
                 // A second try adds 10, one line feed, to accept a file whose final line ending is
                 // counted differently. Anything else is rejected.
-                calecksum += 10;
-                if (!calecksum.ToString("X08").ToUpper().Equals(pd.td[which].checksum.Trim()))
+                sum += 10;
+                if (!sum.ToString("X08").ToUpper().Equals(pd.td[which].checksum.Trim()))
                 {
                     showMessageBox(pd.td[which].filename + " Checksum does not match.", "File Error!");
 
@@ -711,15 +711,15 @@ namespace AlneRel
         {
             uint cs = 0;
             int i, j;
-            byte[] SomeBytes = System.IO.File.ReadAllBytes(filename);
+            byte[] fileBytes = System.IO.File.ReadAllBytes(filename);
             // Files of 20 bytes or less return 0. For longer files the scan starts end bytes
             // before the end of the file and moves back to just after the previous '\n'.
-            if (SomeBytes.Length > 20)
+            if (fileBytes.Length > 20)
             {
-                i = SomeBytes.Length - end;
+                i = fileBytes.Length - end;
                 for (; i > 0; i -= 1)
                 {
-                    if (SomeBytes[i] == '\n')
+                    if (fileBytes[i] == '\n')
                     {
                         i += 1; break;
                     }
@@ -728,7 +728,7 @@ namespace AlneRel
                 // final line.
                 for (j = 2; j < i; j += 1)
                 {
-                    cs += SomeBytes[j];
+                    cs += fileBytes[j];
                 }
             }
             return cs;
@@ -743,18 +743,18 @@ namespace AlneRel
         {
             uint cs1 = 0, cs2 = 0, cs3 = 0, cs4 = 0;
             int j;
-            byte[] SomeBytes = System.IO.File.ReadAllBytes(filename);
-            if (SomeBytes.Length > 20)
+            byte[] fileBytes = System.IO.File.ReadAllBytes(filename);
+            if (fileBytes.Length > 20)
             {
-                for (j = 0; j < SomeBytes.Length; j++)
+                for (j = 0; j < fileBytes.Length; j++)
                 {
-                    cs1 += SomeBytes[j];
+                    cs1 += fileBytes[j];
                     if (j > 1)
-                        cs2 += SomeBytes[j];
-                    if (j < SomeBytes.Length - 10)
-                        cs3 += SomeBytes[j];
-                    if (j > 2 && j < SomeBytes.Length - 21)
-                        cs4 += SomeBytes[j];
+                        cs2 += fileBytes[j];
+                    if (j < fileBytes.Length - 10)
+                        cs3 += fileBytes[j];
+                    if (j > 2 && j < fileBytes.Length - 21)
+                        cs4 += fileBytes[j];
                 }
             }
             return new uint[]
@@ -778,7 +778,7 @@ namespace AlneRel
         /// </summary>
         private double[][] getAvgMaxData(List<double> Y, List<double> X)
         {
-            double[][] resrut = new double[2][];
+            double[][] result = new double[2][];
             List<double> listPasses = new List<double>();
             List<double> listRut = new List<double>();
 
@@ -793,65 +793,65 @@ namespace AlneRel
                 }
             }
 
-            resrut[0] = listPasses.ToArray();
-            resrut[1] = listRut.ToArray();
+            result[0] = listPasses.ToArray();
+            result[1] = listRut.ToArray();
 
-            return resrut;
+            return result;
         }
 
         private double[] AddAvg(int which, Color clr, ref Graph graph, bool usePicBx, float fontSize)
         {
-            double[] userfulData = new double[3];
-            double[][] _avgResults;
+            double[] usefulData = new double[3];
+            double[][] filtered;
             // When there is no averaged data, the method returns three zeros and draws nothing.
             if (pd.td[which].logAvgRut.Count >= 1)
             {
-                _avgResults = getAvgMaxData(pd.td[which].logAvgRut, pd.td[which].logPasses);
+                filtered = getAvgMaxData(pd.td[which].logAvgRut, pd.td[which].logPasses);
 
-                graph.AddPoints(_avgResults[1], _avgResults[0], clr);
+                graph.AddPoints(filtered[1], filtered[0], clr);
 
                 // A stripping estimate needs more than five filtered points and an enabled log
                 // option. The 3 passed in tags this as the average curve, and the last filtered
                 // pass count is used as the end point.
-                if((ckBxSIP.Checked || ckBxShowBiLines.Checked) && _avgResults[0].Length > 5 && _avgResults[1].Length > 5 && ckBoxAddLogAvg.Checked)
+                if((ckBxSIP.Checked || ckBxShowBiLines.Checked) && filtered[0].Length > 5 && filtered[1].Length > 5 && ckBoxAddLogAvg.Checked)
                 {
                     graph.setPixelWidth(1);
                     // The line width is set to 1 for the fit lines and set back to 3 afterwards,
                     // so later curves draw at the normal width.
-                    userfulData = CalcCreepyStripper2(_avgResults[0], _avgResults[1], ref graph, clr, (int)_avgResults[0][_avgResults[0].Length - 1], 3, usePicBx, fontSize, out pd.td[which].sipFound, (which == pd.left), pd.td[which].expectedRutDepth);
+                    usefulData = CalcCreepyStripper2(filtered[0], filtered[1], ref graph, clr, (int)filtered[0][filtered[0].Length - 1], 3, usePicBx, fontSize, out pd.td[which].sipFound, (which == pd.left), pd.td[which].expectedRutDepth);
 
                     graph.setPixelWidth(3);
                 }
             }
 
-            return userfulData;
+            return usefulData;
         }
 
         private double[] AddMax(int which, Color clr, ref Graph graph, bool usePicBx, float fontSize)
         {
-            double[] userfulData = new double[3];
-            double[][] _avgResults;
+            double[] usefulData = new double[3];
+            double[][] filtered;
 
             // The guard tests logAvgRut, not logMaxRut, so the two lists are assumed to have the
             // same length.
             if (pd.td[which].logAvgRut.Count >= 1)
             {
-                _avgResults = getAvgMaxData(pd.td[which].logMaxRut, pd.td[which].logPasses);
+                filtered = getAvgMaxData(pd.td[which].logMaxRut, pd.td[which].logPasses);
 
-                graph.AddPoints(_avgResults[1], _avgResults[0], clr);
+                graph.AddPoints(filtered[1], filtered[0], clr);
 
-                if ((ckBxSIP.Checked || ckBxShowBiLines.Checked) && _avgResults[0].Length > 5 && _avgResults[1].Length > 5 && ckBxAddLogMax.Checked)
+                if ((ckBxSIP.Checked || ckBxShowBiLines.Checked) && filtered[0].Length > 5 && filtered[1].Length > 5 && ckBxAddLogMax.Checked)
                 {
                     graph.setPixelWidth(1);
 
                     // The 4 tags this as the max curve. It writes to the same sipFound as AddAvg,
                     // so whichever of the two runs last sets the value.
-                    userfulData = CalcCreepyStripper2(_avgResults[0], _avgResults[1], ref graph, clr, (int)_avgResults[0][_avgResults[0].Length - 1], 4, usePicBx, fontSize, out pd.td[which].sipFound, (which == pd.left), pd.td[which].expectedRutDepth);
+                    usefulData = CalcCreepyStripper2(filtered[0], filtered[1], ref graph, clr, (int)filtered[0][filtered[0].Length - 1], 4, usePicBx, fontSize, out pd.td[which].sipFound, (which == pd.left), pd.td[which].expectedRutDepth);
                     graph.setPixelWidth(3);
                 }
             }
 
-            return userfulData;
+            return usefulData;
         }
 
         /// <summary>
