@@ -84,10 +84,10 @@ namespace AlneRel
         /// <summary>
         /// Returns the finished PDF bytes and moves the progress bar through 23, 25, 40, 66 and up
         /// to 99, then hides it. Every index into cData, userData and wData below must exist. cData
-        /// needs at least 51 entries, userData 4 and wData 6. num equal to 1 lists every pass; any
+        /// needs at least 51 entries, userData 4 and wData 6. nthPass equal to 1 lists every pass; any
         /// other value lists the pass100 series.
         /// </summary>
-        public byte[] getPdf(string[] userData, string[] cData, string[] wData, string notes, string[] values, Form1.PROJECT_DATA pd, ref ProgressBar pb, int num, bool forceIncrease, bool fitData, string Spec, bool JustFirstPage)
+        public byte[] getPdf(string[] userData, string[] cData, string[] wData, string notes, string[] values, Form1.PROJECT_DATA pd, ref ProgressBar pb, int nthPass, bool forceIncrease, bool fitData, string Spec, bool JustFirstPage)
         {
             pb.Value = 23;
             pb.Refresh();
@@ -96,15 +96,15 @@ namespace AlneRel
             // pbCntTotal ends up holding the last present track's pass count.
             if (pd.left >= 0)
             {
-                pbCntTotal = (double)pd.td[pd.left].pass.Count;
+                pbCntTotal = pd.td[pd.left].pass.Count;
             }
             if (pd.right >= 0)
             {
-                pbCntTotal = (double)pd.td[pd.right].pass.Count;
+                pbCntTotal = pd.td[pd.right].pass.Count;
             }
 
-            float num2;
-            byte[] array;
+            float y;
+            byte[] pdfBytes;
             iTextSharp.text.BaseColor baseColor = new iTextSharp.text.BaseColor(0, 0, 0);
             iTextSharp.text.Document document = new iTextSharp.text.Document(iTextSharp.text.PageSize.A4, 10f, 10f, 10f, 10f);
             MemoryStream memoryStream = new MemoryStream();
@@ -113,85 +113,85 @@ namespace AlneRel
             PdfContentByte pdfContentByte = pdfWriter.DirectContent;
             // y runs downward from 100 points below the top edge. Each put* call draws at the
             // current y and returns the height it used, which is subtracted here.
-            num2 = document.PageSize.Height - 100f;
+            y = document.PageSize.Height - 100f;
 
-            putLogo(pdfContentByte, num2);
+            putLogo(pdfContentByte, y);
 
-            num2 -= 30f;
-            CenterTextBold(pdfContentByte, 16f, baseColor, "HWT-Report  " + Spec.Trim(), num2, 0f, 1);
+            y -= 30f;
+            CenterTextBold(pdfContentByte, 16f, baseColor, "HWT-Report  " + Spec.Trim(), y, 0f, 1);
             AddText(pdfContentByte, 5f, baseColor, "BrimeTo Inc. HWT-Report Version 2.2.6", 35f, 10f, 0f, 0);
-            num2 -= 15f;
-            num2 -= putProjTable(pdfContentByte, userData, num2, 10f);
-            num2 -= 15f;
+            y -= 15f;
+            y -= putProjTable(pdfContentByte, userData, y, 10f);
+            y -= 15f;
             
             float widthTot;
             // The values table is drawn to the right of the criteria table, starting at the same
             // top. TableStart remembers that top.
-            float TableStart = num2;
+            float TableStart = y;
             float[] widths;            
-            num2 -= putCriteriaTable(pdfContentByte, cData, wData, num2, 20f, out widthTot, 9f, out widths);
+            y -= putCriteriaTable(pdfContentByte, cData, wData, y, 20f, out widthTot, 9f, out widths);
             
-            num2 -= 10f;
-            num2 -= putNotesTable(pdfContentByte, notes, num2, 20f, widthTot);
+            y -= 10f;
+            y -= putNotesTable(pdfContentByte, notes, y, 20f, widthTot);
             // BeginTable2 is the bottom of the left column (criteria plus notes) less a 10-point
             // gap.
-            float BeginTable2 = num2 - 10f;
+            float BeginTable2 = y - 10f;
             // The values table's left edge is 30 points past the criteria table's width, because
             // the criteria table starts at x = 20 and 10 more points leave a gap. For example,
             // with widthTot = 250 the values table starts at x = 280.
-            num2 = TableStart - putValues(pdfContentByte, values, TableStart, 30f + widthTot, cData[0], cData[1], forceIncrease);
+            y = TableStart - putValues(pdfContentByte, values, TableStart, 30f + widthTot, cData[0], cData[1], forceIncrease);
 
-            num2 -= 10f;
+            y -= 10f;
             
             
             pb.Value = 25;
             pb.Refresh();
             // The graph starts below whichever column, left or right, reaches lower on the page. A
             // smaller y is lower on the page.
-            if (BeginTable2 < num2)
+            if (BeginTable2 < y)
             {
-                num2 = BeginTable2;
+                y = BeginTable2;
             }
             // The graph fills the space from y + 10 down to the bottom margin.
-            putGraph(pdfContentByte, num2 + 10f, 40, 9f, fitData);
+            putGraph(pdfContentByte, y + 10f, 40, 9f, fitData);
             pdfContentByte.Stroke();
             if (!JustFirstPage)
             {
                 document.NewPage();
-                num2 = document.PageSize.Height - 100f;
+                y = document.PageSize.Height - 100f;
 
-                putLogo(pdfContentByte, num2);
+                putLogo(pdfContentByte, y);
 
-                num2 -= 40f;
-                CenterTextBold(pdfContentByte, 18f, baseColor, "HWT-Report  " + Spec.Trim(), num2, 0f, 1);
-                num2 -= 20f;
-                num2 -= putProjTable2(pdfContentByte, userData, num2, 16f);
-                num2 -= 27f;
+                y -= 40f;
+                CenterTextBold(pdfContentByte, 18f, baseColor, "HWT-Report  " + Spec.Trim(), y, 0f, 1);
+                y -= 20f;
+                y -= putProjTable2(pdfContentByte, userData, y, 16f);
+                y -= 27f;
 
                 // cData[34] and cData[46] are optional title lines. Each one takes 17 points only
                 // when it is not blank.
                 if (cData[34].Trim().Length > 0)
                 {
-                    CenterTextBold(pdfContentByte, 14f, baseColor, cData[34], num2, 0f, 1);
-                    num2 -= 17f;
+                    CenterTextBold(pdfContentByte, 14f, baseColor, cData[34], y, 0f, 1);
+                    y -= 17f;
                 }
 
                 if (cData[46].Trim().Length > 0)
                 {
-                    CenterTextBold(pdfContentByte, 14f, baseColor, cData[46], num2, 0f, 1);
-                    num2 -= 17f;
+                    CenterTextBold(pdfContentByte, 14f, baseColor, cData[46], y, 0f, 1);
+                    y -= 17f;
                 }
 
-                num2 -= 2f;
-                num2 -= putSampleId(pdfContentByte, cData, num2);
-                num2 -= 15f;
+                y -= 2f;
+                y -= putSampleId(pdfContentByte, cData, y);
+                y -= 15f;
                 // x = -1 centres the tables on the page. The widths returned here are passed to
                 // putEvalPass so that its three columns line up with the criteria table above.
-                num2 -= putCriteriaTable(pdfContentByte, cData, wData, num2, -1f, out widthTot, 14f, out widths);
-                num2 -= 15f;
-                num2 -= putEvalPass(pdfContentByte, cData, num2, -1f, out widthTot, 14f, widths);
-                num2 -= 15f;
-                num2 -= putNotesTable2(pdfContentByte, notes, num2, -1f);
+                y -= putCriteriaTable(pdfContentByte, cData, wData, y, -1f, out widthTot, 14f, out widths);
+                y -= 15f;
+                y -= putEvalPass(pdfContentByte, cData, y, -1f, out widthTot, 14f, widths);
+                y -= 15f;
+                y -= putNotesTable2(pdfContentByte, notes, y, -1f);
                 pdfContentByte.Stroke();
                 // The page size set here takes effect on the next NewPage, so the full-data graph
                 // goes on a landscape page.
@@ -205,7 +205,7 @@ namespace AlneRel
                 pb.Value = 66;
                 pdfContentByte.Stroke();
                 // putAllData switches back to portrait A4 for each listing page it starts.
-                putAllData(pdfContentByte, pd, cData, ref pb, num, forceIncrease);
+                putAllData(pdfContentByte, pd, cData, ref pb, nthPass, forceIncrease);
                 pb.Value = 99;
                 pb.Refresh();
             }
@@ -214,11 +214,10 @@ namespace AlneRel
                 pb.Value = 99;
                 pb.Refresh();
             }
-            long length = memoryStream.Length;
             // The document must be closed before the stream is read, because closing writes the
             // rest of the PDF. Bytes read before this point would be incomplete.
             document.Close();
-            array = memoryStream.ToArray();
+            pdfBytes = memoryStream.ToArray();
             memoryStream.Flush();
             memoryStream.Close();
             memoryStream.Dispose();
@@ -227,7 +226,7 @@ namespace AlneRel
             pdfWriter.Dispose();
             document.Dispose();
             pb.Visible = false;
-            return array;
+            return pdfBytes;
         }
 
         /// <summary>
@@ -245,33 +244,33 @@ namespace AlneRel
             bool forceIncr,
             float fontsize)
         {
-            bool flag = false;
-            double num2 = double.MinValue;
-            double num3 = double.MinValue; 
+            bool leftDone = false;
+            double leftDepth = double.MinValue;
+            double rightDepth = double.MinValue; 
             int i = 0;
             // 60 rows per listing page.
             while (i < 60)
             {
-                int num4 = 2;
+                int column = 2;
                 // double.MinValue marks a track that has no reading at this index. The difference
                 // cell is filled only when both tracks have one.
-                num2 = double.MinValue;
-                num3 = double.MinValue;
+                leftDepth = double.MinValue;
+                rightDepth = double.MinValue;
                 if (pd.left > -1 && indx < pd.td[pd.left].pass.Count)
                 {
                     // forceIncr selects the adjusted depth series instead of the raw one.
                     if (forceIncr)
                     {
-                        num2 = pd.td[pd.left].adjRutDepth[indx];
+                        leftDepth = pd.td[pd.left].adjRutDepth[indx];
                     }
                     else
                     {
-                        num2 = pd.td[pd.left].RutDepth[indx];
+                        leftDepth = pd.td[pd.left].RutDepth[indx];
                     }
                     widths[0] = AddString(ls, fontsize, pd.td[pd.left].pass[indx].ToString("0"), widths[0]);
-                    widths[1] = AddString(ls, fontsize, num2.ToString("0.000"), widths[1]);
-                    widths[num4] = AddString(ls, fontsize, pd.td[pd.left].RutTemp[indx].ToString("0.00"), widths[num4]);
-                    num4++;
+                    widths[1] = AddString(ls, fontsize, leftDepth.ToString("0.000"), widths[1]);
+                    widths[column] = AddString(ls, fontsize, pd.td[pd.left].RutTemp[indx].ToString("0.00"), widths[column]);
+                    column++;
                 }
                 else
                 {
@@ -280,35 +279,35 @@ namespace AlneRel
                     ls.Add(" ");
                     ls.Add(" ");
                     ls.Add(" ");
-                    num4 = 3;
-                    flag = true;
+                    column = 3;
+                    leftDone = true;
                 }
                 if (pd.right >= 0 && indx < pd.td[pd.right].pass.Count)
                 {
                     if (forceIncr)
                     {
-                        num3 = pd.td[pd.right].adjRutDepth[indx];
+                        rightDepth = pd.td[pd.right].adjRutDepth[indx];
                     }
                     else
                     {
-                        num3 = pd.td[pd.right].RutDepth[indx];
+                        rightDepth = pd.td[pd.right].RutDepth[indx];
                     }
-                    widths[num4] = AddString(ls, fontsize, pd.td[pd.right].pass[indx].ToString("0"), widths[num4]);
-                    num4++;
+                    widths[column] = AddString(ls, fontsize, pd.td[pd.right].pass[indx].ToString("0"), widths[column]);
+                    column++;
 
-                    widths[num4] = AddString(ls, fontsize, num3.ToString("0.000"), widths[num4]);
-                    num4++;
-                    widths[num4] = AddString(ls, fontsize, pd.td[pd.right].RutTemp[indx].ToString("0.00"), widths[num4]);
-                    num4++;
+                    widths[column] = AddString(ls, fontsize, rightDepth.ToString("0.000"), widths[column]);
+                    column++;
+                    widths[column] = AddString(ls, fontsize, pd.td[pd.right].RutTemp[indx].ToString("0.00"), widths[column]);
+                    column++;
                 }
                 else
                 {
                     // Both tracks have run out. The three blanks just added for the left track are
                     // removed, so ls ends on a whole 7-cell row and no empty row is printed.
-                    if (flag)
+                    if (leftDone)
                     {
-                        num4 = 3;
-                        for (int j = 0; j < num4; j++)
+                        column = 3;
+                        for (int j = 0; j < column; j++)
                         {
                             ls.RemoveAt(ls.Count - 1);
                         }
@@ -317,15 +316,15 @@ namespace AlneRel
                     ls.Add(" ");
                     ls.Add(" ");
                     ls.Add(" ");
-                    // num4 advances past the three blank right-track columns so the difference
+                    // column advances past the three blank right-track columns so the difference
                     // cell still uses index 6. For example, 3 + 3 = 6.
-                    num4 += 3;
+                    column += 3;
                 }
-                if (num2 > double.MinValue && num3 > double.MinValue)
+                if (leftDepth > double.MinValue && rightDepth > double.MinValue)
                 {
 
-                    widths[num4] = AddString(ls, fontsize, Math.Abs(num2 - num3).ToString("0.000"), widths[num4]);
-                    num4++;
+                    widths[column] = AddString(ls, fontsize, Math.Abs(leftDepth - rightDepth).ToString("0.000"), widths[column]);
+                    column++;
                 }
                 else
                 {
@@ -349,29 +348,29 @@ namespace AlneRel
             bool forceIncr,
             float fontsize)
         {
-            bool flag = false;
-            double num2 = double.MinValue;
-            double num3 = double.MinValue;
+            bool leftDone = false;
+            double leftDepth = double.MinValue;
+            double rightDepth = double.MinValue;
             int j;
             for (int i = 0; i < 60; i++)
             {
-                num2 = double.MinValue;
-                num3 = double.MinValue;
+                leftDepth = double.MinValue;
+                rightDepth = double.MinValue;
                 // This test uses >= 0 where getPassData uses > -1. Both accept the same track
                 // indexes.
                 if (pd.left >= 0 && indx < pd.td[pd.left].pass100.Count)
                 {
                     if (forceIncr)
                     {
-                        num2 = pd.td[pd.left].adjRutDepth100[indx];
+                        leftDepth = pd.td[pd.left].adjRutDepth100[indx];
                     }
                     else
                     {
-                        num2 = pd.td[pd.left].RutDepth100[indx];
+                        leftDepth = pd.td[pd.left].RutDepth100[indx];
                     }
                     j = 2;
                     widths[0] = AddString(ls, fontsize, pd.td[pd.left].pass100[indx].ToString("0"), widths[0]);
-                    widths[1] = AddString(ls, fontsize, num2.ToString("0.000"), widths[1]);
+                    widths[1] = AddString(ls, fontsize, leftDepth.ToString("0.000"), widths[1]);
                     widths[j] = AddString(ls, fontsize, pd.td[pd.left].RutTemp100[indx].ToString("0.00"), widths[j]);
                     j++;
                 }
@@ -381,28 +380,28 @@ namespace AlneRel
                     ls.Add(" ");
                     ls.Add(" ");
                     j = 3;
-                    flag = true;
+                    leftDone = true;
                 }
                 if (pd.right >= 0 && indx < pd.td[pd.right].pass100.Count)
                 {
                     if (forceIncr)
                     {
-                        num3 = pd.td[pd.right].adjRutDepth100[indx];
+                        rightDepth = pd.td[pd.right].adjRutDepth100[indx];
                     }
                     else
                     {
-                        num3 = pd.td[pd.right].RutDepth100[indx];
+                        rightDepth = pd.td[pd.right].RutDepth100[indx];
                     }
                     widths[j] = AddString(ls, fontsize, pd.td[pd.right].pass100[indx].ToString("0"), widths[j]);
                     j++;
-                    widths[j] = AddString(ls, fontsize, num3.ToString("0.000"), widths[j]);
+                    widths[j] = AddString(ls, fontsize, rightDepth.ToString("0.000"), widths[j]);
                     j++;
                     widths[j] = AddString(ls, fontsize, pd.td[pd.right].RutTemp100[indx].ToString("0.00"), widths[j]);
                     j++;
                 }
                 else
                 {
-                    if (flag)
+                    if (leftDone)
                     {
                         // Removes the left track's three blanks so only whole rows remain, then
                         // stops.
@@ -418,9 +417,9 @@ namespace AlneRel
                     ls.Add(" ");
                     j += 3;
                 }
-                if (num2 > double.MinValue && num3 > double.MinValue)
+                if (leftDepth > double.MinValue && rightDepth > double.MinValue)
                 {
-                    widths[j] = AddString(ls, fontsize, Math.Abs(num2 - num3).ToString("0.000"), widths[j]);
+                    widths[j] = AddString(ls, fontsize, Math.Abs(leftDepth - rightDepth).ToString("0.000"), widths[j]);
                 }
                 else
                 {
@@ -463,22 +462,22 @@ namespace AlneRel
             ls.Clear();
             cb.PdfDocument.SetPageSize(iTextSharp.text.PageSize.A4);
             cb.PdfDocument.NewPage();
-            int arrayLen = 7;
-            float[] array2 = new float[arrayLen];
+            int columns = 7;
+            float[] widths = new float[columns];
             ls.Add(cData[0]);
             ls.Add(cData[1]);
             int k = 2;
             // The last column width is computed twice, so it covers both "Difference" and "ABS (R
             // - L)".
-            array2[arrayLen - 1] = AddString(ls, fontsize, "Difference", 0f);
-            array2[0] = AddString(ls, fontsize, "Pass", 0f);
-            array2[1] = AddString(ls, fontsize, "Rut Depth", 0f);
-            array2[k++] = AddString(ls, fontsize, t1, 0f);
-            array2[k++] = AddString(ls, fontsize, "Pass", 0f);
-            array2[k++] = AddString(ls, fontsize, "Rut Depth", 0f);
-            array2[k++] = AddString(ls, fontsize, t2, 0f);
-            array2[arrayLen - 1] = AddString(ls, fontsize, "ABS (R - L)", array2[arrayLen - 1]);
-            return array2;
+            widths[columns - 1] = AddString(ls, fontsize, "Difference", 0f);
+            widths[0] = AddString(ls, fontsize, "Pass", 0f);
+            widths[1] = AddString(ls, fontsize, "Rut Depth", 0f);
+            widths[k++] = AddString(ls, fontsize, t1, 0f);
+            widths[k++] = AddString(ls, fontsize, "Pass", 0f);
+            widths[k++] = AddString(ls, fontsize, "Rut Depth", 0f);
+            widths[k++] = AddString(ls, fontsize, t2, 0f);
+            widths[columns - 1] = AddString(ls, fontsize, "ABS (R - L)", widths[columns - 1]);
+            return widths;
         }
 
         /// <summary>
@@ -490,107 +489,107 @@ namespace AlneRel
             Form1.PROJECT_DATA pd,
             string[] cData,
             ref ProgressBar pb,
-            int num,
+            int nthPass,
             bool forceIncr)
         {
-            float[] array;
+            float[] widths;
             iTextSharp.text.BaseColor borderColor = new iTextSharp.text.BaseColor(System.Drawing.Color.Black);
             if (pd.left >= 0 || pd.right >= 0)
             {
-                string text = "Temp.";
-                string text2 = "Temp.";
-                float num2 = 9f;
-                int num3 = 0;
-                int num4 = 0;
+                string leftTempTitle = "Temp.";
+                string rightTempTitle = "Temp.";
+                float fontSize = 9f;
+                int listed = 0;
+                int passCount = 0;
                 List<string> ls = new List<string>();
-                // num4 is the longer track's count, so the loop runs until the track with more
+                // passCount is the longer track's count, so the loop runs until the track with more
                 // passes has been fully listed.
-                if (num == 1)
+                if (nthPass == 1)
                 {
                     if (pd.left >= 0)
                     {
-                        num4 = pd.td[pd.left].pass.Count;
+                        passCount = pd.td[pd.left].pass.Count;
                     }
-                    if (pd.right >= 0 && pd.td[pd.right].pass.Count > num4)
+                    if (pd.right >= 0 && pd.td[pd.right].pass.Count > passCount)
                     {
-                        num4 = pd.td[pd.right].pass.Count;
+                        passCount = pd.td[pd.right].pass.Count;
                     }
                 }
                 else
                 {
                     if (pd.left >= 0)
                     {
-                        num4 = pd.td[pd.left].pass100.Count;
+                        passCount = pd.td[pd.left].pass100.Count;
                     }
-                    if (pd.right >= 0 && pd.td[pd.right].pass100.Count > num4)
+                    if (pd.right >= 0 && pd.td[pd.right].pass100.Count > passCount)
                     {
-                        num4 = pd.td[pd.right].pass100.Count;
+                        passCount = pd.td[pd.right].pass100.Count;
                     }
                 }
-                int num5 = 0;
-                int num6 = 0;
+                int leftLogCount = 0;
+                int rightLogCount = 0;
                 if (pd.left > -1)
                 {
-                    text += pd.td[pd.left].tempUnits;
-                    num5 = pd.td[pd.left].logMaxRut.Count;
+                    leftTempTitle += pd.td[pd.left].tempUnits;
+                    leftLogCount = pd.td[pd.left].logMaxRut.Count;
                 }
                 if (pd.right > -1)
                 {
-                    text2 += pd.td[pd.right].tempUnits;
-                    num6 = pd.td[pd.right].logMaxRut.Count;
+                    rightTempTitle += pd.td[pd.right].tempUnits;
+                    rightLogCount = pd.td[pd.right].logMaxRut.Count;
                 }
-                text = text.Trim();
-                text2 = text2.Trim();
-                int num7 = 3;
-                int num8 = 3;
+                leftTempTitle = leftTempTitle.Trim();
+                rightTempTitle = rightTempTitle.Trim();
+                int leftSpan = 3;
+                int rightSpan = 3;
                 // Each round starts a page in GetHeader. getPassData or getPass100Data advances
-                // num3 by ref, which is what ends the loop.
-                while (num3 < num4)
+                // listed by ref, which is what ends the loop.
+                while (listed < passCount)
                 {
                     // Integer arithmetic maps the progress onto 66 to 97. For example, 60 of 240
                     // passes gives 66 + 1860 / 240 = 66 + 7 = 73.
-                    pb.Value = 66 + 31 * num3 / num4;
+                    pb.Value = 66 + 31 * listed / passCount;
                     pb.Refresh();
-                    array = GetHeader(cb, ref ls, cData, num2, text, text2, num5, num6);
-                    if (num == 1)
+                    widths = GetHeader(cb, ref ls, cData, fontSize, leftTempTitle, rightTempTitle, leftLogCount, rightLogCount);
+                    if (nthPass == 1)
                     {
-                        getPassData(ref array, ref ls, ref num3, pd, ref pb, forceIncr, num2);
+                        getPassData(ref widths, ref ls, ref listed, pd, ref pb, forceIncr, fontSize);
                     }
                     else
                     {
-                        getPass100Data(ref array, ref ls, ref num3, pd, ref pb, forceIncr, num2);
+                        getPass100Data(ref widths, ref ls, ref listed, pd, ref pb, forceIncr, fontSize);
                     }
-                    float[][] CellProperties = GetDefaultCellProperties(ls.Count, 0.5f, Element.ALIGN_CENTER, Element.ALIGN_MIDDLE, 0f, 1, iTextSharp.text.Font.NORMAL, num2);
+                    float[][] CellProperties = GetDefaultCellProperties(ls.Count, 0.5f, Element.ALIGN_CENTER, Element.ALIGN_MIDDLE, 0f, 1, iTextSharp.text.Font.NORMAL, fontSize);
                     iTextSharp.text.BaseColor[][] CellColors = GetDefaultCellColors(ls.Count, borderColor, new iTextSharp.text.BaseColor(System.Drawing.Color.White), borderColor, borderColor, borderColor, borderColor);
                     // The two track-name header cells each span three columns, so the first header
                     // row is 3 + 3 + 1 = 7 columns wide.
-                    CellProperties[0][(int)CellProp.span] = (float)num7;
-                    CellProperties[1][(int)CellProp.span] = (float)num8;
+                    CellProperties[0][(int)CellProp.span] = leftSpan;
+                    CellProperties[1][(int)CellProp.span] = rightSpan;
                     CellProperties[0][(int)CellProp.bwr] = (CellProperties[1][(int)CellProp.bwr] = 0f);
                     // The "Difference" header keeps black text regardless of the default
                     // foreground.
                     CellColors[2][(int)CellColr.fg] = borderColor;
                     // Bottom borders are removed from every cell except the last row's, so rows
                     // are not separated by lines.
-                    for (int i = 0; i < CellProperties.Length - array.Length; i++)
+                    for (int i = 0; i < CellProperties.Length - widths.Length; i++)
                     {
                         CellProperties[i][(int)CellProp.bwb] = 0f;
                     }
                     // Rows of 7 begin at cell 3, after the first header row's 3 cells. The right
                     // border of the first 6 cells of each row is cleared, so only the table's
                     // outer right edge keeps one.
-                    for (int j = 3; j < CellProperties.Length - 1; j += array.Length)
+                    for (int j = 3; j < CellProperties.Length - 1; j += widths.Length)
                     {
-                        for (int k = 0; k < array.Length - 1; k++)
+                        for (int k = 0; k < widths.Length - 1; k++)
                         {
                             CellProperties[k + j][(int)CellProp.bwr] = 0f;
                         }
                     }
 
-                    float num10;
+                    float tableWidth;
                     // x = -1 centres the table. The top sits 34 points below the page's top edge.
-                    addTable(cb, -1f, cb.PdfDocument.PageSize.Height - 34f, array.Length, ls, CellProperties, CellColors, array, out num10);
-                    num10 = (cb.PdfDocument.PageSize.Width - num10) / 2f;
+                    addTable(cb, -1f, cb.PdfDocument.PageSize.Height - 34f, widths.Length, ls, CellProperties, CellColors, widths, out tableWidth);
+                    tableWidth = (cb.PdfDocument.PageSize.Width - tableWidth) / 2f;
                     cb.Stroke();
                 }
             }
@@ -604,35 +603,34 @@ namespace AlneRel
         private float putNotesTable2(PdfContentByte cb, string notes, float y, float x)
         {
             float fontSz = 14f;
-            float[] array = new float[1];
+            float[] widths = new float[1];
             List<string> list = new List<string>();
             iTextSharp.text.BaseColor borderColor = new iTextSharp.text.BaseColor(System.Drawing.Color.Black);
-            int num = 0;
+            int cell = 0;
             // A notes string holding only white space also counts as empty.
             if (notes.Trim().Length < 1)
             {
                 return 0f;
             }
-            string[] array2 = notes.Split(new char[]
+            string[] lines = notes.Split(new char[]
             {
                 '\n'
             });
             list.Add("NOTES:");
-            array[0] = gWidth(fontSz, 0f, list[num++]);
-            if (array2.Length != 0)
+            widths[0] = gWidth(fontSz, 0f, list[cell++]);
+            if (lines.Length != 0)
             {
-                string[] array3 = array2;
-                for (int i = 0; i < array3.Length; i++)
+                for (int i = 0; i < lines.Length; i++)
                 {
-                    string s = array3[i];
+                    string s = lines[i];
                     list.Add(s.Trim());
-                    array[0] = gWidth(fontSz, array[0], list[list.Count - 1]);
+                    widths[0] = gWidth(fontSz, widths[0], list[list.Count - 1]);
                 }
             }
             float[][] CellProperties = GetDefaultCellProperties(list.Count, 0f, Element.ALIGN_LEFT, Element.ALIGN_MIDDLE, 0f, 1, iTextSharp.text.Font.NORMAL, fontSz);
             iTextSharp.text.BaseColor[][] CellColors = GetDefaultCellColors(list.Count, borderColor, new iTextSharp.text.BaseColor(System.Drawing.Color.White), borderColor, borderColor, borderColor, borderColor);
             float result;
-            return addTable(cb, x, y, 1, list, CellProperties, CellColors, array, out result);
+            return addTable(cb, x, y, 1, list, CellProperties, CellColors, widths, out result);
         }
 
         /// <summary>
@@ -650,36 +648,35 @@ namespace AlneRel
             float fontSize,
             float[] widths)
         {
-            float num = fontSize;
             List<string> list = new List<string>();
             iTextSharp.text.BaseColor borderColor = new iTextSharp.text.BaseColor(System.Drawing.Color.Black);
-            int num2 = 0;
+            int cell = 0;
             // The criteria table already took its 5 points off the shared label width (see
             // below), so they are given back before the labels here are measured against it.
             widths[0] += 5f;
             list.Add("Evaluation Pass:");
-            widths[0] = gWidth(num, widths[0], list[num2++]);
+            widths[0] = gWidth(fontSize, widths[0], list[cell++]);
             list.Add(data[50]);
-            widths[1] = gWidth(num, widths[1], list[num2++]);
+            widths[1] = gWidth(fontSize, widths[1], list[cell++]);
             list.Add("Average:");
-            widths[0] = gWidth(num, widths[0], list[num2++]);
+            widths[0] = gWidth(fontSize, widths[0], list[cell++]);
             list.Add(data[35]);
-            widths[1] = gWidth(num, widths[1], list[num2++]);
+            widths[1] = gWidth(fontSize, widths[1], list[cell++]);
             list.Add(data[47]);
-            widths[2] = gWidth(num, widths[2], list[num2++]);
+            widths[2] = gWidth(fontSize, widths[2], list[cell++]);
             list.Add("Maximum:");
-            widths[0] = gWidth(num, widths[0], list[num2++]);
+            widths[0] = gWidth(fontSize, widths[0], list[cell++]);
             list.Add(data[36]);
-            widths[1] = gWidth(num, widths[1], list[num2++]);
+            widths[1] = gWidth(fontSize, widths[1], list[cell++]);
             list.Add(data[48]);
-            widths[2] = gWidth(num, widths[2], list[num2++]);
+            widths[2] = gWidth(fontSize, widths[2], list[cell++]);
             list.Add("Middle of Track:");
-            widths[0] = gWidth(num, widths[0], list[num2++]);
+            widths[0] = gWidth(fontSize, widths[0], list[cell++]);
             list.Add(data[37]);
-            widths[1] = gWidth(num, widths[1], list[num2++]);
+            widths[1] = gWidth(fontSize, widths[1], list[cell++]);
             list.Add(data[49]);
-            widths[2] = gWidth(num, widths[2], list[num2++]);
-            float[][] CellProperties = GetDefaultCellProperties(list.Count, 0.5f, Element.ALIGN_CENTER, Element.ALIGN_MIDDLE, 0f, 1, iTextSharp.text.Font.NORMAL, num);
+            widths[2] = gWidth(fontSize, widths[2], list[cell++]);
+            float[][] CellProperties = GetDefaultCellProperties(list.Count, 0.5f, Element.ALIGN_CENTER, Element.ALIGN_MIDDLE, 0f, 1, iTextSharp.text.Font.NORMAL, fontSize);
             iTextSharp.text.BaseColor[][] CellColors;
             if (bw)
             {
@@ -693,28 +690,28 @@ namespace AlneRel
             widths[0] -= 5f;
             CellProperties[1][(int)CellProp.span] = 2f;
             CellColors[0][(int)CellColr.fg] = (CellColors[1][(int)CellColr.fg] = borderColor);
-            num2 = 0;
+            cell = 0;
             // Only the last row keeps its bottom border.
-            while (num2 < list.Count - 3)
+            while (cell < list.Count - 3)
             {
-                CellProperties[num2][(int)CellProp.bwb] = 0f;
-                num2++;
+                CellProperties[cell][(int)CellProp.bwb] = 0f;
+                cell++;
             }
             // Starts at cell 2, the first label cell, because the header row has only 2 cells.
             // Each label row is then 3 cells. A horizontal alignment of 2 is right-aligned.
-            num2 = 2;
-            while (num2 < list.Count)
+            cell = 2;
+            while (cell < list.Count)
             {
-                CellProperties[num2][(int)CellProp.bwr] = (CellProperties[num2 + 1][(int)CellProp.bwr] = 0f);
-                CellProperties[num2][(int)CellProp.ha] = 2f;
-                CellProperties[num2][(int)CellProp.pr] = 4f;
+                CellProperties[cell][(int)CellProp.bwr] = (CellProperties[cell + 1][(int)CellProp.bwr] = 0f);
+                CellProperties[cell][(int)CellProp.ha] = 2f;
+                CellProperties[cell][(int)CellProp.pr] = 4f;
                 if (!bw)
                 {
-                    CellColors[num2][(int)CellColr.fg] = borderColor;
-                    CellColors[num2 + 1][(int)CellColr.bg] = new iTextSharp.text.BaseColor(System.Drawing.Color.Blue);
-                    CellColors[num2 + 2][(int)CellColr.bg] = new iTextSharp.text.BaseColor(System.Drawing.Color.Red);
+                    CellColors[cell][(int)CellColr.fg] = borderColor;
+                    CellColors[cell + 1][(int)CellColr.bg] = new iTextSharp.text.BaseColor(System.Drawing.Color.Blue);
+                    CellColors[cell + 2][(int)CellColr.bg] = new iTextSharp.text.BaseColor(System.Drawing.Color.Red);
                 }
-                num2 += 3;
+                cell += 3;
             }
             return addTable(cb, x, y, 3, list, CellProperties, CellColors, widths, out totalWidth);
         }
@@ -726,51 +723,51 @@ namespace AlneRel
         /// </summary>
         private float putSampleId(PdfContentByte cb, string[] data, float y)
         {
-            float[] array = new float[5];
+            float[] widths = new float[5];
             float fontSz = 14f;
             List<string> list = new List<string>();
             iTextSharp.text.BaseColor borderColor = new iTextSharp.text.BaseColor(System.Drawing.Color.Black);
-            int num = 0;
+            int cell = 0;
             list.Add(" ");
-            array[0] = gWidth(fontSz, 0f, list[num++]);
+            widths[0] = gWidth(fontSz, 0f, list[cell++]);
             list.Add(data[26]);
-            array[1] = gWidth(fontSz, 0f, list[num++]);
+            widths[1] = gWidth(fontSz, 0f, list[cell++]);
             list.Add(data[27]);
-            array[2] = gWidth(fontSz, 0f, list[num++]);
+            widths[2] = gWidth(fontSz, 0f, list[cell++]);
             list.Add(data[38]);
-            array[3] = gWidth(fontSz, 0f, list[num++]);
+            widths[3] = gWidth(fontSz, 0f, list[cell++]);
             list.Add(data[39]);
-            array[4] = gWidth(fontSz, 0f, list[num++]);
+            widths[4] = gWidth(fontSz, 0f, list[cell++]);
             list.Add("Sample Identification:");
-            array[0] = gWidth(fontSz, array[0], list[num++]);
+            widths[0] = gWidth(fontSz, widths[0], list[cell++]);
             list.Add(data[28]);
-            array[1] = gWidth(fontSz, array[1], list[num++]);
+            widths[1] = gWidth(fontSz, widths[1], list[cell++]);
             list.Add(data[31]);
-            array[2] = gWidth(fontSz, array[2], list[num++]);
+            widths[2] = gWidth(fontSz, widths[2], list[cell++]);
             list.Add(data[40]);
-            array[3] = gWidth(fontSz, array[3], list[num++]);
+            widths[3] = gWidth(fontSz, widths[3], list[cell++]);
             list.Add(data[43]);
-            array[4] = gWidth(fontSz, array[4], list[num++]);
+            widths[4] = gWidth(fontSz, widths[4], list[cell++]);
             list.Add("Thickness (mm):");
-            array[0] = gWidth(fontSz, array[0], list[num++]);
+            widths[0] = gWidth(fontSz, widths[0], list[cell++]);
             list.Add(data[29]);
-            array[1] = gWidth(fontSz, array[1], list[num++]);
+            widths[1] = gWidth(fontSz, widths[1], list[cell++]);
             list.Add(data[32]);
-            array[2] = gWidth(fontSz, array[2], list[num++]);
+            widths[2] = gWidth(fontSz, widths[2], list[cell++]);
             list.Add(data[41]);
-            array[3] = gWidth(fontSz, array[3], list[num++]);
+            widths[3] = gWidth(fontSz, widths[3], list[cell++]);
             list.Add(data[44]);
-            array[4] = gWidth(fontSz, array[4], list[num++]);
+            widths[4] = gWidth(fontSz, widths[4], list[cell++]);
             list.Add("Percent Air Voids:");
-            array[0] = gWidth(fontSz, array[0], list[num++]);
+            widths[0] = gWidth(fontSz, widths[0], list[cell++]);
             list.Add(data[30]);
-            array[1] = gWidth(fontSz, array[1], list[num++]);
+            widths[1] = gWidth(fontSz, widths[1], list[cell++]);
             list.Add(data[33]);
-            array[2] = gWidth(fontSz, array[2], list[num++]);
+            widths[2] = gWidth(fontSz, widths[2], list[cell++]);
             list.Add(data[42]);
-            array[3] = gWidth(fontSz, array[3], list[num++]);
+            widths[3] = gWidth(fontSz, widths[3], list[cell++]);
             list.Add(data[45]);
-            array[4] = gWidth(fontSz, array[4], list[num++]);
+            widths[4] = gWidth(fontSz, widths[4], list[cell++]);
             float[][] CellProperties = GetDefaultCellProperties(list.Count, 0.5f, Element.ALIGN_CENTER, Element.ALIGN_MIDDLE, 0f, 1, iTextSharp.text.Font.NORMAL, fontSz);
             iTextSharp.text.BaseColor[][] CellColors;
             if (bw)
@@ -783,32 +780,32 @@ namespace AlneRel
             }
             // Trims the label column by 5 points, which offsets the 4-point right padding set
             // below.
-            array[0] -= 5f;
-            num = 0;
+            widths[0] -= 5f;
+            cell = 0;
             // Only the last row of 5 keeps its bottom border.
-            while (num < list.Count - 5)
+            while (cell < list.Count - 5)
             {
-                CellProperties[num][(int)CellProp.bwb] = 0f;
-                num++;
+                CellProperties[cell][(int)CellProp.bwb] = 0f;
+                cell++;
             }
-            num = 0;
-            while (num < list.Count)
+            cell = 0;
+            while (cell < list.Count)
             {
-                CellProperties[num][(int)CellProp.bwr] = (CellProperties[num + 1][(int)CellProp.bwr] = 0f);
-                CellProperties[num][(int)CellProp.ha] = 2f;
-                CellProperties[num][(int)CellProp.pr] = 4f;
+                CellProperties[cell][(int)CellProp.bwr] = (CellProperties[cell + 1][(int)CellProp.bwr] = 0f);
+                CellProperties[cell][(int)CellProp.ha] = 2f;
+                CellProperties[cell][(int)CellProp.pr] = 4f;
                 if (!bw)
                 {
-                    CellColors[num][(int)CellColr.fg] = borderColor;
-                    CellColors[num][(int)CellColr.bg] = new iTextSharp.text.BaseColor(System.Drawing.Color.LightBlue);
+                    CellColors[cell][(int)CellColr.fg] = borderColor;
+                    CellColors[cell][(int)CellColr.bg] = new iTextSharp.text.BaseColor(System.Drawing.Color.LightBlue);
                     // Columns 3 and 4 get a red fill and columns 1 and 2 keep the blue default, so
                     // each column pair has its own colour.
-                    CellColors[num + 3][(int)CellColr.bg] = (CellColors[num + 4][(int)CellColr.bg] = new iTextSharp.text.BaseColor(System.Drawing.Color.Red));
+                    CellColors[cell + 3][(int)CellColr.bg] = (CellColors[cell + 4][(int)CellColr.bg] = new iTextSharp.text.BaseColor(System.Drawing.Color.Red));
                 }
-                num += 5;
+                cell += 5;
             }
             float result;
-            return addTable(cb, -1f, y, 5, list, CellProperties, CellColors, array, out result);
+            return addTable(cb, -1f, y, 5, list, CellProperties, CellColors, widths, out result);
         }
 
         /// <summary>
@@ -821,30 +818,29 @@ namespace AlneRel
         {
             MemoryStream memoryStream = new MemoryStream();
             Bitmap bitmap = mainForm.GraphData2((int)(cb.PdfDocument.PageSize.Width * 1.5f), (int)(y * 1.5f), pbEnd, fontSize, fitData);
-            new iTextSharp.text.BaseColor(0, 0, 0);
             if (bitmap != null)
             {
                 // The graph is saved through a copy, and the form's bitmap is released as soon as
                 // the copy exists.
-                Bitmap bitmap2 = new Bitmap(bitmap);
+                Bitmap graphCopy = new Bitmap(bitmap);
                 bitmap.Dispose();
-                bitmap2.Save(memoryStream, System.Drawing.Imaging.ImageFormat.Bmp);
+                graphCopy.Save(memoryStream, System.Drawing.Imaging.ImageFormat.Bmp);
                 iTextSharp.text.Image image = iTextSharp.text.Image.GetInstance(memoryStream.ToArray());
                 image.ScaleAbsolute(cb.PdfDocument.PageSize.Width - 20f, y - 10f);
                 image.SetAbsolutePosition(10f, 10f);
                 cb.PdfDocument.Add(image);
-                bitmap2.Dispose();
+                graphCopy.Dispose();
             }
             memoryStream.Close();
             memoryStream.Dispose();
         }
 
         /// <summary>
-        /// Returns num property rows, each of length CellProp.end, indexed by CellProp. Bottom
+        /// Returns count property rows, each of length CellProp.end, indexed by CellProp. Bottom
         /// padding is fixed at 3, top padding at 0.5, and left and right padding both use padding.
         /// </summary>
         private float[][] GetDefaultCellProperties(
-            int num,
+            int count,
             float borderWidth,
             int horizAlign,
             int vertAlign,
@@ -853,10 +849,10 @@ namespace AlneRel
             int style,
             float fontSz)
         {
-            float[][] array = new float[num][];
-            for (int i = 0; i < num; i++)
+            float[][] properties = new float[count][];
+            for (int i = 0; i < count; i++)
             {
-                array[i] = new float[]
+                properties[i] = new float[]
                 {
                     0f,
                     0f,
@@ -872,29 +868,29 @@ namespace AlneRel
                     0f,
                     0f
                 };
-                array[i][(int)CellProp.bwb] = borderWidth;
-                array[i][(int)CellProp.bwl] = borderWidth;
-                array[i][(int)CellProp.bwr] = borderWidth;
-                array[i][(int)CellProp.bwt] = borderWidth;
-                array[i][(int)CellProp.ha] = horizAlign;
-                array[i][(int)CellProp.va] = vertAlign;
-                array[i][(int)CellProp.pb] = 3f;
-                array[i][(int)CellProp.pl] = (array[i][(int)CellProp.pr] = padding);
-                array[i][(int)CellProp.pt] = 0.5f;
-                array[i][(int)CellProp.span] = span;
-                array[i][(int)CellProp.style] = style;
-                array[i][(int)CellProp.fntSz] = fontSz;
+                properties[i][(int)CellProp.bwb] = borderWidth;
+                properties[i][(int)CellProp.bwl] = borderWidth;
+                properties[i][(int)CellProp.bwr] = borderWidth;
+                properties[i][(int)CellProp.bwt] = borderWidth;
+                properties[i][(int)CellProp.ha] = horizAlign;
+                properties[i][(int)CellProp.va] = vertAlign;
+                properties[i][(int)CellProp.pb] = 3f;
+                properties[i][(int)CellProp.pl] = (properties[i][(int)CellProp.pr] = padding);
+                properties[i][(int)CellProp.pt] = 0.5f;
+                properties[i][(int)CellProp.span] = span;
+                properties[i][(int)CellProp.style] = style;
+                properties[i][(int)CellProp.fntSz] = fontSz;
 
             }
-            return array;
+            return properties;
         }
 
         /// <summary>
-        /// Returns num colour rows, each indexed by CellColr. Every cell starts with the same text,
+        /// Returns count colour rows, each indexed by CellColr. Every cell starts with the same text,
         /// fill and border colours.
         /// </summary>
         private iTextSharp.text.BaseColor[][] GetDefaultCellColors(
-            int num,
+            int count,
             iTextSharp.text.BaseColor fg,
             iTextSharp.text.BaseColor bg,
             iTextSharp.text.BaseColor bl,
@@ -902,18 +898,18 @@ namespace AlneRel
             iTextSharp.text.BaseColor bt,
             iTextSharp.text.BaseColor bb)
         {
-            iTextSharp.text.BaseColor[][] array = new iTextSharp.text.BaseColor[num][];
-            for (int i = 0; i < num; i++)
+            iTextSharp.text.BaseColor[][] colors = new iTextSharp.text.BaseColor[count][];
+            for (int i = 0; i < count; i++)
             {
-                array[i] = new iTextSharp.text.BaseColor[(int)CellColr.end];
-                array[i][(int)CellColr.bb] = bb;
-                array[i][(int)CellColr.bl] = bl;
-                array[i][(int)CellColr.br] = br;
-                array[i][(int)CellColr.bt] = bt;
-                array[i][(int)CellColr.fg] = fg;
-                array[i][(int)CellColr.bg] = bg;
+                colors[i] = new iTextSharp.text.BaseColor[(int)CellColr.end];
+                colors[i][(int)CellColr.bb] = bb;
+                colors[i][(int)CellColr.bl] = bl;
+                colors[i][(int)CellColr.br] = br;
+                colors[i][(int)CellColr.bt] = bt;
+                colors[i][(int)CellColr.fg] = fg;
+                colors[i][(int)CellColr.bg] = bg;
             }
-            return array;
+            return colors;
         }
 
         /// <summary>
@@ -921,12 +917,12 @@ namespace AlneRel
         /// </summary>
         private float[] findWidths(string[] strs, float fontSz)
         {
-            float[] array = new float[strs.Length];
+            float[] widths = new float[strs.Length];
             for (int i = 0; i < strs.Length; i++)
             {
-                array[i] = getStrLen(fontSz, strs[i]) + 12f;
+                widths[i] = getStrLen(fontSz, strs[i]) + 12f;
             }
-            return array;
+            return widths;
         }
 
         /// <summary>
@@ -937,9 +933,9 @@ namespace AlneRel
         private string GetValue(string s, string format)
         {
             string result;
-            if (double.TryParse(s, out double num))
+            if (double.TryParse(s, out double value))
             {
-                result = num.ToString(format);
+                result = value.ToString(format);
             }
             else
             {
@@ -981,52 +977,52 @@ namespace AlneRel
             string right,
             bool forceIncrease)
         {
-            float[] array = new float[7];
+            float[] widths = new float[7];
             float fontSz = 9f;
             List<string> list = new List<string>();
             iTextSharp.text.BaseColor borderColor = new iTextSharp.text.BaseColor(System.Drawing.Color.Black);
-            int num = 3;
-            string text = "Rut Depth";
+            int cell = 3;
+            string rutDepthTitle = "Rut Depth";
             list.Add(left);
             list.Add(right);
             list.Add("Difference");
             list.Add("Pass");
-            array[0] = gWidth(fontSz, 0f, list[num++]);
-            list.Add(text);
-            array[1] = gWidth(fontSz, 0f, list[num++]);
+            widths[0] = gWidth(fontSz, 0f, list[cell++]);
+            list.Add(rutDepthTitle);
+            widths[1] = gWidth(fontSz, 0f, list[cell++]);
             list.Add("Temp.");
-            array[2] = gWidth(fontSz, 0f, list[num++]);
+            widths[2] = gWidth(fontSz, 0f, list[cell++]);
             list.Add("Pass");
-            array[3] = gWidth(fontSz, 0f, list[num++]);
-            list.Add(text);
-            array[4] = gWidth(fontSz, 0f, list[num++]);
+            widths[3] = gWidth(fontSz, 0f, list[cell++]);
+            list.Add(rutDepthTitle);
+            widths[4] = gWidth(fontSz, 0f, list[cell++]);
             list.Add("Temp");
-            array[5] = gWidth(fontSz, 0f, list[num++]);
+            widths[5] = gWidth(fontSz, 0f, list[cell++]);
             list.Add("ABS (R-L)");
-            array[6] = gWidth(fontSz, 0f, list[num++]);
-            int num2 = 0;
-            while (num2 < values.Length)
+            widths[6] = gWidth(fontSz, 0f, list[cell++]);
+            int i = 0;
+            while (i < values.Length)
             {
                 // A group whose two pass entries, at offsets 0 and 3, are both a single space ends
                 // the table. Any later groups are ignored.
-                if (values[num2].Equals(" ") && values[num2 + 3].Equals(" "))
+                if (values[i].Equals(" ") && values[i + 3].Equals(" "))
                 {
                     break;
                 }
-                list.Add(values[num2++]);
-                array[0] = gWidth(fontSz, array[0], list[num++]);
-                list.Add(GetValue(values[num2++], "0.00"));
-                array[1] = gWidth(fontSz, array[1], list[num++]);
-                list.Add(GetValue(values[num2++], "0.0"));
-                array[2] = gWidth(fontSz, array[2], list[num++]);
-                list.Add(values[num2++]);
-                array[3] = gWidth(fontSz, array[3], list[num++]);
-                list.Add(GetValue(values[num2++], "0.00"));
-                array[4] = gWidth(fontSz, array[4], list[num++]);
-                list.Add(GetValue(values[num2++], "0.0"));
-                array[5] = gWidth(fontSz, array[5], list[num++]);
-                list.Add(GetValue(values[num2++], "0.00"));
-                array[6] = gWidth(fontSz, array[6], list[num++]);
+                list.Add(values[i++]);
+                widths[0] = gWidth(fontSz, widths[0], list[cell++]);
+                list.Add(GetValue(values[i++], "0.00"));
+                widths[1] = gWidth(fontSz, widths[1], list[cell++]);
+                list.Add(GetValue(values[i++], "0.0"));
+                widths[2] = gWidth(fontSz, widths[2], list[cell++]);
+                list.Add(values[i++]);
+                widths[3] = gWidth(fontSz, widths[3], list[cell++]);
+                list.Add(GetValue(values[i++], "0.00"));
+                widths[4] = gWidth(fontSz, widths[4], list[cell++]);
+                list.Add(GetValue(values[i++], "0.0"));
+                widths[5] = gWidth(fontSz, widths[5], list[cell++]);
+                list.Add(GetValue(values[i++], "0.00"));
+                widths[6] = gWidth(fontSz, widths[6], list[cell++]);
             }
 
             float[][] CellProperties = GetDefaultCellProperties(list.Count, 0.5f, Element.ALIGN_CENTER, Element.ALIGN_MIDDLE, 0f, 1, iTextSharp.text.Font.NORMAL, fontSz);
@@ -1043,12 +1039,12 @@ namespace AlneRel
             // cell above.
             CellProperties[9][(int)CellProp.bwt] = 0f;
             CellColors[2][(int)CellColr.fg] = borderColor;
-            num2 = 0;
+            i = 0;
             // Only the last row of 7 keeps its bottom border.
-            while (num2 < list.Count - 7)
+            while (i < list.Count - 7)
             {
-                CellProperties[num2][(int)CellProp.bwb] = 0f;
-                num2++;
+                CellProperties[i][(int)CellProp.bwb] = 0f;
+                i++;
             }
             CellProperties[0][(int)CellProp.span] = (CellProperties[1][(int)CellProp.span] = 3f);
             CellProperties[0][(int)CellProp.bwr] = (CellProperties[1][(int)CellProp.bwr] = 0f);
@@ -1060,32 +1056,32 @@ namespace AlneRel
             // From cell 3, each row of 7 clears the right border of its first 6 cells. In colour
             // mode, the left-track cells are blue and the difference cell is light blue with black
             // text.
-            num2 = 3;
-            while (num2 < list.Count)
+            i = 3;
+            while (i < list.Count)
             {
-                CellProperties[num2][(int)CellProp.bwr] = (CellProperties[num2 + 1][(int)CellProp.bwr] = (CellProperties[num2 + 2][(int)CellProp.bwr] = (CellProperties[num2 + 3][(int)CellProp.bwr] = (CellProperties[num2 + 4][(int)CellProp.bwr] = (CellProperties[num2 + 5][(int)CellProp.bwr] = 0f)))));
+                CellProperties[i][(int)CellProp.bwr] = (CellProperties[i + 1][(int)CellProp.bwr] = (CellProperties[i + 2][(int)CellProp.bwr] = (CellProperties[i + 3][(int)CellProp.bwr] = (CellProperties[i + 4][(int)CellProp.bwr] = (CellProperties[i + 5][(int)CellProp.bwr] = 0f)))));
                 if (!bw)
                 {
-                    CellColors[num2][(int)CellColr.bg] = (CellColors[num2 + 1][(int)CellColr.bg] = (CellColors[num2 + 2][(int)CellColr.bg] = new iTextSharp.text.BaseColor(System.Drawing.Color.Blue)));
-                    CellColors[num2 + 6][(int)CellColr.bg] = new iTextSharp.text.BaseColor(System.Drawing.Color.LightBlue);
-                    CellColors[num2 + 6][(int)CellColr.fg] = borderColor;
+                    CellColors[i][(int)CellColr.bg] = (CellColors[i + 1][(int)CellColr.bg] = (CellColors[i + 2][(int)CellColr.bg] = new iTextSharp.text.BaseColor(System.Drawing.Color.Blue)));
+                    CellColors[i + 6][(int)CellColr.bg] = new iTextSharp.text.BaseColor(System.Drawing.Color.LightBlue);
+                    CellColors[i + 6][(int)CellColr.fg] = borderColor;
                 }
-                num2 += 7;
+                i += 7;
             }
-            float num3 = 0f;
-            num2 = 0;
-            while (num2 < array.Length)
+            float totalWidth = 0f;
+            i = 0;
+            while (i < widths.Length)
             {
-                num3 += array[num2];
-                num2++;
+                totalWidth += widths[i];
+                i++;
             }
             // When the summed widths would run past the right page edge from x, the widths are
             // dropped. addTable then sizes the table itself and caps it at the space right of x.
-            if (num3 > cb.PdfDocument.PageSize.Width - x)
+            if (totalWidth > cb.PdfDocument.PageSize.Width - x)
             {
-                array = null;
+                widths = null;
             }
-            return addTable(cb, x, y, 7, list, CellProperties, CellColors, array, out num3);
+            return addTable(cb, x, y, 7, list, CellProperties, CellColors, widths, out totalWidth);
         }
 
         /// <summary>
@@ -1098,16 +1094,15 @@ namespace AlneRel
             float fontSz = 9f;
             List<string> list = new List<string>();
             iTextSharp.text.BaseColor borderColor = new iTextSharp.text.BaseColor(System.Drawing.Color.Black);
-            string[] array = notes.Split(new char[]
+            string[] lines = notes.Split(new char[]
             {
                 '\n'
             });
-            if (array.Length != 0)
+            if (lines.Length != 0)
             {
-                string[] array2 = array;
-                for (int i = 0; i < array2.Length; i++)
+                for (int i = 0; i < lines.Length; i++)
                 {
-                    string s = array2[i];
+                    string s = lines[i];
                     list.Add(s.Trim());
                 }
             }
@@ -1138,106 +1133,105 @@ namespace AlneRel
                 0f,
                 0f
             };
-            float num = fontSize;
             List<string> list = new List<string>();
             iTextSharp.text.BaseColor borderColor = new iTextSharp.text.BaseColor(System.Drawing.Color.Black);
-            int num2 = 0;
+            int cell = 0;
             list.Add(" ");
-            widths[0] = gWidth(num, 0f, list[num2++]);
+            widths[0] = gWidth(fontSize, 0f, list[cell++]);
             list.Add(data[0]);
-            widths[1] = gWidth(num, 0f, list[num2++]);
+            widths[1] = gWidth(fontSize, 0f, list[cell++]);
             list.Add(data[1]);
-            widths[2] = gWidth(num, 0f, list[num2++]);
+            widths[2] = gWidth(fontSize, 0f, list[cell++]);
             list.Add("Date Tested:");
-            widths[0] = gWidth(num, widths[0], list[num2++]);
+            widths[0] = gWidth(fontSize, widths[0], list[cell++]);
             list.Add(data[2]);
-            widths[1] = gWidth(num, widths[1], list[num2++]);
+            widths[1] = gWidth(fontSize, widths[1], list[cell++]);
             list.Add(data[3]);
-            widths[2] = gWidth(num, widths[2], list[num2++]);
+            widths[2] = gWidth(fontSize, widths[2], list[cell++]);
             list.Add("Passes Per Minute:");
-            widths[0] = gWidth(num, widths[0], list[num2++]);
+            widths[0] = gWidth(fontSize, widths[0], list[cell++]);
             list.Add(data[4]);
-            widths[1] = gWidth(num, widths[1], list[num2++]);
+            widths[1] = gWidth(fontSize, widths[1], list[cell++]);
             list.Add(data[5]);
-            widths[2] = gWidth(num, widths[2], list[num2++]);
+            widths[2] = gWidth(fontSize, widths[2], list[cell++]);
             list.Add("Water Temperature:");
-            widths[0] = gWidth(num, widths[0], list[num2++]);
+            widths[0] = gWidth(fontSize, widths[0], list[cell++]);
             list.Add(data[6]);
-            widths[1] = gWidth(num, widths[1], list[num2++]);
+            widths[1] = gWidth(fontSize, widths[1], list[cell++]);
             list.Add(data[7]);
-            widths[2] = gWidth(num, widths[2], list[num2++]);
+            widths[2] = gWidth(fontSize, widths[2], list[cell++]);
             list.Add("Wheel Diameter (mm):");
-            widths[0] = gWidth(num, widths[0], list[num2++]);
+            widths[0] = gWidth(fontSize, widths[0], list[cell++]);
             list.Add(wdata[0]);
-            widths[1] = gWidth(num, widths[1], list[num2++]);
+            widths[1] = gWidth(fontSize, widths[1], list[cell++]);
             list.Add(wdata[3]);
-            widths[2] = gWidth(num, widths[2], list[num2++]);
+            widths[2] = gWidth(fontSize, widths[2], list[cell++]);
             list.Add("Wheel Width (mm):");
-            widths[0] = gWidth(num, widths[0], list[num2++]);
+            widths[0] = gWidth(fontSize, widths[0], list[cell++]);
             list.Add(wdata[1]);
-            widths[1] = gWidth(num, widths[1], list[num2++]);
+            widths[1] = gWidth(fontSize, widths[1], list[cell++]);
             list.Add(wdata[4]);
-            widths[2] = gWidth(num, widths[2], list[num2++]);
+            widths[2] = gWidth(fontSize, widths[2], list[cell++]);
             list.Add("Wheel Weight (lbs):");
-            widths[0] = gWidth(num, widths[0], list[num2++]);
+            widths[0] = gWidth(fontSize, widths[0], list[cell++]);
             list.Add(wdata[2]);
-            widths[1] = gWidth(num, widths[1], list[num2++]);
+            widths[1] = gWidth(fontSize, widths[1], list[cell++]);
             list.Add(wdata[5]);
-            widths[2] = gWidth(num, widths[2], list[num2++]);
+            widths[2] = gWidth(fontSize, widths[2], list[cell++]);
             list.Add("Rut Depth Limit (mm):");
-            widths[0] = gWidth(num, widths[0], list[num2++]);
+            widths[0] = gWidth(fontSize, widths[0], list[cell++]);
             list.Add(data[8]);
-            widths[1] = gWidth(num, widths[1], list[num2++]);
+            widths[1] = gWidth(fontSize, widths[1], list[cell++]);
             list.Add(data[9]);
-            widths[2] = gWidth(num, widths[2], list[num2++]);
+            widths[2] = gWidth(fontSize, widths[2], list[cell++]);
             list.Add("Target Passes to Failure:");
-            widths[0] = gWidth(num, widths[0], list[num2++]);
+            widths[0] = gWidth(fontSize, widths[0], list[cell++]);
             list.Add(data[10]);
-            widths[1] = gWidth(num, widths[1], list[num2++]);
+            widths[1] = gWidth(fontSize, widths[1], list[cell++]);
             list.Add(data[11]);
-            widths[2] = gWidth(num, widths[2], list[num2++]);
+            widths[2] = gWidth(fontSize, widths[2], list[cell++]);
             list.Add("Final Rut Depth:");
-            widths[0] = gWidth(num, widths[0], list[num2++]);
+            widths[0] = gWidth(fontSize, widths[0], list[cell++]);
             list.Add(data[12]);
-            widths[1] = gWidth(num, widths[1], list[num2++]);
+            widths[1] = gWidth(fontSize, widths[1], list[cell++]);
             list.Add(data[13]);
-            widths[2] = gWidth(num, widths[2], list[num2++]);
+            widths[2] = gWidth(fontSize, widths[2], list[cell++]);
             list.Add("Total Passes:");
-            widths[0] = gWidth(num, widths[0], list[num2++]);
+            widths[0] = gWidth(fontSize, widths[0], list[cell++]);
             list.Add(data[14]);
-            widths[1] = gWidth(num, widths[1], list[num2++]);
+            widths[1] = gWidth(fontSize, widths[1], list[cell++]);
             list.Add(data[15]);
-            widths[2] = gWidth(num, widths[2], list[num2++]);
+            widths[2] = gWidth(fontSize, widths[2], list[cell++]);
             list.Add("Passes to Failure:");
-            widths[0] = gWidth(num, widths[0], list[num2++]);
+            widths[0] = gWidth(fontSize, widths[0], list[cell++]);
             list.Add(data[16]);
-            widths[1] = gWidth(num, widths[1], list[num2++]);
+            widths[1] = gWidth(fontSize, widths[1], list[cell++]);
             list.Add(data[17]);
-            widths[2] = gWidth(num, widths[2], list[num2++]);
+            widths[2] = gWidth(fontSize, widths[2], list[cell++]);
             list.Add("Rut Depth Pass/Fail:");
-            widths[0] = gWidth(num, widths[0], list[num2++]);
+            widths[0] = gWidth(fontSize, widths[0], list[cell++]);
             list.Add(data[18]);
-            widths[1] = gWidth(num, widths[1], list[num2++]);
+            widths[1] = gWidth(fontSize, widths[1], list[cell++]);
             list.Add(data[19]);
-            widths[2] = gWidth(num, widths[2], list[num2++]);
+            widths[2] = gWidth(fontSize, widths[2], list[cell++]);
             list.Add("Creep Slope:");
-            widths[0] = gWidth(num, widths[0], list[num2++]);
+            widths[0] = gWidth(fontSize, widths[0], list[cell++]);
             list.Add(data[20]);
-            widths[1] = gWidth(num, widths[1], list[num2++]);
+            widths[1] = gWidth(fontSize, widths[1], list[cell++]);
             list.Add(data[21]);
-            widths[2] = gWidth(num, widths[2], list[num2++]);
+            widths[2] = gWidth(fontSize, widths[2], list[cell++]);
             list.Add("Stripping Slope:");
-            widths[0] = gWidth(num, widths[0], list[num2++]);
+            widths[0] = gWidth(fontSize, widths[0], list[cell++]);
             list.Add(data[22]);
-            widths[1] = gWidth(num, widths[1], list[num2++]);
+            widths[1] = gWidth(fontSize, widths[1], list[cell++]);
             list.Add(data[23]);
-            widths[2] = gWidth(num, widths[2], list[num2++]);
+            widths[2] = gWidth(fontSize, widths[2], list[cell++]);
             list.Add("Stripping Inflection Point:");
-            widths[0] = gWidth(num, widths[0], list[num2++]);
+            widths[0] = gWidth(fontSize, widths[0], list[cell++]);
             list.Add(data[24]);
-            widths[1] = gWidth(num, widths[1], list[num2++]);
+            widths[1] = gWidth(fontSize, widths[1], list[cell++]);
             list.Add(data[25]);
-            widths[2] = gWidth(num, widths[2], list[num2++]);
+            widths[2] = gWidth(fontSize, widths[2], list[cell++]);
             float[][] CellProperties = GetDefaultCellProperties(list.Count, 0.5f, Element.ALIGN_CENTER, Element.ALIGN_MIDDLE, 0f, 1, iTextSharp.text.Font.NORMAL, fontSize);
             iTextSharp.text.BaseColor[][] CellColors;
             if (bw)
@@ -1251,29 +1245,29 @@ namespace AlneRel
             // Trims the label column by 5 points, which offsets the 4-point right padding set
             // below.
             widths[0] -= 5f;
-            num2 = 0;
-            while (num2 < list.Count - 3)
+            cell = 0;
+            while (cell < list.Count - 3)
             {
-                CellProperties[num2][(int)CellProp.bwb] = 0f;
-                num2++;
+                CellProperties[cell][(int)CellProp.bwb] = 0f;
+                cell++;
             }
-            num2 = 0;
-            while (num2 < list.Count)
+            cell = 0;
+            while (cell < list.Count)
             {
-                CellProperties[num2][(int)CellProp.bwr] = (CellProperties[num2 + 1][(int)CellProp.bwr] = 0f);
-                CellProperties[num2][(int)CellProp.ha] = 2f;
-                CellProperties[num2][(int)CellProp.pr] = 4f;
+                CellProperties[cell][(int)CellProp.bwr] = (CellProperties[cell + 1][(int)CellProp.bwr] = 0f);
+                CellProperties[cell][(int)CellProp.ha] = 2f;
+                CellProperties[cell][(int)CellProp.pr] = 4f;
                 if (!bw)
                 {
-                    CellColors[num2][(int)CellColr.fg] = borderColor;
+                    CellColors[cell][(int)CellColr.fg] = borderColor;
                     // In colour mode, the value cells take white text on a blue (left) or red
                     // (right) fill, as in the evaluation table.
-                    CellColors[num2 + 1][(int)CellColr.fg] = new iTextSharp.text.BaseColor(System.Drawing.Color.White);
-                    CellColors[num2 + 2][(int)CellColr.fg] = new iTextSharp.text.BaseColor(System.Drawing.Color.White);
-                    CellColors[num2 + 1][(int)CellColr.bg] = new iTextSharp.text.BaseColor(System.Drawing.Color.Blue);
-                    CellColors[num2 + 2][(int)CellColr.bg] = new iTextSharp.text.BaseColor(System.Drawing.Color.Red);
+                    CellColors[cell + 1][(int)CellColr.fg] = new iTextSharp.text.BaseColor(System.Drawing.Color.White);
+                    CellColors[cell + 2][(int)CellColr.fg] = new iTextSharp.text.BaseColor(System.Drawing.Color.White);
+                    CellColors[cell + 1][(int)CellColr.bg] = new iTextSharp.text.BaseColor(System.Drawing.Color.Blue);
+                    CellColors[cell + 2][(int)CellColr.bg] = new iTextSharp.text.BaseColor(System.Drawing.Color.Red);
                 }
-                num2 += 3;
+                cell += 3;
             }
             return addTable(cb, x, y, 3, list, CellProperties, CellColors, widths, out totalWidth);
         }
@@ -1299,12 +1293,12 @@ namespace AlneRel
             if (widths != null)
             {
                 pdfPTable.SetWidths(widths);
-                float num = 0f;
-                foreach (float num2 in widths)
+                float total = 0f;
+                foreach (float width in widths)
                 {
-                    num += num2;
+                    total += width;
                 }
-                pdfPTable.TotalWidth = num;
+                pdfPTable.TotalWidth = total;
             }
             else
             {
@@ -1336,8 +1330,8 @@ namespace AlneRel
             float[] widths;
             // The 0.1 is added because the loop subtracts it before the first try, so the first
             // attempt uses exactly WantedFontSize.
-            float num = WantedFontSize + 0.1f;
-            float num3;
+            float fontSize = WantedFontSize + 0.1f;
+            float tableWidth;
             float[][] CellProperties;
            
             List<string> list = new List<string>();
@@ -1355,8 +1349,8 @@ namespace AlneRel
             float result;
             do
             {
-                num -= 0.1f;
-                CellProperties = GetDefaultCellProperties(8, 0f, Element.ALIGN_LEFT, Element.ALIGN_MIDDLE, 0f, 1, iTextSharp.text.Font.UNDERLINE, num);
+                fontSize -= 0.1f;
+                CellProperties = GetDefaultCellProperties(8, 0f, Element.ALIGN_LEFT, Element.ALIGN_MIDDLE, 0f, 1, iTextSharp.text.Font.UNDERLINE, fontSize);
                 CellColors = GetDefaultCellColors(8, borderColor, new iTextSharp.text.BaseColor(System.Drawing.Color.White), borderColor, borderColor, borderColor, borderColor);
                 // A style of 1 is bold, and a horizontal alignment of 2 is right-aligned.
                 CellProperties[0][(int)CellProp.style] = 1f;
@@ -1371,16 +1365,16 @@ namespace AlneRel
                 CellProperties[6][(int)CellProp.style] = 1f;
                 CellProperties[6][(int)CellProp.ha] = 2f;
                 CellProperties[6][(int)CellProp.pr] = 5f;
-                widths = findWidths(list.ToArray(), num);
+                widths = findWidths(list.ToArray(), fontSize);
                 // Even indexes are the label columns. Each is narrowed by 5 points, matching its
                 // 5-point right padding.
                 for (int i = 0; i < widths.Length; i += 2)
                 {
                     widths[i] -= 5f;
                 }
-                num3 = getTableWidth(8, list, CellProperties, CellColors, widths);
+                tableWidth = getTableWidth(8, list, CellProperties, CellColors, widths);
             }
-            while (num3 > cb.PdfDocument.PageSize.Width);
+            while (tableWidth > cb.PdfDocument.PageSize.Width);
             return addTable(cb, -1f, y, 8, list, CellProperties, CellColors, widths, out result);
         }
 
@@ -1391,9 +1385,9 @@ namespace AlneRel
         /// </summary>
         private float putProjTable2(PdfContentByte cb, string[] userData, float y, float WantedFontSize)
         {
-            float[] array = new float[4];
-            float num = WantedFontSize + 0.1f;
-            float num3;
+            float[] widths = new float[4];
+            float fontSize = WantedFontSize + 0.1f;
+            float tableWidth;
             float[][] CellProperties;
             List<string> list = new List<string>();
             iTextSharp.text.BaseColor[][] CellColors;
@@ -1409,16 +1403,16 @@ namespace AlneRel
             float result;
             do
             {
-                num -= 0.1f;
-                array[0] = gWidth(num, 0f, list[0]);
-                array[0] = gWidth(num, array[0], list[4]);
-                array[1] = gWidth(num, 0f, list[1]);
-                array[1] = gWidth(num, array[1], list[5]);
-                array[2] = gWidth(num, 0f, list[2]);
-                array[2] = gWidth(num, array[2], list[6]);
-                array[3] = gWidth(num, 0f, list[3]);
-                array[3] = gWidth(num, array[3], list[7]);
-                CellProperties = GetDefaultCellProperties(8, 0f, Element.ALIGN_LEFT, Element.ALIGN_MIDDLE, 0f, 1, iTextSharp.text.Font.UNDERLINE, num);
+                fontSize -= 0.1f;
+                widths[0] = gWidth(fontSize, 0f, list[0]);
+                widths[0] = gWidth(fontSize, widths[0], list[4]);
+                widths[1] = gWidth(fontSize, 0f, list[1]);
+                widths[1] = gWidth(fontSize, widths[1], list[5]);
+                widths[2] = gWidth(fontSize, 0f, list[2]);
+                widths[2] = gWidth(fontSize, widths[2], list[6]);
+                widths[3] = gWidth(fontSize, 0f, list[3]);
+                widths[3] = gWidth(fontSize, widths[3], list[7]);
+                CellProperties = GetDefaultCellProperties(8, 0f, Element.ALIGN_LEFT, Element.ALIGN_MIDDLE, 0f, 1, iTextSharp.text.Font.UNDERLINE, fontSize);
                 CellColors = GetDefaultCellColors(8, borderColor, new iTextSharp.text.BaseColor(System.Drawing.Color.White), borderColor, borderColor, borderColor, borderColor);
                 CellProperties[0][(int)CellProp.style] = 1f;
                 CellProperties[0][(int)CellProp.ha] = 2f;
@@ -1432,14 +1426,14 @@ namespace AlneRel
                 CellProperties[6][(int)CellProp.style] = 1f;
                 CellProperties[6][(int)CellProp.ha] = 2f;
                 CellProperties[6][(int)CellProp.pr] = 5f;
-                for (int i = 0; i < array.Length; i += 2)
+                for (int i = 0; i < widths.Length; i += 2)
                 {
-                    array[i] -= 5f;
+                    widths[i] -= 5f;
                 }
-                num3 = getTableWidth(4, list, CellProperties, CellColors, array);
+                tableWidth = getTableWidth(4, list, CellProperties, CellColors, widths);
             }
-            while (num3 > cb.PdfDocument.PageSize.Width);
-            return addTable(cb, -1f, y, 4, list, CellProperties, CellColors, array, out result);
+            while (tableWidth > cb.PdfDocument.PageSize.Width);
+            return addTable(cb, -1f, y, 4, list, CellProperties, CellColors, widths, out result);
         }
 
         private void SetSimpleColumn(PdfContentByte cb, System.Drawing.PointF[] pf, Phrase p)
@@ -1458,7 +1452,6 @@ namespace AlneRel
         private float getStrLen(float fontSize, string s)
         {
             if (s == null || s.Length < 1) { s = " "; }
-            iTextSharp.text.BaseColor black = new iTextSharp.text.BaseColor(0, 0, 0);
             Phrase phrase = new Phrase(s, FontFactory.GetFont("C:\\WINDOWS\\Fonts\\micross.ttf", fontSize, 0, iTextSharp.text.BaseColor.Black));
             return phrase.Chunks[0].GetWidthPoint();
         }
@@ -1547,18 +1540,17 @@ namespace AlneRel
             float[] widths,
             out float totalWidth)
         {
-            ColumnText columnText = new ColumnText(cb);
             float maxLen = getMaxLen(ls, CellProperties);
             PdfPTable pdfPTable = new PdfPTable(numCol);
             if (widths != null)
             {
                 pdfPTable.SetWidths(widths);
-                float num = 0f;
-                foreach (float num2 in widths)
+                float total = 0f;
+                foreach (float width in widths)
                 {
-                    num += num2;
+                    total += width;
                 }
-                pdfPTable.TotalWidth = num;
+                pdfPTable.TotalWidth = total;
             }
             else
             {
@@ -1616,7 +1608,6 @@ namespace AlneRel
             float[] widths,
             float totalWidth)
         {
-            ColumnText columnText = new ColumnText(cb);
             getMaxLen(ls, CellProperties);
             PdfPTable pdfPTable = new PdfPTable(numCol);
             pdfPTable.TotalWidth = totalWidth;
@@ -1645,7 +1636,6 @@ namespace AlneRel
             MemoryStream memoryStream = new MemoryStream();
             Bitmap bitmap = null;
 
-            iTextSharp.text.BaseColor baseColor = new iTextSharp.text.BaseColor(0, 0, 0);
             if (File.Exists(path))
             {
                 // The bitmap is copied out of the image, which needs its stream for as long as it
@@ -1659,13 +1649,12 @@ namespace AlneRel
             }
             if (bitmap != null)
             {
-                new MemoryStream();
-                Bitmap bitmap2 = ResizeImage(bitmap, (int)cb.PdfDocument.PageSize.Width, 80);
-                bitmap2.Save(memoryStream, System.Drawing.Imaging.ImageFormat.Jpeg);
+                Bitmap resized = ResizeImage(bitmap, (int)cb.PdfDocument.PageSize.Width, 80);
+                resized.Save(memoryStream, System.Drawing.Imaging.ImageFormat.Jpeg);
                 iTextSharp.text.Image image = iTextSharp.text.Image.GetInstance(memoryStream.ToArray());
                 image.SetAbsolutePosition(0f, y);
                 cb.PdfDocument.Add(image);
-                bitmap2.Dispose();
+                resized.Dispose();
                 bitmap.Dispose();
             }
         }
@@ -1684,16 +1673,16 @@ namespace AlneRel
             float offset,
             int style)
         {
-            PointF[] array = new PointF[3];
+            PointF[] points = new PointF[3];
             if (txt.Length < 1)
             {
                 txt = " ";
             }
             Phrase phrase = new Phrase(txt, FontFactory.GetFont("C:\\WINDOWS\\Fonts\\micross.ttf", fontSize, style, bc));
-            array[0] = new PointF((cb.PdfDocument.PageSize.Width - phrase.Chunks[0].GetWidthPoint()) / 2f + offset, lly);
-            array[1] = new PointF(cb.PdfDocument.PageSize.Width, array[0].X + 1f);
-            array[2] = new PointF(0f, 0f);
-            SetSimpleColumn(cb, array, phrase);
+            points[0] = new PointF((cb.PdfDocument.PageSize.Width - phrase.Chunks[0].GetWidthPoint()) / 2f + offset, lly);
+            points[1] = new PointF(cb.PdfDocument.PageSize.Width, points[0].X + 1f);
+            points[2] = new PointF(0f, 0f);
+            SetSimpleColumn(cb, points, phrase);
         }
 
         /// <summary>
@@ -1710,16 +1699,16 @@ namespace AlneRel
             float offset,
             int style)
         {
-            PointF[] array = new PointF[3];
+            PointF[] points = new PointF[3];
             if (txt.Length < 1)
             {
                 txt = " ";
             }
             Phrase phrase = new Phrase(txt, FontFactory.GetFont("C:\\WINDOWS\\Fonts\\micross.ttf", fontSize, style, bc));
-            array[0] = new PointF(llx + offset, lly);
-            array[1] = new PointF(llx + offset + phrase.Chunks[0].GetWidthPoint() * 2f, array[0].Y + 1f);
-            array[2] = new PointF(0f, 0f);
-            SetSimpleColumn(cb, array, phrase);
+            points[0] = new PointF(llx + offset, lly);
+            points[1] = new PointF(llx + offset + phrase.Chunks[0].GetWidthPoint() * 2f, points[0].Y + 1f);
+            points[2] = new PointF(0f, 0f);
+            SetSimpleColumn(cb, points, phrase);
         }
 
         /// <summary>
