@@ -120,395 +120,395 @@ namespace AlneRel
             // Switches to the first tab before the report is built, so its controls are the ones
             // shown while the PDF is generated.
             tabControl1.SelectedTab = tabPage1;
-            CreatePdf mypdf = new CreatePdf(this, true);
+            CreatePdf pdf = new CreatePdf(this, true);
 
-            string[] s1 = new string[4];
+            string[] userData = new string[4];
 
             // Fixed slot layout read by getPdf: 0-1 wheel labels, 2-7 date/PPM/water temp pairs,
             // 8-25 left/right result pairs, 26-37 left samples, 38-49 right samples, 50 spec.
             // Changing an index here means changing getPdf too.
-            string[] s2 = new string[51];
+            string[] cData = new string[51];
             // Wheel settings: 0-2 left diameter, width, weight; 3-5 right. Slots for hidden boxes
             // stay null, not " ".
-            string[] s0 = new string[6];
+            string[] wData = new string[6];
             progressBar1.Visible = true;
             progressBar1.BringToFront();
             progressBar1.Value = 0;
             progressBar1.Refresh();
 
             fillInReport(23);
-            s1[0] = txBxProjName.Text;
-            s1[1] = txBxTechnician.Text;
-            s1[2] = txBxMix.Text;
-            s1[3] = txBxDateSamp.Text;
+            userData[0] = txBxProjName.Text;
+            userData[1] = txBxTechnician.Text;
+            userData[2] = txBxMix.Text;
+            userData[3] = txBxDateSamp.Text;
             // Every slot starts as a single space, so hidden fields print blank rather than null.
-            for (int i = 0; i < s2.Length; i++)
+            for (int i = 0; i < cData.Length; i++)
             {
-                s2[i] = " ";
+                cData[i] = " ";
             }
             if (lblLeft.Visible)
             {
-                s2[0] = lblLeft.Text;
+                cData[0] = lblLeft.Text;
             }
             else
             {
-                s2[0] = "N / A";
+                cData[0] = "N / A";
             }
             if (lblRight.Visible)
             {
-                s2[1] = lblRight.Text;
+                cData[1] = lblRight.Text;
             }
             else
             {
-                s2[1] = "N / A";
+                cData[1] = "N / A";
             }
 
             // The date label is split on single spaces. With more than 6 tokens both wheels are
             // present and tokens 2 and 5 are the two dates. With fewer, token 2 goes to whichever
             // wheel is shown.
-            string[] s3 = lblDateTested.Text.Split(' ');
-            if (s3.Length > 6)
+            string[] tokens = lblDateTested.Text.Split(' ');
+            if (tokens.Length > 6)
             {
                 if (lblLeft.Visible)
                 {
-                    s2[2] = s3[2];
-                    s2[3] = s3[5];
+                    cData[2] = tokens[2];
+                    cData[3] = tokens[5];
                 }
                 else
                 {
-                    s2[3] = s3[2];
-                    s2[2] = s3[5];
+                    cData[3] = tokens[2];
+                    cData[2] = tokens[5];
                 }
             }
-            else if (s3.Length > 2)
+            else if (tokens.Length > 2)
             {
                 if (lblLeft.Visible)
                 {
-                    s2[2] = s3[2];
+                    cData[2] = tokens[2];
                 }
                 else
                 {
-                    s2[3] = s3[2];
+                    cData[3] = tokens[2];
                 }
             }
 
             // Same token scheme for PPM: tokens 4 and 7 when both wheels are listed (more than 8
             // tokens), else token 4 alone.
-            s3 = lblPPM.Text.Split(' ');
-            if (s3.Length > 8)
+            tokens = lblPPM.Text.Split(' ');
+            if (tokens.Length > 8)
             {
                 if (lblLeft.Visible)
                 {
-                    s2[4] = s3[4];
-                    s2[5] = s3[7];
+                    cData[4] = tokens[4];
+                    cData[5] = tokens[7];
                 }
                 else
                 {
-                    s2[4] = s3[7];
-                    s2[5] = s3[4];
+                    cData[4] = tokens[7];
+                    cData[5] = tokens[4];
                 }
             }
-            else if (s3.Length > 4)
+            else if (tokens.Length > 4)
             {
                 if (lblLeft.Visible)
                 {
-                    s2[4] = s3[4];
+                    cData[4] = tokens[4];
                 }
                 else
                 {
-                    s2[5] = s3[4];
+                    cData[5] = tokens[4];
                 }
             }
 
             // Each water temperature is two tokens, value then unit, so tokens 2+3 and 6+7 are
             // joined back with a space.
-            s3 = lblWaterTemp.Text.Split(' ');
-            if (s3.Length > 8)
+            tokens = lblWaterTemp.Text.Split(' ');
+            if (tokens.Length > 8)
             {
                 if (lblLeft.Visible)
                 {
-                    s2[6] = s3[2] + " " + s3[3];
-                    s2[7] = s3[6] + " " + s3[7];
+                    cData[6] = tokens[2] + " " + tokens[3];
+                    cData[7] = tokens[6] + " " + tokens[7];
                 }
                 else
                 {
-                    s2[6] = s3[6] + " " + s3[7];
-                    s2[7] = s3[2] + " " + s3[3];
+                    cData[6] = tokens[6] + " " + tokens[7];
+                    cData[7] = tokens[2] + " " + tokens[3];
                 }
             }
-            else if (s3.Length > 3)
+            else if (tokens.Length > 3)
             {
                 if (lblLeft.Visible)
                 {
-                    s2[6] = s3[2] + " " + s3[3];
+                    cData[6] = tokens[2] + " " + tokens[3];
                 }
                 else
                 {
-                    s2[7] = s3[2] + " " + s3[3];
+                    cData[7] = tokens[2] + " " + tokens[3];
                 }
             }
 
             if (txBxRutLimitL.Visible)
             {
-                s2[8] = txBxRutLimitL.Text;
+                cData[8] = txBxRutLimitL.Text;
             }
             if (txBxRutLimitR.Visible)
             {
-                s2[9] = txBxRutLimitR.Text;
+                cData[9] = txBxRutLimitR.Text;
             }
 
             if (txBxWheelDiamL.Visible)
             {
-                s0[0] = txBxWheelDiamL.Text;
+                wData[0] = txBxWheelDiamL.Text;
             }
             if (txBxWheelWidthL.Visible)
             {
-                s0[1] = txBxWheelWidthL.Text;
+                wData[1] = txBxWheelWidthL.Text;
             }
             if (txBxWheelWeightL.Visible)
             {
-                s0[2] = txBxWheelWeightL.Text;
+                wData[2] = txBxWheelWeightL.Text;
             }
 
             if (txBxWheelDiamR.Visible)
             {
-                s0[3] = txBxWheelDiamR.Text;
+                wData[3] = txBxWheelDiamR.Text;
             }
             if (txBxWheelWidthR.Visible)
             {
-                s0[4] = txBxWheelWidthR.Text;
+                wData[4] = txBxWheelWidthR.Text;
             }
             if (txBxWheelWeightR.Visible)
             {
-                s0[5] = txBxWheelWeightR.Text;
+                wData[5] = txBxWheelWeightR.Text;
             }
 
             if (txBxLeftTarget.Visible)
             {
-                s2[10] = txBxLeftTarget.Text;
+                cData[10] = txBxLeftTarget.Text;
             }
             if (txBxRightTarget.Visible)
             {
-                s2[11] = txBxRightTarget.Text;
+                cData[11] = txBxRightTarget.Text;
             }
 
             if (txBxFinRutL.Visible)
             {
-                s2[12] = txBxFinRutL.Text;
+                cData[12] = txBxFinRutL.Text;
             }
             if (txBxFinRutR.Visible)
             {
-                s2[13] = txBxFinRutR.Text;
+                cData[13] = txBxFinRutR.Text;
             }
             if (txBxTotPassesL.Visible)
             {
-                s2[14] = txBxTotPassesL.Text;
+                cData[14] = txBxTotPassesL.Text;
             }
             if (txBxTotPassesR.Visible)
             {
-                s2[15] = txBxTotPassesR.Text;
+                cData[15] = txBxTotPassesR.Text;
             }
 
             if (txBxPassesToFailL.Visible)
             {
-                s2[16] = txBxPassesToFailL.Text;
+                cData[16] = txBxPassesToFailL.Text;
             }
             if (txBxPassesToFailR.Visible)
             {
-                s2[17] = txBxPassesToFailR.Text;
+                cData[17] = txBxPassesToFailR.Text;
             }
 
             if (txBxRutDepthPfL.Visible)
             {
-                s2[18] = txBxRutDepthPfL.Text;
+                cData[18] = txBxRutDepthPfL.Text;
             }
             if (txBxRutDepthPfR.Visible)
             {
-                s2[19] = txBxRutDepthPfR.Text;
+                cData[19] = txBxRutDepthPfR.Text;
             }
 
             if (txBxCreapyL.Visible)
             {
-                s2[20] = txBxCreapyL.Text;
+                cData[20] = txBxCreapyL.Text;
             }
             if (txBxCreapyR.Visible)
             {
-                s2[21] = txBxCreapyR.Text;
+                cData[21] = txBxCreapyR.Text;
             }
 
             if (txBxStrSlopeL.Visible)
             {
-                s2[22] = txBxStrSlopeL.Text;
+                cData[22] = txBxStrSlopeL.Text;
             }
             if (txBxStrSlopeR.Visible)
             {
-                s2[23] = txBxStrSlopeR.Text;
+                cData[23] = txBxStrSlopeR.Text;
             }
 
             if (txBxStripInfPtL.Visible)
             {
-                s2[24] = txBxStripInfPtL.Text;
+                cData[24] = txBxStripInfPtL.Text;
             }
             if (txBxStripInfPtR.Visible)
             {
-                s2[25] = txBxStripInfPtR.Text;
+                cData[25] = txBxStripInfPtR.Text;
             }
 
             // The front label's visibility decides whether the whole left sample block is copied.
             // When it is hidden, only the two labels become "N / A" and the rest stay blank.
             if (lblLeftFront.Visible)
             {
-                s2[26] = lblLeftFront.Text;
-                s2[27] = lblLeftBack.Text;
-                s2[28] = txBxSampIdLf.Text;
-                s2[29] = txBxThicknessLf.Text;
-                s2[30] = txBxAirVoidLf.Text;
-                s2[31] = txBxSampIdLb.Text;
-                s2[32] = txBxThicknessLb.Text;
-                s2[33] = txBxAirVoidLb.Text;
-                s2[34] = lblFileNameL.Text;
-                s2[35] = txBxAvgL.Text;
-                s2[36] = txBxMaxL.Text;
-                s2[37] = txBxMidL.Text;
+                cData[26] = lblLeftFront.Text;
+                cData[27] = lblLeftBack.Text;
+                cData[28] = txBxSampIdLf.Text;
+                cData[29] = txBxThicknessLf.Text;
+                cData[30] = txBxAirVoidLf.Text;
+                cData[31] = txBxSampIdLb.Text;
+                cData[32] = txBxThicknessLb.Text;
+                cData[33] = txBxAirVoidLb.Text;
+                cData[34] = lblFileNameL.Text;
+                cData[35] = txBxAvgL.Text;
+                cData[36] = txBxMaxL.Text;
+                cData[37] = txBxMidL.Text;
             }
             else
             {
-                s2[26] = "N / A";
-                s2[27] = "N / A";
+                cData[26] = "N / A";
+                cData[27] = "N / A";
             }
 
             if (lblRightFront.Visible)
             {
-                s2[38] = lblRightFront.Text;
-                s2[39] = lblRightBack.Text;
-                s2[40] = txBxSampIdRf.Text;
-                s2[41] = txBxThicknessRf.Text;
-                s2[42] = txBxAirVoidRf.Text;
-                s2[43] = txBxSampIdRb.Text;
-                s2[44] = txBxThicknessRb.Text;
-                s2[45] = txBxAirVoidRb.Text;
-                s2[46] = lblFileNameR.Text;
-                s2[47] = txBxAvgR.Text;
-                s2[48] = txBxMaxR.Text;
-                s2[49] = txBxMidR.Text;
+                cData[38] = lblRightFront.Text;
+                cData[39] = lblRightBack.Text;
+                cData[40] = txBxSampIdRf.Text;
+                cData[41] = txBxThicknessRf.Text;
+                cData[42] = txBxAirVoidRf.Text;
+                cData[43] = txBxSampIdRb.Text;
+                cData[44] = txBxThicknessRb.Text;
+                cData[45] = txBxAirVoidRb.Text;
+                cData[46] = lblFileNameR.Text;
+                cData[47] = txBxAvgR.Text;
+                cData[48] = txBxMaxR.Text;
+                cData[49] = txBxMidR.Text;
             }
             else
             {
-                s2[38] = "N / A";
-                s2[39] = "N / A";
+                cData[38] = "N / A";
+                cData[39] = "N / A";
             }
 
-            s2[50] = txBxSpec.Text;
+            cData[50] = txBxSpec.Text;
 
             // Flattens the grid into a row-major list with exactly 7 cells per row: left passes,
             // left depth, left temp, right passes, right depth, right temp, diff. getPdf relies on
             // that stride, so every branch adds exactly one entry.
-            List<string> s4 = new List<string>();
+            List<string> values = new List<string>();
 
             for (int r = 0; r < dataGridView4.Rows.Count; r++)
             {
                 if (dataGridView4.Columns["d4lp"].Visible)
                 {
-                    s4.Add(getValue(r, "d4lp"));
+                    values.Add(getValue(r, "d4lp"));
                 }
                 else
                 {
-                    s4.Add(" ");
+                    values.Add(" ");
                 }
 
                 // The depth cell uses the rd column if it is visible and falls back to the ird
                 // column. Only one of the two is ever written per row.
                 if (dataGridView4.Columns["d4lrd"].Visible)
                 {
-                    s4.Add(getValue(r, "d4lrd"));
+                    values.Add(getValue(r, "d4lrd"));
                 }
                 else if (dataGridView4.Columns["d4lird"].Visible)
                 {
-                    s4.Add(getValue(r, "d4lird"));
+                    values.Add(getValue(r, "d4lird"));
                 }
                 else
                 {
-                    s4.Add(" ");
+                    values.Add(" ");
                 }
 
                 if (dataGridView4.Columns["d4lt"].Visible)
                 {
-                    s4.Add(getValue(r, "d4lt"));
+                    values.Add(getValue(r, "d4lt"));
                 }
                 else
                 {
-                    s4.Add(" ");
+                    values.Add(" ");
                 }
 
                 if (dataGridView4.Columns["d4rp"].Visible)
                 {
-                    s4.Add(getValue(r, "d4rp"));
+                    values.Add(getValue(r, "d4rp"));
                 }
                 else
                 {
-                    s4.Add(" ");
+                    values.Add(" ");
                 }
 
                 if (dataGridView4.Columns["d4rrd"].Visible)
                 {
-                    s4.Add(getValue(r, "d4rrd"));
+                    values.Add(getValue(r, "d4rrd"));
                 }
                 else if (dataGridView4.Columns["d4rird"].Visible)
                 {
-                    s4.Add(getValue(r, "d4rird"));
+                    values.Add(getValue(r, "d4rird"));
                 }
                 else
                 {
-                    s4.Add(" ");
+                    values.Add(" ");
                 }
 
                 if (dataGridView4.Columns["d4rt"].Visible)
                 {
-                    s4.Add(getValue(r, "d4rt"));
+                    values.Add(getValue(r, "d4rt"));
                 }
                 else
                 {
-                    s4.Add(" ");
+                    values.Add(" ");
                 }
 
                 if (dataGridView4.Columns["d4dif"].Visible)
                 {
-                    s4.Add(getValue(r, "d4dif"));
+                    values.Add(getValue(r, "d4dif"));
                 }
                 else
                 {
-                    s4.Add(" ");
+                    values.Add(" ");
                 }
             }
-            int i2 = GetComboBoxValue();
+            int nthPass = GetComboBoxValue();
             // "None" is replaced by a run of spaces, so the report shows a blank field rather than
             // the word.
-            string s = lblAASH.Text;
-            if (s.Equals("None"))
+            string spec = lblAASH.Text;
+            if (spec.Equals("None"))
             {
-                s = "            ";
+                spec = "            ";
             }
-            byte[] yy = mypdf.getPdf(s1, s2, s0, TxBxCustNotes.Text, s4.ToArray(), pd, ref progressBar1, i2, ckBxForceIncreasingData.Checked, CkBxFitData.Checked, s, JustFirstPage);
+            byte[] pdfBytes = pdf.getPdf(userData, cData, wData, TxBxCustNotes.Text, values.ToArray(), pd, ref progressBar1, nthPass, ckBxForceIncreasingData.Checked, CkBxFitData.Checked, spec, JustFirstPage);
             saveFileDialog1.DefaultExt = ".pdf";
             saveFileDialog1.Filter = "PDF Files (*.pdf)|*.pdf";
             // The default file name comes from the left file label. A label of 3 characters or
             // fewer counts as empty, and the right label is used instead. The part after the first
             // ':' is upper-cased, and "LEFT" and ".TXT" are stripped. Example: "File: Mix12
             // LEFT.txt" becomes " MIX12 .pdf". A double space is reduced once.
-            string ayy = s2[34];
-            if (ayy.Length < 4)
+            string fileName = cData[34];
+            if (fileName.Length < 4)
             {
-                ayy = s2[46];
+                fileName = cData[46];
             }
-            if (ayy.Length > 4)
+            if (fileName.Length > 4)
             {
-                string[] strArrayayy = ayy.Split(':');
-                if (strArrayayy.Length > 1)
+                string[] parts = fileName.Split(':');
+                if (parts.Length > 1)
                 {
-                    ayy = strArrayayy[1].ToUpper().Replace("LEFT", "");
-                    ayy = ayy.Replace("LEFT", "");
-                    ayy = ayy.Replace(".TXT", "");
-                    saveFileDialog1.FileName = ayy.Replace("  ", " ") + ".pdf";
+                    fileName = parts[1].ToUpper().Replace("LEFT", "");
+                    fileName = fileName.Replace("LEFT", "");
+                    fileName = fileName.Replace(".TXT", "");
+                    saveFileDialog1.FileName = fileName.Replace("  ", " ") + ".pdf";
                 }
                 else
                 {
@@ -525,7 +525,7 @@ namespace AlneRel
                 {
                     // Any failure to write, such as the file being locked by a viewer, shows one
                     // message. The bytes are then lost, and the user must save again.
-                    File.WriteAllBytes(saveFileDialog1.FileName, yy);
+                    File.WriteAllBytes(saveFileDialog1.FileName, pdfBytes);
                     try
                     {
                         // Opening the saved PDF is best effort. If no viewer is registered, the
