@@ -107,12 +107,12 @@ namespace AlneRel
             pnlPrnt.BackColor = Color.FromArgb(35, 64, 142);
             lblSmarTrac = Put(pnlPrnt, new Label(), 10, 8, 280, 30, "HWT-Report");
             lblSmarTrac.Font = new Font("Arial", 16F, FontStyle.Bold);
-            lblAASH = Put(pnlPrnt, new ComboBox(), 290, 10, 170, 24);
-            lblAASH.DropDownStyle = ComboBoxStyle.DropDownList;
-            lblAASH.BackColor = pnlPrnt.BackColor;
-            lblAASH.Items.AddRange(new object[] { "None", "AASHTO T 324" });
-            lblAASH.SelectedIndex = 0;
-            lblAASH.SelectedIndexChanged += lblAASH_SelectedIndexChanged;
+            cmBxAASH = Put(pnlPrnt, new ComboBox(), 290, 10, 170, 24);
+            cmBxAASH.DropDownStyle = ComboBoxStyle.DropDownList;
+            cmBxAASH.BackColor = pnlPrnt.BackColor;
+            cmBxAASH.Items.AddRange(new object[] { "None", "AASHTO T 324" });
+            cmBxAASH.SelectedIndex = 0;
+            cmBxAASH.SelectedIndexChanged += cmBxAASH_SelectedIndexChanged;
 
             panel1 = Put(pnlPrnt, new Panel(), 5, 45, 780, 190);
             panel1.BackColor = pnlPrnt.BackColor;

@@ -102,7 +102,7 @@ namespace AlneRel
         private TextBox txBxWheelDiamR;
         private TextBox txBxWheelDiamL;
         private CheckBox CkBxFitData;
-        private ComboBox lblAASH;
+        private ComboBox cmBxAASH;
         private Timer timer1;
 
         private FolderBrowserDialog folderBrowserDialog1;
@@ -483,7 +483,7 @@ namespace AlneRel
             int nthPass = GetComboBoxValue();
             // "None" is replaced by a run of spaces, so the report shows a blank field rather than
             // the word.
-            string spec = lblAASH.Text;
+            string spec = cmBxAASH.Text;
             if (spec.Equals("None"))
             {
                 spec = "            ";
@@ -592,9 +592,9 @@ namespace AlneRel
             RedrawGraph();
         }
 
-        private void lblAASH_SelectedIndexChanged(object sender, EventArgs e)
+        private void cmBxAASH_SelectedIndexChanged(object sender, EventArgs e)
         {
-            pd.testType = lblAASH.SelectedIndex;
+            pd.testType = cmBxAASH.SelectedIndex;
         }
 
         private void button4_Click(object sender, EventArgs e)

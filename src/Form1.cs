@@ -83,7 +83,7 @@ namespace AlneRel
                 txBxPassesToFailL.ForeColor = txBxPassesToFailR.ForeColor =
                     txBxRutDepthPfL.ForeColor = txBxRutDepthPfR.ForeColor = Color.Black;
 
-                lblAASH.ForeColor = lblSmarTrac.ForeColor = Color.Black;
+                cmBxAASH.ForeColor = lblSmarTrac.ForeColor = Color.Black;
 
             printDocCoverPage.DefaultPageSettings.Margins.Left = 75;
 
@@ -125,7 +125,7 @@ namespace AlneRel
                 tb[16].BackColor = tb[17].BackColor = 
                 tb[18].BackColor = tb[19].BackColor = su[6];
 
-            lblAASH.ForeColor = lblSmarTrac.ForeColor = Color.White;
+            cmBxAASH.ForeColor = lblSmarTrac.ForeColor = Color.White;
 
             pnlSpec.Visible = pnlCalBtn.Visible = true;
         }

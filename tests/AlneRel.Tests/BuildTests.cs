@@ -25,7 +25,7 @@ namespace AlneRel.Tests
                 Assert.Equal("bottom", f.Get<DataGridView>("dataGridView3").Tag);
                 Assert.Equal(20, f.Get<DataGridView>("dataGridView4").Rows.Count);
                 Assert.Same(f.Get<Panel>("pnlSpec"), f.Get<TextBox>("txBxSpec").Parent);
-                Assert.Equal(new object[] { "None", "AASHTO T 324" }, f.Get<ComboBox>("lblAASH").Items.Cast<object>());
+                Assert.Equal(new object[] { "None", "AASHTO T 324" }, f.Get<ComboBox>("cmBxAASH").Items.Cast<object>());
 
                 foreach (string mirrored in "txBxRutLimitL txBxLeftTarget txBxFinRutL txBxTotPassesL txBxPassesToFailL txBxRutDepthPfL txBxCreapyL txBxStrSlopeL txBxStripInfPtL".Split(' '))
                     foreach (string side in new[] { mirrored, mirrored.EndsWith("L") ? mirrored.TrimEnd('L') + "R" : mirrored.Replace("Left", "Right") })

@@ -51,7 +51,7 @@ namespace AlneRel.Tests
         {
             using (Form1 f = Loaded())
             {
-                f.Get<ComboBox>("lblAASH").SelectedIndex = 1;
+                f.Get<ComboBox>("cmBxAASH").SelectedIndex = 1;
                 Assert.Equal(1, f.pd.testType);
                 string full = Path.Combine(dir, "full.pdf"), one = Path.Combine(dir, "one.pdf");
                 SaveAs(f, () => f.Call("saveAsPDFToolStripMenuItem_Click", null, EventArgs.Empty), full);
