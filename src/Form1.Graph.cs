@@ -22,7 +22,7 @@ namespace AlneRel
             double[] eqTemp;
             string[] splitter = { ".txt" };
             int lrCount = 0, maxPassCount = 0, index = 0;
-            double nextVoid = -1;
+            double otherStripInfPnt = -1;
             double[][] aryD, aryG;
             double[][] ary = null;
             int RutIndex = 0;
@@ -66,10 +66,10 @@ namespace AlneRel
                 // axis.
                 if (pd.td[index].pass.Count < pd.td[index ^ 1].pass.Count)
                 {
-                    aryG[0] = ary[0] = (double[])pd.td[index ^ 1].pass.ToArray();
+                    aryG[0] = ary[0] = pd.td[index ^ 1].pass.ToArray();
                 }
                 else
-                    aryG[0] = ary[0] = (double[])pd.td[index].pass.ToArray();//if no left data, must be right <is true per above
+                    aryG[0] = ary[0] = pd.td[index].pass.ToArray();//if no left data, must be right <is true per above
                 // RutIndex is the largest pass count on the plotted side. It is passed to
                 // CalcCreepyStripper2 as that side's extent.
                 if (pd.td[index].pass.Count > 0)
@@ -79,22 +79,22 @@ namespace AlneRel
 
                 if (ckBxForceIncreasingData.Checked)
                 {
-                    aryG[1] = ary[1] = (double[])pd.td[index].adjRutDepth.ToArray();
+                    aryG[1] = ary[1] = pd.td[index].adjRutDepth.ToArray();
                     if (lrCount > 1)
                     {
-                        aryG[2] = ary[2] = (double[])pd.td[index ^ 1].adjRutDepth.ToArray();
-                        // nextVoid is set only when both sides are present. It decides below
+                        aryG[2] = ary[2] = pd.td[index ^ 1].adjRutDepth.ToArray();
+                        // otherStripInfPnt is set only when both sides are present. It decides below
                         // whether the second rut limit is drawn.
-                        nextVoid = pd.td[index ^ 1].stripInfPnt;
+                        otherStripInfPnt = pd.td[index ^ 1].stripInfPnt;
                     }
                 }
                 else //!ckBxForceIncreasingData.Checked
                 {
-                    aryG[1] = ary[1] = (double[])pd.td[index].RutDepth.ToArray();
+                    aryG[1] = ary[1] = pd.td[index].RutDepth.ToArray();
                     if (lrCount > 1)
                     {
-                        aryG[2] = ary[2] = (double[])pd.td[index ^ 1].RutDepth.ToArray();
-                        nextVoid = pd.td[index ^ 1].stripInfPnt;
+                        aryG[2] = ary[2] = pd.td[index ^ 1].RutDepth.ToArray();
+                        otherStripInfPnt = pd.td[index ^ 1].stripInfPnt;
                     }
                 }
                 // Entry 0 of the combo box means all passes. Otherwise the thinned pass100 series
@@ -103,41 +103,41 @@ namespace AlneRel
                 {
                     if (pd.td[index].pass100.Count < pd.td[index ^ 1].pass100.Count)
                     {
-                        aryG[0] = (double[])pd.td[index ^ 1].pass100.ToArray();
+                        aryG[0] = pd.td[index ^ 1].pass100.ToArray();
                     }
                     else                                          //data exists and filter already ran
                     {
-                        aryG[0] = (double[])pd.td[index].pass100.ToArray();
+                        aryG[0] = pd.td[index].pass100.ToArray();
                     }
                     if (ckBxForceIncreasingData.Checked)
                     {
-                        aryG[1] = (double[])pd.td[index].adjRutDepth100.ToArray();
+                        aryG[1] = pd.td[index].adjRutDepth100.ToArray();
                         if (lrCount > 1)
-                            aryG[2] = (double[])pd.td[index ^ 1].adjRutDepth100.ToArray();
+                            aryG[2] = pd.td[index ^ 1].adjRutDepth100.ToArray();
                     }
                     else //!ckBxForceIncreasingData.Checked
                     {
-                        aryG[1] = (double[])pd.td[index].RutDepth100.ToArray();
+                        aryG[1] = pd.td[index].RutDepth100.ToArray();
                         if (lrCount > 1)
-                            aryG[2] = (double[])pd.td[index ^ 1].RutDepth100.ToArray();
+                            aryG[2] = pd.td[index ^ 1].RutDepth100.ToArray();
                     }
                 }
                 #region "are we adding the machine calculated values to the graph"
                 //the remainder builds the primar PictureBox with the rut-depth graph
-                bool odd = true;
+                bool plotMachineData = true;
                 // Machine values are forced on unless the average or maximum overlay replaces
                 // them. This keeps at least one set of slopes on the chart.
                 if (ckBxAddMachineCalc.Checked == false
                     && (ckBoxAddLogAvg.Checked || ckBxAddLogMax.Checked))
                 {
-                    odd = false;
+                    plotMachineData = false;
                 }
                 else
                     ckBxAddMachineCalc.Checked = true;
                 #endregion
                 pictureBox1.Image = gr.drawGraph(aryG,
                     pictureBox1.Height, pictureBox1.Width,
-                    pns, axis, ckBxConDots.Checked, odd, 14, yMax, CkBxFitData.Checked);
+                    pns, axis, ckBxConDots.Checked, plotMachineData, 14, yMax, CkBxFitData.Checked);
                 // The pens are reset after drawing so later overlays use blue for the first side
                 // and red for the second.
                 pns[1] = new Pen(Color.Blue);           //VoidStrip[0]
@@ -229,7 +229,7 @@ namespace AlneRel
                     aryD = GetLine(gr.getMinX(), gr.getMaxX(), 0, pd.td[index].RutLimit);
                     gr.AddPoints(aryD[1], aryD[0], Color.DarkGray);
                 }
-                if (nextVoid > 0)
+                if (otherStripInfPnt > 0)
                 {
                     // The second limit line is drawn only when the two sides' limit text differs.
                     // Equal limits share one line and one label.
@@ -493,7 +493,7 @@ namespace AlneRel
             // division can leave a remainder unused.
             int progressInc = (pbEnd - progressBar1.Value) / 5;
             int lrCount = 0, maxPassCount = 0, index = 0;
-            double nextVoid = -1;
+            double otherStripInfPnt = -1;
             double[][] aryD;
             int RutIndex = 0;
             int incRutIndex = 0;
@@ -531,10 +531,10 @@ namespace AlneRel
                 double[][] AryCalc2 = new double[lrCount + 1][];
                 if (pd.td[index].pass.Count < pd.td[index ^ 1].pass.Count)
                 {
-                    AryGraph2[0] = AryCalc2[0] = (double[])pd.td[index ^ 1].pass.ToArray();
+                    AryGraph2[0] = AryCalc2[0] = pd.td[index ^ 1].pass.ToArray();
                 }
                 else
-                    AryGraph2[0] = AryCalc2[0] = (double[])pd.td[index].pass.ToArray();//if no left data, must be right <is true per above
+                    AryGraph2[0] = AryCalc2[0] = pd.td[index].pass.ToArray();//if no left data, must be right <is true per above
                 if (pd.td[index].pass.Count > 0)
                     RutIndex = (int)pd.td[index].pass.Max();
                 if (pd.td[index ^ 1].pass.Count > 0)
@@ -542,20 +542,20 @@ namespace AlneRel
 
                 if (ckBxForceIncreasingData.Checked)
                 {
-                    AryGraph2[1] = AryCalc2[1] = (double[])pd.td[index].adjRutDepth.ToArray();
+                    AryGraph2[1] = AryCalc2[1] = pd.td[index].adjRutDepth.ToArray();
                     if (lrCount > 1)
                     {
-                        AryGraph2[2] = AryCalc2[2] = (double[])pd.td[index ^ 1].adjRutDepth.ToArray();
-                        nextVoid = pd.td[index ^ 1].stripInfPnt;
+                        AryGraph2[2] = AryCalc2[2] = pd.td[index ^ 1].adjRutDepth.ToArray();
+                        otherStripInfPnt = pd.td[index ^ 1].stripInfPnt;
                     }
                 }
                 else //!ckBxForceIncreasingData.Checked
                 {
-                    AryGraph2[1] = AryCalc2[1] = (double[])pd.td[index].RutDepth.ToArray();
+                    AryGraph2[1] = AryCalc2[1] = pd.td[index].RutDepth.ToArray();
                     if (lrCount > 1)
                     {
-                        AryGraph2[2] = AryCalc2[2] = (double[])pd.td[index ^ 1].RutDepth.ToArray();
-                        nextVoid = pd.td[index ^ 1].stripInfPnt;
+                        AryGraph2[2] = AryCalc2[2] = pd.td[index ^ 1].RutDepth.ToArray();
+                        otherStripInfPnt = pd.td[index ^ 1].stripInfPnt;
                     }
                 }
                 // Unlike on screen, the export uses the thinned series whenever Nth-pass is
@@ -564,11 +564,11 @@ namespace AlneRel
                 {
                     if (pd.td[index].pass100.Count < pd.td[index ^ 1].pass100.Count)
                     {
-                        AryGraph2[0] = (double[])pd.td[index ^ 1].pass100.ToArray();
+                        AryGraph2[0] = pd.td[index ^ 1].pass100.ToArray();
                     }
                     else                                          //data exists and filter already ran
                     {
-                        AryGraph2[0] = (double[])pd.td[index].pass100.ToArray();
+                        AryGraph2[0] = pd.td[index].pass100.ToArray();
                     }
                     if (pd.td[index].pass100.Count > 0)
                         RutIndex = (int)pd.td[index].pass100.Max();
@@ -577,30 +577,30 @@ namespace AlneRel
 
                     if (ckBxForceIncreasingData.Checked)
                     {
-                        AryGraph2[1] = (double[])pd.td[index].adjRutDepth100.ToArray();
+                        AryGraph2[1] = pd.td[index].adjRutDepth100.ToArray();
                         if (lrCount > 1)
                         {
-                            AryGraph2[2] = (double[])pd.td[index ^ 1].adjRutDepth100.ToArray();
-                            nextVoid = pd.td[index ^ 1].stripInfPnt;
+                            AryGraph2[2] = pd.td[index ^ 1].adjRutDepth100.ToArray();
+                            otherStripInfPnt = pd.td[index ^ 1].stripInfPnt;
                         }
                     }
                     else //!ckBxForceIncreasingData.Checked
                     {
-                        AryGraph2[1] = (double[])pd.td[index].RutDepth100.ToArray();
+                        AryGraph2[1] = pd.td[index].RutDepth100.ToArray();
                         if (lrCount > 1)
                         {
-                            AryGraph2[2] = (double[])pd.td[index ^ 1].RutDepth100.ToArray();
-                            nextVoid = pd.td[index ^ 1].stripInfPnt;
+                            AryGraph2[2] = pd.td[index ^ 1].RutDepth100.ToArray();
+                            otherStripInfPnt = pd.td[index ^ 1].stripInfPnt;
                         }
                     }
                 }
                 #region "are we adding the machine calculated values to the graph"
                 //the remainder builds the primar PictureBox with the rut-depth graph
-                bool odd = true;
+                bool plotMachineData = true;
                 if (ckBxAddMachineCalc.Checked == false
                     && (ckBoxAddLogAvg.Checked || ckBxAddLogMax.Checked))
                 {
-                    odd = false;
+                    plotMachineData = false;
                 }
                 else
                     ckBxAddMachineCalc.Checked = true;
@@ -617,7 +617,7 @@ namespace AlneRel
                 }
                 rtnBM = gr3.drawGraphBorder(AryGraph2,
                     height, width,
-                    pns, myaxis, ckBxConDots.Checked, odd,
+                    pns, myaxis, ckBxConDots.Checked, plotMachineData,
                     12, yMax, fitData);
 
                 #region "adding CHAT tags"
@@ -666,7 +666,7 @@ namespace AlneRel
                 // the text would fall outside the plot.
                 if (gr3.getMaxY() > pd.td[index].RutLimit && gr3.getMaxY() > pd.td[index ^ 1].RutLimit)
                 {
-                    if (nextVoid > 0)
+                    if (otherStripInfPnt > 0)
                     {
                         if (!pd.td[index].tb.Text.Trim().Equals(pd.td[index ^ 1].tb.Text.Trim())
                             && (pd.td[index ^ 1].RutLimit) > 0)       //both rut limits exist and rut limits not equal
