@@ -274,11 +274,11 @@ namespace AlneRel
                 TxtBxNCAT.Text += "\r\nInit Guess:{" + string.Join(",", initGuess) + "}";            
             }
             
-            double minutesLeft;
+            double creepSlope;
 
             // The same output fills the creep point, its index, both curve point lists and the
-            // creep slope (minutesLeft).
-            solver.GetMinimumSlope(out eqLine[0].xVal, out eqLine[0].yVal, out eqLine[0].index2, out eqLine[1].NcatFit, out eqLine[0].NcatFit, out minutesLeft);
+            // creep slope.
+            solver.GetMinimumSlope(out eqLine[0].xVal, out eqLine[0].yVal, out eqLine[0].index2, out eqLine[1].NcatFit, out eqLine[0].NcatFit, out creepSlope);
             TxtBxNCAT.Text += "\r\nIter.:" + solver.Iterations + " Sum Sq:" + solver.SumSquares.ToString("0.0#");
             TxtBxNCAT.Text += "\r\nA = " + eqLine[0].coef[0];
             TxtBxNCAT.Text += "\r\nB = " + eqLine[0].coef[1];
@@ -286,15 +286,15 @@ namespace AlneRel
             TxtBxNCAT.Text += "\r\nD = " + eqLine[0].coef[3];
 
             // calculate creepy
-            if (eqLine[0].coef.Length == 4 && minutesLeft > 0 && eqLine[0].xVal > 0)
+            if (eqLine[0].coef.Length == 4 && creepSlope > 0 && eqLine[0].xVal > 0)
             {
                 TxtBxNCAT.Text += "\r\nCreep X: " + eqLine[0].xVal + "    Y: " + eqLine[0].yVal.ToString("0.000");
                 // The intercept comes from the point and the slope, b = y - m·x. For example, a
                 // slope of 0.002 at (5000, 8) gives b = -2.
-                double intc = eqLine[0].yVal - (minutesLeft * eqLine[0].xVal);
+                double intc = eqLine[0].yVal - (creepSlope * eqLine[0].xVal);
                 // Slopes are shown per 1000 passes. For example, 0.002 is shown as 2.000.
-                TxtBxNCAT.Text += "\r\n  Slope: " + (minutesLeft * 1000).ToString("0.000") + " Int: " + intc.ToString("0.000");
-                eqLine[0].SlopeIntercpt = new PointF((float)minutesLeft, (float)intc);
+                TxtBxNCAT.Text += "\r\n  Slope: " + (creepSlope * 1000).ToString("0.000") + " Int: " + intc.ToString("0.000");
+                eqLine[0].SlopeIntercpt = new PointF((float)creepSlope, (float)intc);
                 eqLine[0].valid = true;
 
                 //calculate stripper
@@ -303,11 +303,11 @@ namespace AlneRel
                 // model's first derivative there.
                 eqLine[1].xVal = eqLine[1].NcatFit[eqLine[1].NcatFit.Count - 1];
                 eqLine[1].yVal = solver.SolveForY(eqLine[1].xVal, eqLine[0].coef);
-                double sStrSlope = solver.Solve1stDerivative(eqLine[1].xVal, eqLine[0].coef);
-                double intercept = eqLine[1].yVal - (sStrSlope * eqLine[1].xVal);
+                double stripSlope = solver.Solve1stDerivative(eqLine[1].xVal, eqLine[0].coef);
+                double intercept = eqLine[1].yVal - (stripSlope * eqLine[1].xVal);
                 TxtBxNCAT.Text += "\r\nStrip X: " + eqLine[1].xVal + "    Y: " + eqLine[1].yVal.ToString("0.000");
-                TxtBxNCAT.Text += "\r\n  Slope: " + (sStrSlope * 1000).ToString("0.000") + " Int: " + intercept.ToString("0.000");
-                eqLine[1].SlopeIntercpt = new PointF((float)sStrSlope, (float)intercept);
+                TxtBxNCAT.Text += "\r\n  Slope: " + (stripSlope * 1000).ToString("0.000") + " Int: " + intercept.ToString("0.000");
+                eqLine[1].SlopeIntercpt = new PointF((float)stripSlope, (float)intercept);
                 // The same 0.0002 parallel-line threshold as the linear method decides whether the
                 // strip line is valid.
                 if (Math.Abs(eqLine[0].SlopeIntercpt.X - eqLine[1].SlopeIntercpt.X) > 0.0002)
