@@ -44,22 +44,23 @@ namespace AlneRel
             }
 
             // Saves the screen colours before they are switched to print colours. The order
-            // matters: su[0] is the print panel, su[1] the side panels, su[2..5] the pass-to-fail
-            // and rut-depth text, and su[6] the shared textbox background.
-            Color[] su = new Color[] {pnlPrnt.BackColor, panel1.BackColor,
+            // matters: savedColors[0] is the print panel, savedColors[1] the side panels,
+            // savedColors[2..5] the pass-to-fail and rut-depth text, and savedColors[6] the shared
+            // textbox background.
+            Color[] savedColors = new Color[] {pnlPrnt.BackColor, panel1.BackColor,
                 txBxPassesToFailL.ForeColor,txBxPassesToFailR.ForeColor,
                 txBxRutDepthPfL.ForeColor,txBxRutDepthPfR.ForeColor,
                     txBxFinRutL.BackColor};
 
-            TextBox[] tb = new TextBox[] {txBxFinRutL,txBxFinRutR,
+            TextBox[] boxes = new TextBox[] {txBxFinRutL,txBxFinRutR,
                 txBxTotPassesL,txBxTotPassesR,txBxPassesToFailL,txBxPassesToFailR,
                 txBxRutDepthPfL,txBxRutDepthPfR,txBxCreapyL,txBxCreapyR,
                 txBxStrSlopeL,txBxStrSlopeR,txBxStripInfPtL,txBxStripInfPtR,
                 txBxAvgL,txBxAvgR,txBxMaxL,txBxMaxR,txBxMidL,txBxMidR}; 
 
-            Panel[] pl = new Panel[] { panel1, panel2 };
+            Panel[] panels = new Panel[] { panel1, panel2 };
 
-            Label[] la = new Label[] {
+            Label[] labels = new Label[] {
                 label1,label12,label9,label4,label5,label6,label8,
                 label10,label11,label13,label23,label15,label16,
                 label17,label18, lblDateSampled,lblDateTested,
@@ -71,13 +72,13 @@ namespace AlneRel
             // GetPrintArea, because the snapshot is taken from whatever is on screen at that
             // moment.
             pnlPrnt.BackColor = panel3.BackColor = Color.White;
-                foreach (Panel p in pl)
+                foreach (Panel p in panels)
                     p.BackColor = Color.White;
 
-                foreach (TextBox t in tb)
+                foreach (TextBox t in boxes)
                     t.BackColor = Color.White;
 
-                foreach (Label l in la)
+                foreach (Label l in labels)
                     l.ForeColor = Color.Black;
 
                 txBxPassesToFailL.ForeColor = txBxPassesToFailR.ForeColor =
@@ -103,27 +104,27 @@ namespace AlneRel
 
             // Restores the screen colours. Labels always go back to white, whatever colour they
             // had before.
-            pnlPrnt.BackColor = su[0];
-            foreach (Panel p in pl) p.BackColor = su[1];
-            panel3.BackColor = su[1];
+            pnlPrnt.BackColor = savedColors[0];
+            foreach (Panel p in panels) p.BackColor = savedColors[1];
+            panel3.BackColor = savedColors[1];
 
-            foreach (Label l in la) l.ForeColor = Color.White;
-            txBxPassesToFailL.ForeColor = su[2];
-            txBxPassesToFailR.ForeColor = su[3];
-            txBxRutDepthPfL.ForeColor = su[4];
-            txBxRutDepthPfR.ForeColor = su[5];
+            foreach (Label l in labels) l.ForeColor = Color.White;
+            txBxPassesToFailL.ForeColor = savedColors[2];
+            txBxPassesToFailR.ForeColor = savedColors[3];
+            txBxRutDepthPfL.ForeColor = savedColors[4];
+            txBxRutDepthPfR.ForeColor = savedColors[5];
 
-            // Every textbox in tb gets the single background saved from txBxFinRutL.
-            tb[0].BackColor = tb[1].BackColor = 
-                tb[2].BackColor = tb[3].BackColor = 
-                tb[4].BackColor = tb[5].BackColor = 
-                tb[6].BackColor = tb[7].BackColor = 
-                tb[8].BackColor = tb[9].BackColor = 
-                tb[10].BackColor = tb[11].BackColor = 
-                tb[12].BackColor = tb[13].BackColor = 
-                tb[14].BackColor = tb[15].BackColor = 
-                tb[16].BackColor = tb[17].BackColor = 
-                tb[18].BackColor = tb[19].BackColor = su[6];
+            // Every textbox in boxes gets the single background saved from txBxFinRutL.
+            boxes[0].BackColor = boxes[1].BackColor = 
+                boxes[2].BackColor = boxes[3].BackColor = 
+                boxes[4].BackColor = boxes[5].BackColor = 
+                boxes[6].BackColor = boxes[7].BackColor = 
+                boxes[8].BackColor = boxes[9].BackColor = 
+                boxes[10].BackColor = boxes[11].BackColor = 
+                boxes[12].BackColor = boxes[13].BackColor = 
+                boxes[14].BackColor = boxes[15].BackColor = 
+                boxes[16].BackColor = boxes[17].BackColor = 
+                boxes[18].BackColor = boxes[19].BackColor = savedColors[6];
 
             cmBxAASH.ForeColor = lblSmarTrac.ForeColor = Color.White;
 
@@ -197,18 +198,15 @@ namespace AlneRel
         /// </summary>
         private string[] parseLogFile(string file, ref DataGridView dv, int which)
         {
-            string a;
-            string[] rs = new string[5];
-            rs[0] = rs[1] = rs[2] = rs[3] = rs[4] = "NA";
+            string header;
+            string[] results = new string[5];
+            results[0] = results[1] = results[2] = results[3] = results[4] = "NA";
             // return rutting depth, passes, coeffs from polyfit
 
             string[] parsed;
             DataGridViewColumn dataGridViewColumn;
             DataGridViewCell dgvc;
             int rNum = 2;
-
-            List<double> navgPass = new List<double>();
-            List<double> navgRutL = new List<double>();
 
             SuspendLayout();
 
@@ -224,34 +222,34 @@ namespace AlneRel
                 return null;
             }
 
-            double value, valueLngth, usefulRutHolder;
+            double value;
 
-            string[] testHeader = File.ReadAllLines(file);
+            string[] logLines = File.ReadAllLines(file);
             // A file of two lines or fewer is skipped. The grid stays empty and every result stays
             // "NA".
-            if (testHeader.Length > 2) // bigger than a hello, goodbye file from no tracking
+            if (logLines.Length > 2) // bigger than a hello, goodbye file from no tracking
             {
                 pd.td[which].logPasses.Clear();
                 pd.td[which].logAvgRut.Clear();
                 pd.td[which].logMaxRut.Clear();
 
                 // grab header info, add headers to dataview columns and cells to row template cell
-                parsed = testHeader[0].Split('\t');
+                parsed = logLines[0].Split('\t');
                 int passColumnIndex = 0, indx = 0;
 
                 foreach (string p in parsed)
                 {
-                    a = p.Trim();
+                    header = p.Trim();
                     dataGridViewColumn = new DataGridViewColumn();
-                    dataGridViewColumn.HeaderText = a;
+                    dataGridViewColumn.HeaderText = header;
 
                     // indx only counts columns that are not pass columns. It matches the true
                     // column index only when no earlier header starts with "pass".
-                    if (a.ToLower().StartsWith("pass"))
+                    if (header.ToLower().StartsWith("pass"))
                         passColumnIndex = indx;  // need to know the pass number for proper scaling and averages
                     else
                         indx++;
-                    dataGridViewColumn.Name = a.ToUpper();
+                    dataGridViewColumn.Name = header.ToUpper();
                     dataGridViewColumn.ReadOnly = true;
                     dataGridViewColumn.AutoSizeMode = DataGridViewAutoSizeColumnMode.DisplayedCells;
                     dataGridViewColumn.DefaultCellStyle.SelectionBackColor =
@@ -280,9 +278,9 @@ namespace AlneRel
                 dv.Columns.Add(dataGridViewColumn);
 
                 int numPasses = 0;
-                for (int i = 1; i < testHeader.Length; i++)
+                for (int i = 1; i < logLines.Length; i++)
                 {
-                    parsed = testHeader[i].Split('\t');
+                    parsed = logLines[i].Split('\t');
                     // dv.Columns includes the added Max and Average columns. A data row must
                     // therefore have exactly as many fields as the header. The first row that
                     // differs stops reading the rest of the file.
@@ -292,7 +290,7 @@ namespace AlneRel
                         // Starts at MinValue so that a row of all-negative depths still gives a
                         // real maximum.
                         double maxVal = Double.MinValue,
-                            avgTenLast = 0;
+                            average = 0;
 
                         // If the pass field does not parse, numPasses is set to 0.
                         int.TryParse(parsed[passColumnIndex], out numPasses);
@@ -315,7 +313,7 @@ namespace AlneRel
                                         dv.Rows[rowIndx].Cells[j].Style.BackColor = Color.LightBlue;
 
                                 tryParseDouble(parsed[j], out value);
-                                avgTenLast += value;
+                                average += value;
                                 if (value > maxVal)
                                     maxVal = value;
                             }
@@ -323,10 +321,10 @@ namespace AlneRel
 
                         // parsed.Length - 3 is the number of fields summed in the loop above. For
                         // 13 fields that is 10.
-                        avgTenLast /= parsed.Length - 3;
-                        dv.Rows[rowIndx].Cells[dv.Rows[0].Cells.Count - 1].Value = avgTenLast.ToString("G3");
+                        average /= parsed.Length - 3;
+                        dv.Rows[rowIndx].Cells[dv.Rows[0].Cells.Count - 1].Value = average.ToString("G3");
                         dv.Rows[rowIndx].Cells[dv.Rows[0].Cells.Count - 2].Value = maxVal.ToString("0.00");
-                        pd.td[which].logAvgRut.Add(avgTenLast);
+                        pd.td[which].logAvgRut.Add(average);
                         pd.td[which].logMaxRut.Add(maxVal);
                         pd.td[which].logPasses.Add(numPasses);
 
@@ -358,20 +356,20 @@ namespace AlneRel
                 // A log whose first data row was refused has no averages, and no peak.
                 if (pd.td[which].logAvgRut.Count > 0)
                 {
-                    rs[1] = pd.td[which].logAvgRut.Max().ToString();
+                    results[1] = pd.td[which].logAvgRut.Max().ToString();
                     // IndexOf picks the first pass that reaches the peak when several rows share
                     // the same maximum.
-                    int im = pd.td[which].logAvgRut.IndexOf(pd.td[which].logAvgRut.Max());
-                    rs[0] = pd.td[which].logPasses[im].ToString();
+                    int peakIndex = pd.td[which].logAvgRut.IndexOf(pd.td[which].logAvgRut.Max());
+                    results[0] = pd.td[which].logPasses[peakIndex].ToString();
                 }
 
-                double[] de = CalcCreepyStripper3(pd.td[which].logPasses.ToArray(),
+                double[] slopes = CalcCreepyStripper3(pd.td[which].logPasses.ToArray(),
                     pd.td[which].logAvgRut.ToArray(), out gotCoeff,pd.td[which].expectedRutDepth);
                 if (gotCoeff)
                 {
-                    rs[2] = de[0].ToString();
-                    rs[3] = de[1].ToString();
-                    rs[4] = de[2].ToString();
+                    results[2] = slopes[0].ToString();
+                    results[3] = slopes[1].ToString();
+                    results[4] = slopes[2].ToString();
                 }
 
                 // calc Average, fill specs, hide log data rows to reduce number actually being shown
@@ -382,7 +380,7 @@ namespace AlneRel
             FillSpecs();
 
             this.ResumeLayout();
-            return rs;
+            return results;
         }
 
         /// <summary>
@@ -490,42 +488,42 @@ namespace AlneRel
         /// </summary>
         private List<string>EnumFiles(string path, string n)
         {
-            List<string> mightyMatch = new List<string>();
+            List<string> matches = new List<string>();
             List<string> allFiles = new List<string>();
             // A folder that cannot be read gives an empty list rather than an exception.
             try { allFiles = new List<string>(Directory.EnumerateFiles(path, "*.*", SearchOption.TopDirectoryOnly)); }
             catch { }
 
-            string q;
+            string fileName;
             int maxStep = 4;
-            while (mightyMatch.Count != 1)
+            while (matches.Count != 1)
             {
-                mightyMatch.Clear();
-                foreach (string z in allFiles)
+                matches.Clear();
+                foreach (string file in allFiles)
                 {
-                    string[] b = z.Split('\\', '/');
-                    q = b[b.Length - 1];
+                    string[] parts = file.Split('\\', '/');
+                    fileName = parts[parts.Length - 1];
 
-                    if (q.ToUpper().Contains(".LOG"))
+                    if (fileName.ToUpper().Contains(".LOG"))
                     {
                         // The split on ".log" is case-sensitive. The pieces are rejoined with
                         // single spaces and a lower-case ".log" is added back before comparing.
-                        string[] sp = q.Split(new string[] { ".log" }, StringSplitOptions.None);
-                        string lop = "";
-                        foreach (string u in sp)
+                        string[] pieces = fileName.Split(new string[] { ".log" }, StringSplitOptions.None);
+                        string joined = "";
+                        foreach (string piece in pieces)
                         {
-                            if (lop.Length > 0)
-                                lop += " ";
-                            lop += u.Trim();
+                            if (joined.Length > 0)
+                                joined += " ";
+                            joined += piece.Trim();
                         }
-                        lop += ".log";
+                        joined += ".log";
 
                         if (n.Length > 11)
                         {
                             string s = n.Substring(0, n.Length-maxStep);
 
-                            if (lop.StartsWith(s))
-                                mightyMatch.Add(q);
+                            if (joined.StartsWith(s))
+                                matches.Add(fileName);
                         }
                     }
                 }
@@ -533,7 +531,7 @@ namespace AlneRel
                 // unique.
                 if ((maxStep++) > 11) break;
             }
-            return mightyMatch;
+            return matches;
         }
 
         #region Smart Tracker DataGridView Events
@@ -566,16 +564,16 @@ namespace AlneRel
         {
             if (DATASELECTIONCHANGE)
             {
-                string a;
+                string lower;
 
                 foreach (DataGridViewColumn dc in dataGridView3.SelectedColumns)
                 {
-                    a = dc.HeaderText.ToLower();
-                    if (a.StartsWith("pass") ||
-                    a.StartsWith("rut") ||
-                    a.StartsWith("temp") ||
-                    a.StartsWith("average") ||
-                    a.StartsWith("max"))
+                    lower = dc.HeaderText.ToLower();
+                    if (lower.StartsWith("pass") ||
+                    lower.StartsWith("rut") ||
+                    lower.StartsWith("temp") ||
+                    lower.StartsWith("average") ||
+                    lower.StartsWith("max"))
                         dc.Selected = false;
                 }
                 if (dataGridView3.SelectedColumns.Count == 0)
@@ -598,8 +596,8 @@ namespace AlneRel
             List<int> selectedIndices = new List<int>();
             List<double> cols = new List<double>();
 
-            double cm, avgCalc;
-            int selcted = 0, rr, ss;
+            double depth, avgCalc;
+            int selectedCount = 0, rr, ss;
 
             try
             {
@@ -611,11 +609,11 @@ namespace AlneRel
                         !lower.StartsWith("temp") &&
                         !lower.StartsWith("average") &&
                         !lower.StartsWith("max"))
-                        selcted++;
+                        selectedCount++;
                 }
 
                 // If no depth column is selected, the middle set is selected before averaging.
-                if (selcted == 0)
+                if (selectedCount == 0)
                     SelectAllColumns(ref dv);
             }
             catch { return; }
@@ -635,8 +633,8 @@ namespace AlneRel
                     {
                         // The depth in mm is the numeric part of the header before '['. For
                         // example, "25[mm]" gives 25.
-                        tryParseDouble(lower.Split('[')[0], out cm);
-                        cols.Add(cm);
+                        tryParseDouble(lower.Split('[')[0], out depth);
+                        cols.Add(depth);
                         selectedIndices.Add(dc.Index);
                     }
                 }
@@ -653,8 +651,8 @@ namespace AlneRel
                         !lower.StartsWith("average") &&
                         !lower.StartsWith("max"))
                     {
-                        tryParseDouble(lower.Split('[')[0], out cm);
-                        cols.Add(cm);
+                        tryParseDouble(lower.Split('[')[0], out depth);
+                        cols.Add(depth);
                         selectedIndices.Add(dc.Index);
                     }
                 }
