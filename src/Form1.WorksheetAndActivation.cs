@@ -40,8 +40,8 @@ namespace AlneRel
                 try
                 {
                     double max;
-                    double ret;
-                    double ret2;
+                    double value;
+                    double sum;
                     System.Data.DataRow workRow = dt1.NewRow();
 
                     // A blank cell has a null Value, so ToString throws and the catch below ends
@@ -52,9 +52,9 @@ namespace AlneRel
                     //use a + number.
                     datarow[1] = ws.Cells[r, columns / 2 + l1].Value.ToString();
                     // Left, Right - Convert to Centerlines
-                    tryParseDouble(datarow[1], out ret);
-                    datarow[1] = (ret * -1).ToString("0.00");
-                    ret2 = 0;
+                    tryParseDouble(datarow[1], out value);
+                    datarow[1] = (value * -1).ToString("0.00");
+                    sum = 0;
                     // Starting at double.MinValue means the first reading always becomes the max.
                     max = double.MinValue;
 
@@ -69,33 +69,33 @@ namespace AlneRel
                     for (ncols = 1; ncols < columns + 1; ncols++)
                     {
                         datarow[ncols + 1] = vals[1, ncols].ToString("0.00");
-                        tryParseDouble(datarow[ncols + 1], out ret);
-                        ret2 += ret;
-                        if (ret > max) max = ret;
+                        tryParseDouble(datarow[ncols + 1], out value);
+                        sum += value;
+                        if (value > max) max = value;
                     }
                     // With columns = 0 the loop does not run and 0 / 0 gives NaN rather than
                     // throwing.
-                    ret2=ret2 / columns;
+                    sum=sum / columns;
                     // The loop leaves ncols at columns + 1, so this moves it to the thickness
                     // slot, columns + 2.
                     ncols++;
 
                     // Thickness
                     datarow[ncols] = ws.Cells[r, t].Value.ToString();
-                    tryParseDouble(datarow[ncols], out ret);
+                    tryParseDouble(datarow[ncols], out value);
                     // Parsing and reformatting forces the thickness to two decimals like the
                     // readings.
-                    datarow[ncols] = ret.ToString("0.00");
+                    datarow[ncols] = value.ToString("0.00");
 
                     // Max and Avg
                     datarow[++ncols] = max.ToString("0.00");
-                    tryParseDouble(datarow[ncols], out ret);
+                    tryParseDouble(datarow[ncols], out value);
                     // The post-increment leaves ncols on the average slot for the next step.
-                    datarow[ncols++] = ret.ToString("0.00");
+                    datarow[ncols++] = value.ToString("0.00");
 
-                    datarow[ncols] = ret2.ToString("0.00");
-                    tryParseDouble(datarow[ncols], out ret);
-                    datarow[ncols] = ret.ToString("0.00");
+                    datarow[ncols] = sum.ToString("0.00");
+                    tryParseDouble(datarow[ncols], out value);
+                    datarow[ncols] = value.ToString("0.00");
 
                     
                     //populate the left table
@@ -115,38 +115,38 @@ namespace AlneRel
                     datarow[1] = ws.Cells[r, columns / 2 + r1].Value.ToString();
 
                     // Left, Right - Convert to Centerlines
-                    tryParseDouble(datarow[1], out ret);
-                    datarow[1] = (ret * -1).ToString("0.00");
+                    tryParseDouble(datarow[1], out value);
+                    datarow[1] = (value * -1).ToString("0.00");
 
                     cs = ws.Cells[r, r1];
                     ce = ws.Cells[r, r1 + columns - 1];
                     vals = ws.get_Range(cs, ce).Value;
 
-                    ret2 = 0;
+                    sum = 0;
                     max = double.MinValue;
                     for (ncols = 1; ncols < columns + 1; ncols++)
                     {
                         datarow[ncols + 1] = vals[1, ncols].ToString("0.00");
-                        tryParseDouble(datarow[ncols + 1], out ret);
-                        ret2 += ret;
-                        if (ret > max) max = ret;
+                        tryParseDouble(datarow[ncols + 1], out value);
+                        sum += value;
+                        if (value > max) max = value;
                     }
-                    ret2 = ret2 / columns;
+                    sum = sum / columns;
                     ncols++;
 
                     // Thickness
                     datarow[ncols] = ws.Cells[r, t].Value.ToString();
-                    tryParseDouble(datarow[ncols], out ret);
-                    datarow[ncols] = ret.ToString("0.00");
+                    tryParseDouble(datarow[ncols], out value);
+                    datarow[ncols] = value.ToString("0.00");
 
                     // Max and Avg
                     datarow[++ncols] = max.ToString("0.00");
-                    tryParseDouble(datarow[ncols], out ret);
-                    datarow[ncols++] = ret.ToString("0.00");
+                    tryParseDouble(datarow[ncols], out value);
+                    datarow[ncols++] = value.ToString("0.00");
 
-                    datarow[ncols] = ret2.ToString("0.00");
-                    tryParseDouble(datarow[ncols], out ret);
-                    datarow[ncols] = ret.ToString("0.00");
+                    datarow[ncols] = sum.ToString("0.00");
+                    tryParseDouble(datarow[ncols], out value);
+                    datarow[ncols] = value.ToString("0.00");
 
                     for (int i = 0; i < datarow.Length; i++)
                     {

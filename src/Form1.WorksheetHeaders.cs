@@ -13,7 +13,7 @@ namespace AlneRel
         //Used to align the stringIndex that holds the position of the PassNum value in raw data.
         void ParseHeaders(out int r1, out int l1, out int a1, out int pn, out int t)
         {
-            string borf = "";
+            string header = "";
             string data = "";
             int column = 0;
 
@@ -62,7 +62,7 @@ namespace AlneRel
                 {
                     // A blank header cell has a null Value, so ToString throws and the catch ends
                     // the scan. Any header after a gap is never read.
-                    borf = ws.Cells[1, column].Value.ToString();
+                    header = ws.Cells[1, column].Value.ToString();
                 }
                 catch
                 {
@@ -82,7 +82,7 @@ namespace AlneRel
 
                 // Header names match case-insensitively, so "PassNum" and "PASSNUM" are treated
                 // the same.
-                switch (borf.ToUpper())
+                switch (header.ToUpper())
                 {
                     case "TESTNUM":
                         TxBxCustNotes.Text += "Test Number:" + data + "  ";
@@ -281,7 +281,7 @@ namespace AlneRel
         /// </summary>
         private void AddColumns(int numMeasurements)
         {
-            Color mycol = Color.Wheat;
+            Color color = Color.Wheat;
             //PASS
             GetColumn("PASS", true, Color.Wheat);
 
@@ -296,15 +296,15 @@ namespace AlneRel
                 // measurement columns are added.
                 if (iter == numMeasurements / 2)
                 {
-                    mycol = Color.LightBlue;
+                    color = Color.LightBlue;
                 }
                 else
                 {
-                    mycol = Color.Wheat;
+                    color = Color.Wheat;
                 }
                 // Positions start at 15 and step by 25. For example, 4 measurements give 15.0,
                 // 40.0, 65.0 and 90.0 [mm].
-                GetColumn(((iter * 25) + 15).ToString() + ".0[mm]", true, mycol);
+                GetColumn(((iter * 25) + 15).ToString() + ".0[mm]", true, color);
             }
 
             //TEMPERATURE

@@ -38,7 +38,7 @@ namespace AlneRel
             // Row layout: [0] passes, [1] centre rut, [2..count+1] profile readings, then
             // temperature, maximum and average. With count = 10 the array has 15 slots.
             string[] data = new string[count + 5];
-            int curr, coll;
+            int curr, row;
             double RutAvg, val = 0, cycles = 0, maxVal = double.MinValue;
             double rightRut = double.MinValue, rightAbsMin = double.MinValue;
             double leftRut = double.MinValue, leftAbsMin = double.MinValue;
@@ -51,18 +51,18 @@ namespace AlneRel
             pd.td[0].cs = 0;
             // Rows start at 2 because row 1 holds headers. Any exception in a row, such as a blank
             // cell whose Value is null, ends reading at that row.
-            for (coll = 2; coll < ws.Rows.CurrentRegion.EntireRow.Count + 1; coll++)
+            for (row = 2; row < ws.Rows.CurrentRegion.EntireRow.Count + 1; row++)
             {
                 try
                 {
-                    data[0] = ws.Cells[coll, pn].Value.ToString();
+                    data[0] = ws.Cells[row, pn].Value.ToString();
                     tryParseDouble(data[0], out cycles);
                     pd.td[0].pass.Add(cycles);
                     pd.td[1].pass.Add(cycles);
 
                     // The centre reading is the column count / 2 past the track start. With l1 = 3
                     // and count = 10 that is column 8.
-                    data[1] = ws.Cells[coll, count / 2 + l1].Value.ToString();
+                    data[1] = ws.Cells[row, count / 2 + l1].Value.ToString();
                     tryParseDouble(data[1], out val);
                     // Readings are negated so deeper ruts come out as larger positive values.
                     val *= -1;
@@ -79,8 +79,8 @@ namespace AlneRel
                     // The maximum is reset per row, so the shaded cells mark that row's peak only.
                     maxVal = double.MinValue;
 
-                    Microsoft.Office.Interop.Excel.Range xlR1 = ws.Cells[coll, l1];
-                    Microsoft.Office.Interop.Excel.Range xlR2 = ws.Cells[coll, l1 + count - 1];
+                    Microsoft.Office.Interop.Excel.Range xlR1 = ws.Cells[row, l1];
+                    Microsoft.Office.Interop.Excel.Range xlR2 = ws.Cells[row, l1 + count - 1];
                     var xlR3 = ws.Range[xlR1, xlR2];
                     // A multi-cell Range.Value returns a 1-based two-dimensional array, hence the
                     // [1, curr] indexing.
@@ -103,7 +103,7 @@ namespace AlneRel
                     // temperature slot.
                     curr++;
 
-                    data[curr] = ws.Cells[coll, t].Value.ToString();
+                    data[curr] = ws.Cells[row, t].Value.ToString();
                     tryParseDouble(data[curr], out val);
                     data[curr++] = val.ToString("0.00");
                     pd.td[0].RutTemp.Add(val);
@@ -127,18 +127,18 @@ namespace AlneRel
                     // Every cell up to the last profile reading whose text equals the row maximum
                     // is shaded, so ties are all highlighted. The comparison is on the "0.00"
                     // strings, not the raw doubles.
-                    for (int anomaly_check1 = 0; anomaly_check1 < data.Length - 3; anomaly_check1++)
+                    for (int column = 0; column < data.Length - 3; column++)
                     {
-                        if (data[curr].Equals(dataGridView2.Rows[index].Cells[anomaly_check1].Value.ToString()))
+                        if (data[curr].Equals(dataGridView2.Rows[index].Cells[column].Value.ToString()))
                         {
-                            DataGridViewCell cell = dataGridView2.Rows[index].Cells[anomaly_check1];
+                            DataGridViewCell cell = dataGridView2.Rows[index].Cells[column];
                             cell.Style.SelectionBackColor = cell.Style.BackColor = System.Drawing.Color.LightPink;
                         }
                     }
 
                     // The right track reuses the same data array and overwrites every slot before
                     // its row is added.
-                    data[1] = ws.Cells[coll, count / 2 + r1].Value.ToString();
+                    data[1] = ws.Cells[row, count / 2 + r1].Value.ToString();
                     tryParseDouble(data[1], out val);
                     val *= -1;
                     rightRut = val;
@@ -149,8 +149,8 @@ namespace AlneRel
                     pd.td[1].adjRutDepth.Add(rightAbsMin);
                     data[1] = val.ToString("0.00");
 
-                    xlR1 = ws.Cells[coll, r1];
-                    xlR2 = ws.Cells[coll, r1 + count - 1];
+                    xlR1 = ws.Cells[row, r1];
+                    xlR2 = ws.Cells[row, r1 + count - 1];
                     var xlR4 = ws.Range[xlR1, xlR2];
 
                     RutAvg = 0;
@@ -168,7 +168,7 @@ namespace AlneRel
                     RutAvg /= count;
                     curr++;
 
-                    data[curr] = ws.Cells[coll, t].Value.ToString();
+                    data[curr] = ws.Cells[row, t].Value.ToString();
                     tryParseDouble(data[curr], out val);
                     data[curr++] = val.ToString("0.00");
 
@@ -186,11 +186,11 @@ namespace AlneRel
 
                     var index2 = dataGridView3.Rows.Add(data);
 
-                    for (int anomaly_check1 = 0; anomaly_check1 < data.Length - 3; anomaly_check1++)
+                    for (int column = 0; column < data.Length - 3; column++)
                     {
-                        if (data[curr].Equals(dataGridView3.Rows[index2].Cells[anomaly_check1].Value.ToString()))
+                        if (data[curr].Equals(dataGridView3.Rows[index2].Cells[column].Value.ToString()))
                         {
-                            DataGridViewCell cell = dataGridView3.Rows[index2].Cells[anomaly_check1];
+                            DataGridViewCell cell = dataGridView3.Rows[index2].Cells[column];
                             cell.Style.SelectionBackColor = cell.Style.BackColor = System.Drawing.Color.LightPink;
                         }
                     }
