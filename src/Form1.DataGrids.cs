@@ -11,13 +11,13 @@ namespace AlneRel
 	public partial class Form1 : System.Windows.Forms.Form
 	{
 		private void AddDataDGV(int i){
-			int rr = 0;//row result
+			int lanes = 0;//row result
 			int row = dataGridView1.Rows.Count - 1;
 			
 			// A lane index below 0 means no such lane; the index check skips a lane that has fewer
 			// passes than the other.
 			if (pd.left >= 0 && i < pd.td[pd.left].pass.Count) {
-				rr++;
+				lanes++;
 				dataGridView1.Rows[row].Cells["colPassL"].Value = pd.td[pd.left].pass[i];
 				dataGridView1.Rows[row].Cells["colRutDepthL"].Value = pd.td[pd.left].RutDepth[i];
 				dataGridView1.Rows[row].Cells["colAdjRutDepthL"].Value = pd.td[pd.left].adjRutDepth[i];
@@ -29,7 +29,7 @@ namespace AlneRel
 				}
 			}
 			if (pd.right >= 0 && i < pd.td[pd.right].pass.Count) {
-				rr++;
+				lanes++;
 				dataGridView1.Rows[row].Cells["colPassR"].Value = pd.td[pd.right].pass[i];
 				dataGridView1.Rows[row].Cells["colRutDepthR"].Value = pd.td[pd.right].RutDepth[i];
 				dataGridView1.Rows[row].Cells["colAdjRutDepthR"].Value = pd.td[pd.right].adjRutDepth[i];
@@ -42,7 +42,7 @@ namespace AlneRel
 			// The difference column is filled only when both lanes have a value at this index. It
 			// uses the adjusted depths when forced-increasing is on, otherwise the raw depths, and
 			// is formatted to two decimals.
-			if (rr == 2) {
+			if (lanes == 2) {
 				if (ckBxForceIncreasingData.Checked) {
 					dataGridView1.Rows[row].Cells["colDiff"].Value = Math.Abs(pd.td[pd.right].adjRutDepth[i] - pd.td[pd.left].adjRutDepth[i]).ToString("0.00");
 				} else {
@@ -89,8 +89,8 @@ namespace AlneRel
 			int pbStart = progressBar1.Value;
 			// Running maxima behind the forced-increasing depths start below any real depth, so
 			// the first sample always sets them.
-			double newhPl = double.MinValue;
-			double newhPr = double.MinValue;
+			double maxLeft = double.MinValue;
+			double maxRight = double.MinValue;
 
 			n = GetComboBoxValue();
 
@@ -163,7 +163,7 @@ namespace AlneRel
 						// Only passes that are exact multiples of n are kept, both in the summary
 						// lists and in the grid.
 						if (val % n == 0) {
-							AddDataList(i, pd.left, ref newhPl);
+							AddDataList(i, pd.left, ref maxLeft);
 						}
 						if (val % n == 0) {
 							result = 1;
@@ -183,7 +183,7 @@ namespace AlneRel
 					if (pd.right >= 0 && i < pd.td[pd.right].pass.Count) {
 						double val = pd.td[pd.right].pass[i];
 						if (val % n == 0) {
-							AddDataList(i, pd.right, ref newhPr);
+							AddDataList(i, pd.right, ref maxRight);
 						}
 						if (val % n == 0) {
 							if (result == 0) {
@@ -220,8 +220,8 @@ namespace AlneRel
 
 					// With both lanes and every pass, rows are added one at a time and filled by
 					// AddDataDGV, which writes to the last row.
-					AddDataList(i, pd.left, ref newhPl);
-					AddDataList(i, pd.right, ref newhPr);
+					AddDataList(i, pd.left, ref maxLeft);
+					AddDataList(i, pd.right, ref maxRight);
 					dataGridView1.Rows.Add();
 					AddDataDGV(i);
 				}
@@ -244,11 +244,11 @@ namespace AlneRel
 					// The adjusted depth is the running maximum of the depth so far, e.g. 1.2,
 					// 1.1, 1.5 becomes 1.2, 1.2, 1.5. It is written back into adjRutDepth before
 					// the grid reads it.
-					if (newhPl < pd.td[0].RutDepth[i]) {
-						newhPl = pd.td[0].RutDepth[i];
+					if (maxLeft < pd.td[0].RutDepth[i]) {
+						maxLeft = pd.td[0].RutDepth[i];
 					}
-					pd.td[0].adjRutDepth100.Add(newhPl);
-					pd.td[0].adjRutDepth[i] = newhPl;
+					pd.td[0].adjRutDepth100.Add(maxLeft);
+					pd.td[0].adjRutDepth[i] = maxLeft;
 					pd.td[0].RutTemp100.Add(pd.td[0].RutTemp[i]);
 				}
 				// The grid is the form's control, so its cells are written on the form's thread.
@@ -345,10 +345,10 @@ namespace AlneRel
 			}
 			double lsip;
 			double rsip;
-			int lCreapy;
-			int rCreapy;
-			int nextTen;
-			int passVal;
+			int sipRow;
+			int rightSipRow;
+			int passNumber;
+			int nextThousand;
 
 			//  change the constant display options here.
 			if(txBxRutLimitL.Visible){
@@ -367,32 +367,32 @@ namespace AlneRel
 			}
 			tryParseDouble(txBxStripInfPtL.Text, out lsip);
 			tryParseDouble(txBxStripInfPtR.Text, out rsip);
-			lCreapy = int.MinValue;
-			rCreapy = int.MinValue;
+			sipRow = int.MinValue;
+			rightSipRow = int.MinValue;
 			try{
 				if(txBxStripInfPtL.Visible && txBxStripInfPtR.Visible){
 					tryParseDouble(txBxStripInfPtL.Text, out lsip);
 					tryParseDouble(txBxStripInfPtR.Text, out rsip);
 					for(int i = 0; i < dataGridView1.Rows.Count; i++){
-						if(lCreapy == int.MinValue && (double)dataGridView1.Rows[i].Cells[colPassL.Name].Value > lsip){
-							lCreapy = i;
-							if(rCreapy != int.MinValue){break;}
+						if(sipRow == int.MinValue && (double)dataGridView1.Rows[i].Cells[colPassL.Name].Value > lsip){
+							sipRow = i;
+							if(rightSipRow != int.MinValue){break;}
 						}
-						if(rCreapy == int.MinValue && (double)dataGridView1.Rows[i].Cells[colPassR.Name].Value > rsip){
-							rCreapy = i;
-							if(lCreapy != int.MinValue){break;}
+						if(rightSipRow == int.MinValue && (double)dataGridView1.Rows[i].Cells[colPassR.Name].Value > rsip){
+							rightSipRow = i;
+							if(sipRow != int.MinValue){break;}
 						}
 					}
-					// With both lanes, the later of the two crossing rows is kept in lCreapy so
+					// With both lanes, the later of the two crossing rows is kept in sipRow so
 					// the offset below applies to both lanes.
-					if(rCreapy > lCreapy){
-						lCreapy = rCreapy;
+					if(rightSipRow > sipRow){
+						sipRow = rightSipRow;
 					}
 				} else if(txBxStripInfPtL.Visible){
 					tryParseDouble(txBxStripInfPtL.Text, out lsip);
 					for(int i = 0; i < dataGridView1.Rows.Count; i++){
 						if((double)dataGridView1.Rows[i].Cells[colPassL.Name].Value > lsip){
-							lCreapy = i;
+							sipRow = i;
 							break;
 						}
 					}
@@ -400,9 +400,9 @@ namespace AlneRel
 					tryParseDouble(txBxStripInfPtR.Text, out rsip);
 					for(int i = 0; i < dataGridView1.Rows.Count; i++){
 						if((double)dataGridView1.Rows[i].Cells[colPassR.Name].Value > rsip){
-							// The right-lane result is also stored in lCreapy, since only lCreapy
+							// The right-lane result is also stored in sipRow, since only sipRow
 							// feeds the offset below.
-							lCreapy = i;
+							sipRow = i;
 							break;
 						}
 					}
@@ -411,15 +411,15 @@ namespace AlneRel
 			catch{
 				// Reached when a pass cell holds null or a non-double value (the cast throws), or
 				// when the lane column is empty because only one lane is loaded.
-				lCreapy = dataGridView1.Rows.Count;
+				sipRow = dataGridView1.Rows.Count;
 			}
 			// Steps back 19 rows from the first row past the strip inflection point, clamped at 0
 			// below; e.g. the point found at row 25 gives 6, at row 10 gives 0. Where the cell
 			// read fails, the count starts from the full row count instead.
-			lCreapy -= 19;
-			if(lCreapy < 0){ lCreapy = 0;}
+			sipRow -= 19;
+			if(sipRow < 0){ sipRow = 0;}
 			
-			passVal = 1000;
+			nextThousand = 1000;
 
 			int row4 = 0;
 			for(int i = 0; i < dataGridView1.Rows.Count; i++){
@@ -429,14 +429,14 @@ namespace AlneRel
 				// When the left pass cell is empty, the right lane's pass is used; with neither
 				// set, ToString throws on null.
 				if(dataGridView1.Rows[i].Cells[colPassL.Name].Value != null){
-					int.TryParse(dataGridView1.Rows[i].Cells[colPassL.Name].Value.ToString(), out nextTen);
+					int.TryParse(dataGridView1.Rows[i].Cells[colPassL.Name].Value.ToString(), out passNumber);
 				}else{
-					int.TryParse(dataGridView1.Rows[i].Cells[colPassR.Name].Value.ToString(), out nextTen);
+					int.TryParse(dataGridView1.Rows[i].Cells[colPassR.Name].Value.ToString(), out passNumber);
 				}
 				// Copies the first shown row at or past each multiple of 1000 passes into the
-				// summary grid. passVal only moves up by 1000 per copy, so a gap of several
+				// summary grid. nextThousand only moves up by 1000 per copy, so a gap of several
 				// thousand passes is filled over several later rows, not skipped.
-				if(nextTen >= passVal){
+				if(passNumber >= nextThousand){
 					dataGridView4.Rows[row4].Cells["d4lp"].Value = dataGridView1.Rows[i].Cells[colPassL.Name].Value;
 					dataGridView4.Rows[row4].Cells["d4lrd"].Value = dataGridView1.Rows[i].Cells[colRutDepthL.Name].Value;
 					dataGridView4.Rows[row4].Cells["d4lird"].Value = dataGridView1.Rows[i].Cells[colAdjRutDepthL.Name].Value;
@@ -447,15 +447,15 @@ namespace AlneRel
 					dataGridView4.Rows[row4].Cells["d4rt"].Value = dataGridView1.Rows[i].Cells[colTempR.Name].Value;
 					dataGridView4.Rows[row4].Cells["d4dif"].Value = dataGridView1.Rows[i].Cells[colDiff.Name].Value;
 					row4++;
-					passVal += 1000;
+					nextThousand += 1000;
 				}
 			}
 			this.Refresh();
 		}
 
 		private void FillSpecificationBoxes(ref DataGridView dv, bool left){
-			int val;
-			int re;
+			int middleColumn;
+			int pass;
 			int specPass;
 			// If the text does not parse, specPass is 0, so the first data row matches.
 			int.TryParse(txBxSpec.Text, out specPass);
@@ -463,19 +463,19 @@ namespace AlneRel
 			// Row 0 is skipped; its cell count is used below to locate the middle, max and average
 			// columns of each data row.
 			for (int j = 1; j < dv.Rows.Count; j++) {
-				int.TryParse(dv.Rows[j].Cells[0].Value.ToString(), out re);
-				if (re >= specPass) {
+				int.TryParse(dv.Rows[j].Cells[0].Value.ToString(), out pass);
+				if (pass >= specPass) {
 					// Middle column index: with 11 cells, (11 - 5) / 2 + 2 = 5. The last two cells
 					// hold the max and the average.
-					val = ((dv.Rows[0].Cells.Count - 5) / 2) + 2;
-					double dv1;
-					tryParseDouble(dv.Rows[j].Cells[val].Value.ToString(), out dv1);//to check if last one is less
+					middleColumn = ((dv.Rows[0].Cells.Count - 5) / 2) + 2;
+					double middle;
+					tryParseDouble(dv.Rows[j].Cells[middleColumn].Value.ToString(), out middle);//to check if last one is less
 					if (left) {
-						txBxMidL.Text = dv1.ToString("0.00");
+						txBxMidL.Text = middle.ToString("0.00");
 						txBxMaxL.Text = dv.Rows[j].Cells[dv.Rows[0].Cells.Count - 2].Value.ToString();
 						txBxAvgL.Text = dv.Rows[j].Cells[dv.Rows[0].Cells.Count - 1].Value.ToString();
 					} else {
-						txBxMidR.Text = dv1.ToString("0.00");
+						txBxMidR.Text = middle.ToString("0.00");
 						txBxMaxR.Text = dv.Rows[j].Cells[dv.Rows[0].Cells.Count - 2].Value.ToString();
 						txBxAvgR.Text = dv.Rows[j].Cells[dv.Rows[0].Cells.Count - 1].Value.ToString();
 					}

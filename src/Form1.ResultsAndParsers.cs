@@ -63,104 +63,104 @@ namespace AlneRel
         }
 
         /// <summary>
-        /// par records the step in progress, so the error box names the control that threw. Steps
+        /// step records the step in progress, so the error box names the control that threw. Steps
         /// after a failing one are skipped, but Refresh still runs.
         /// </summary>
         private void ClearAll() {
-            string par = "ckBxForce";
+            string step = "ckBxForce";
 
             try {
                 ckBxForceIncreasingData.Checked = false;
 
-                par = "dataGridView1";
+                step = "dataGridView1";
                 dataGridView1.Rows.Clear();
 
-                par = "pictureBox1";
+                step = "pictureBox1";
                 pictureBox1.Image = null;
 
-                par = "pictureBox4";
+                step = "pictureBox4";
                 pictureBox4.Image = null;
 
                 // An index of -1 means no file is loaded for that wheel, so its logs are left
                 // alone.
                 if (pd.left > -1) {
-                    par = "logX";
+                    step = "logX";
                     pd.td[pd.left].logPasses.Clear();
 
-                    par = "logAvgY";
+                    step = "logAvgY";
                     pd.td[pd.left].logAvgRut.Clear();
 
-                    par = "logMaxY";
+                    step = "logMaxY";
                     pd.td[pd.left].logMaxRut.Clear();
                 }
 
                 if (pd.right > -1) {
-                    par = "logX";
+                    step = "logX";
                     pd.td[pd.right].logPasses.Clear();
 
-                    par = "logAvgY";
+                    step = "logAvgY";
                     pd.td[pd.right].logAvgRut.Clear();
 
-                    par = "logMaxY";
+                    step = "logMaxY";
                     pd.td[pd.right].logMaxRut.Clear();
                 }
 
-                par = "DATASELECTIONCHANGE";
+                step = "DATASELECTIONCHANGE";
                 DATASELECTIONCHANGE = false;
 
-                par = "dataGridView2";
+                step = "dataGridView2";
                 dataGridView2.Rows.Clear();
 
-                par = "dataGridView3";
+                step = "dataGridView3";
                 dataGridView3.Rows.Clear();
 
-                par = "TxBxCustNotes";
+                step = "TxBxCustNotes";
                 TxBxCustNotes.Clear();
 
-                par = "txBxTechnician";
+                step = "txBxTechnician";
                 txBxTechnician.Text = txBxFinRutL.Text = txBxFinRutR.Text = lblTopLog.Text = lblBottomLog.Text = "";
 
-                par = "txBxPassesToFailL";
+                step = "txBxPassesToFailL";
                 txBxPassesToFailL.Text = txBxPassesToFailR.Text = "";
 
-                par = "txBxRutDepthPfL";
+                step = "txBxRutDepthPfL";
                 txBxRutDepthPfL.Text = txBxRutDepthPfR.Text = "";
 
-                par = "txBxStripInfPtL";
+                step = "txBxStripInfPtL";
                 txBxStripInfPtL.Text = txBxStripInfPtR.Text = "";
 
-                par = "txBxTotPassesL";
+                step = "txBxTotPassesL";
                 txBxTotPassesL.Text = txBxTotPassesR.Text = "";
 
-                par = "txBxCreapyL";
+                step = "txBxCreapyL";
                 txBxCreapyL.Text = txBxCreapyR.Text = "";
 
-                par = "txBxStrSlopeL";
+                step = "txBxStrSlopeL";
                 txBxStrSlopeL.Text = txBxStrSlopeR.Text = "";
 
-                par = "txBxAvgL";
+                step = "txBxAvgL";
                 txBxAvgL.Text = txBxAvgR.Text = txBxMaxL.Text = txBxMaxR.Text = txBxMidL.Text = "";
 
-                par = "txBxMidR";
+                step = "txBxMidR";
                 txBxMidR.Text = "";
 
-                par = "lblDateTested";
+                step = "lblDateTested";
                 lblDateTested.Text = "Date Tested: ";
 
-                par = "lblPPM";
+                step = "lblPPM";
                 lblPPM.Text = " Passes Per Minute (PPM): ";
 
-                par = "lblWaterTemp";
+                step = "lblWaterTemp";
                 lblWaterTemp.Text = "Water Temperature: ";
 
             } catch {
                 try {
                     // Frame 1 is the caller, so the message reads "Caller - step".
-                    par = new StackTrace().GetFrame(1).GetMethod().Name + " - " + par;
+                    step = new StackTrace().GetFrame(1).GetMethod().Name + " - " + step;
                 } catch {
                     // do nothing
                 }
-                MessageBox.Show(par, "Error Clearing!");
+                MessageBox.Show(step, "Error Clearing!");
             }
 
             Refresh();
@@ -326,33 +326,33 @@ namespace AlneRel
         /// are tested first, so text containing both sides counts as Right.
         /// </summary>
         private void parseTestType(string s, int which) {
-            string s0 = s.ToLower();
+            string lower = s.ToLower();
             pd.td[which].testType = s;
             pd.td[which].lr = "Left";
-            if (s0.Contains("right") ||   // eng
-                s0.Contains("destra") ||  // ita
-                s0.Contains("derecha") || // spa
-                s0.Contains("prave") ||   // hrv
-                s0.Contains("dreapta") || // ron
-                s0.Contains("droite") ||  // fra
-                s0.Contains("правое") ||  // rus
-                s0.Contains("direita") || // por
-                s0.Contains("recht") ||  // deu
-                s0.Contains("prawe") ||  // pol
-                s0.Contains("δεξιά ρόδα")    // ελλ
+            if (lower.Contains("right") ||   // eng
+                lower.Contains("destra") ||  // ita
+                lower.Contains("derecha") || // spa
+                lower.Contains("prave") ||   // hrv
+                lower.Contains("dreapta") || // ron
+                lower.Contains("droite") ||  // fra
+                lower.Contains("правое") ||  // rus
+                lower.Contains("direita") || // por
+                lower.Contains("recht") ||  // deu
+                lower.Contains("prawe") ||  // pol
+                lower.Contains("δεξιά ρόδα")    // ελλ
                 ) {
                 pd.td[which].lr = "Right";
-            } else if (s0.Contains("left") || // eng
-                       s0.Contains("sinistra") || // ita
-                       s0.Contains("izquierda") || // spa
-                       s0.Contains("leve") ||     // hrv
-                       s0.Contains("stanga") ||   // ron
-                       s0.Contains("gauche") ||   // fra
-                       s0.Contains("левое") ||    // rus
-                       s0.Contains("esquerda") || // por
-                       s0.Contains("linke") ||  // deu
-                       s0.Contains("lewe") ||   // pol
-                       s0.Contains("αριστερό τιμόνι") // ελλ
+            } else if (lower.Contains("left") || // eng
+                       lower.Contains("sinistra") || // ita
+                       lower.Contains("izquierda") || // spa
+                       lower.Contains("leve") ||     // hrv
+                       lower.Contains("stanga") ||   // ron
+                       lower.Contains("gauche") ||   // fra
+                       lower.Contains("левое") ||    // rus
+                       lower.Contains("esquerda") || // por
+                       lower.Contains("linke") ||  // deu
+                       lower.Contains("lewe") ||   // pol
+                       lower.Contains("αριστερό τιμόνι") // ελλ
                        ) {
                 pd.td[which].lr = "Left";
             } else {
