@@ -21,8 +21,8 @@ namespace AlneRel
         /// getMaxMin sets these to "0", or to "0.0" when the axis maximum does not divide evenly
         /// into the division count, so fractional tick labels still show.
         /// </summary>
-        string yAxisFromat = "0";
-        string xAxisFromat = "0";
+        string yAxisFormat = "0";
+        string xAxisFormat = "0";
         SizeF[] gSizes = new SizeF[4];
         private double maxX;
         private double minX;
@@ -114,13 +114,13 @@ namespace AlneRel
 
                 PointF pt = new System.Drawing.PointF();
                 Font f = new Font("Arial", fontSize, FontStyle.Bold);
-                SizeF size = g.MeasureString(maxY.ToString(yAxisFromat), f);
+                SizeF size = g.MeasureString(maxY.ToString(yAxisFormat), f);
                 // The left margin fits the widest Y label, which is assumed to be maxY.
                 origin.X = lSpace + size.Width;
                 // Reserves one text row per title plus one under the X axis. drawTitles writes the
                 // legend there.
                 origin.Y = bm.Height - 15 - (size.Height * (titles.Count()+1));
-                SizeF sizedr = g.MeasureString(maxX.ToString(xAxisFromat), f);
+                SizeF sizedr = g.MeasureString(maxX.ToString(xAxisFormat), f);
                 // pt is the top-right corner of the plot area. Half the maxX label width is kept
                 // free so the last X label is not clipped.
                 pt.X = (bm.Width-5)-sizedr.Width / 2;
@@ -170,8 +170,8 @@ namespace AlneRel
                         {
                             yAxisVal = minY + i * tempd;
                         }
-                        g.MeasureString(yAxisVal.ToString(yAxisFromat), f);
-                        g.DrawString(yAxisVal.ToString(yAxisFromat), f, blk, origin.X - 7 - size.Width, (float)temp - size.Height / 2);
+                        g.MeasureString(yAxisVal.ToString(yAxisFormat), f);
+                        g.DrawString(yAxisVal.ToString(yAxisFormat), f, blk, origin.X - 7 - size.Width, (float)temp - size.Height / 2);
                     }
 
                 }
@@ -182,15 +182,15 @@ namespace AlneRel
 
                 if (RevYaxis == true)
                 {
-                    g.DrawString(minY.ToString(yAxisFromat), f, blk, origin.X - 7 - size.Width, (float)temp - size.Height / 2);
-                    size = g.MeasureString(maxY.ToString(yAxisFromat), f);
-                    g.DrawString(maxY.ToString(yAxisFromat), f, blk, origin.X - 7 - size.Width, origin.Y - ( size.Height / 2));
+                    g.DrawString(minY.ToString(yAxisFormat), f, blk, origin.X - 7 - size.Width, (float)temp - size.Height / 2);
+                    size = g.MeasureString(maxY.ToString(yAxisFormat), f);
+                    g.DrawString(maxY.ToString(yAxisFormat), f, blk, origin.X - 7 - size.Width, origin.Y - ( size.Height / 2));
                 }
                 else
                 {
-                    g.DrawString(maxY.ToString(yAxisFromat), f, blk, origin.X -7- size.Width, (float)temp - size.Height / 2);
-                    size = g.MeasureString(minY.ToString(yAxisFromat), f);
-                    g.DrawString(minY.ToString(yAxisFromat), f, blk, origin.X - 7 - size.Width, origin.Y - (size.Height / 2));
+                    g.DrawString(maxY.ToString(yAxisFormat), f, blk, origin.X -7- size.Width, (float)temp - size.Height / 2);
+                    size = g.MeasureString(minY.ToString(yAxisFormat), f);
+                    g.DrawString(minY.ToString(yAxisFormat), f, blk, origin.X - 7 - size.Width, origin.Y - (size.Height / 2));
                 }
 
                 // Converts to pixels per data unit. For example, 32.3 px per division × 15
@@ -218,16 +218,16 @@ namespace AlneRel
                     {
 
                         yAxisVal = minX + i * tempd;
-                        sizedr = g.MeasureString(yAxisVal.ToString(xAxisFromat), f);
-                        g.DrawString(yAxisVal.ToString(xAxisFromat), f, blk, (float)temp - sizedr.Width / 2, origin.Y + 7);
+                        sizedr = g.MeasureString(yAxisVal.ToString(xAxisFormat), f);
+                        g.DrawString(yAxisVal.ToString(xAxisFormat), f, blk, (float)temp - sizedr.Width / 2, origin.Y + 7);
                     }
                 }
                 spX = ((double)xDiv * spX) / (maxX - minX);
                 // After the loop, temp holds the last tick position, so the maxX label lands on
                 // the right end of the axis.
-                g.DrawString(maxX.ToString(xAxisFromat), f, blk, (float)temp - sizedr.Width / 2, origin.Y + 7);
-                sizedr = g.MeasureString(minX.ToString(xAxisFromat), f);
-                g.DrawString(minX.ToString(xAxisFromat), f, blk, origin.X - sizedr.Width / 2, origin.Y + 7);
+                g.DrawString(maxX.ToString(xAxisFormat), f, blk, (float)temp - sizedr.Width / 2, origin.Y + 7);
+                sizedr = g.MeasureString(minX.ToString(xAxisFormat), f);
+                g.DrawString(minX.ToString(xAxisFormat), f, blk, origin.X - sizedr.Width / 2, origin.Y + 7);
                
 
                 #endregion
@@ -344,7 +344,7 @@ namespace AlneRel
         /// </summary>
         public Bitmap UpdateBitmap(Bitmap xp2,int x,int y, ref int stepX, ref int stepY)
         {
-            Bitmap bmm = null;
+            Bitmap copy = null;
             if (bm != null)
             {
                 if ((x + xp2.Width) > bm.Width)
@@ -369,16 +369,16 @@ namespace AlneRel
                     y = 0;
                 }
 
-                bmm = new Bitmap(bm);
+                copy = new Bitmap(bm);
 
 
-                using (Graphics g = Graphics.FromImage(bmm))
+                using (Graphics g = Graphics.FromImage(copy))
                 {
                     g.DrawImage(xp2, x, y);
 
                 }
             }
-            return bmm;
+            return copy;
         }
 
         /// <summary>
@@ -467,7 +467,7 @@ namespace AlneRel
         {
             PointF pt, ptLast;
             RectangleF re;
-            Brush blk = new SolidBrush(clr);
+            Brush brush = new SolidBrush(clr);
             if (bm == null)
             {
                 return bm;
@@ -481,7 +481,7 @@ namespace AlneRel
                 re = new RectangleF();
                 re.Width = re.Height = pixelWidth;
                 sizeW = re.Width / 2;
-                Pen pen = new Pen(blk);
+                Pen pen = new Pen(brush);
                 for (i = 0; i < y.Length; i++)
                 {
                     if (((y[i] < minY)) || ((y[i] > maxY)))
@@ -504,7 +504,7 @@ namespace AlneRel
                         pt.Y = (float)(origin.Y - ((y[i] - minY) * spY));
                     }            
                     re.Y = pt.Y - sizeW;
-                    g.FillRectangle(blk, re);
+                    g.FillRectangle(brush, re);
 
                     // When connecting, the segment runs from the last plotted point. If points in
                     // between were skipped, it bridges across them. ptLast stays empty until a
@@ -515,7 +515,7 @@ namespace AlneRel
                 }
                 pen.Dispose();
             }
-            blk.Dispose();
+            brush.Dispose();
             return bm;
         }
 
@@ -534,7 +534,7 @@ namespace AlneRel
             {
                 return bm;
             }
-            Brush blk = new SolidBrush(color);
+            Brush brush = new SolidBrush(color);
             using (Graphics g = Graphics.FromImage(bm))
             {
                 Font f = new Font("Courier New", fontSize, FontStyle.Bold);
@@ -583,12 +583,12 @@ namespace AlneRel
                 pt.Y = origin.Y - size.Height-2;
 
                 // Each earlier call raises this label by one text height less 3 px.
-                pt.Y -= (((float)size.Height) - 3) * lineIncr;
+                pt.Y -= (size.Height - 3) * lineIncr;
                 ++lineIncr;
-                g.DrawString(s, f, blk, pt.X, pt.Y);
+                g.DrawString(s, f, brush, pt.X, pt.Y);
                 f.Dispose();
             }
-            blk.Dispose();
+            brush.Dispose();
             return bm;
         }
 
@@ -604,7 +604,7 @@ namespace AlneRel
                 return bm;
             }
             float x, y;
-            Brush blk = new SolidBrush(color);
+            Brush brush = new SolidBrush(color);
             x = (float)((x1 - minX) * spX + origin.X);
             if (RevYaxis == true)
             {
@@ -619,10 +619,10 @@ namespace AlneRel
             using (Graphics g = Graphics.FromImage(bm))
             {
                 Font f = new Font("Arial", 14, FontStyle.Bold);
-                g.DrawString(s, f, blk, x + offsetX, y + offsetY);
+                g.DrawString(s, f, brush, x + offsetX, y + offsetY);
                 f.Dispose();
             }
-            blk.Dispose();
+            brush.Dispose();
             return bm;
         }
         /// <summary>
@@ -633,7 +633,7 @@ namespace AlneRel
         {
 
             float x, y;
-            Brush blk = new SolidBrush(color);
+            Brush brush = new SolidBrush(color);
             x = (float)((x1 - minX) * spX + origin.X);
             if (RevYaxis == true)
             {
@@ -648,11 +648,11 @@ namespace AlneRel
                 using (Graphics g = Graphics.FromImage(bm))
                 {
                     Font f = new Font("Arial", size, FontStyle.Bold);
-                    g.DrawString(s, f, blk, x + offsetX, y + offsetY);
+                    g.DrawString(s, f, brush, x + offsetX, y + offsetY);
                     f.Dispose();
                 }
             }
-            blk.Dispose();
+            brush.Dispose();
             return bm;
         }
 
@@ -669,7 +669,7 @@ namespace AlneRel
             PointF pt;
             float sizeW;
             RectangleF re;
-            Brush blk = new SolidBrush(color);
+            Brush brush = new SolidBrush(color);
             if (bm == null)
             {
                 return null;
@@ -689,7 +689,7 @@ namespace AlneRel
                 re = new RectangleF();
                 re.Width = re.Height = width;
                 sizeW = re.Width / 2;
-                Pen pen = new Pen(blk);
+                Pen pen = new Pen(brush);
 
                 pt.X = (float)((p.X - minX) * spX + origin.X);
                 re.X = pt.X - sizeW;
@@ -712,7 +712,7 @@ namespace AlneRel
                 g.DrawEllipse(pen, re);
                 pen.Dispose();
             }
-            blk.Dispose();
+            brush.Dispose();
             return bm;
         }
 
@@ -724,7 +724,7 @@ namespace AlneRel
             PointF pt;
             float sizeW;
             RectangleF re;
-            Brush blk = new SolidBrush(color);
+            Brush brush = new SolidBrush(color);
             if (bm == null)
             {
                 return null;
@@ -739,7 +739,7 @@ namespace AlneRel
                 re = new RectangleF();
                 re.Width = re.Height = width;
                 sizeW = re.Width / 2;
-                Pen pen = new Pen(blk);
+                Pen pen = new Pen(brush);
 
                 pt.X = (float)((x - minX) * spX + origin.X);
                 re.X = pt.X - sizeW;
@@ -762,7 +762,7 @@ namespace AlneRel
                 g.DrawEllipse(pen, re);
                 pen.Dispose();
             }
-            blk.Dispose();
+            brush.Dispose();
             return bm;
         }
 
@@ -895,11 +895,11 @@ namespace AlneRel
 
                 PointF pt = new System.Drawing.PointF();
                 Font f = new Font("Arial", fontSize, FontStyle.Bold);
-                SizeF size = g.MeasureString(maxY.ToString(yAxisFromat), f);
+                SizeF size = g.MeasureString(maxY.ToString(yAxisFormat), f);
                 origin.X = lSpace + size.Width;
                 // Reserves one text row per title plus one for the X labels.
                 origin.Y = bm.Height - 15 - (size.Height * (titles.Count()+1));
-                SizeF sizedr = g.MeasureString(maxX.ToString(xAxisFromat), f);
+                SizeF sizedr = g.MeasureString(maxX.ToString(xAxisFormat), f);
                 pt.X = (bm.Width - 5) - sizedr.Width / 2;
                 pt.Y = 10;
 
@@ -950,8 +950,8 @@ namespace AlneRel
                         {
                             yAxisVal = minY + i * tempd;
                         }
-                        g.MeasureString(yAxisVal.ToString(yAxisFromat), f);
-                        g.DrawString(yAxisVal.ToString(yAxisFromat), f, blk, origin.X - 7 - size.Width, (float)temp - size.Height / 2);
+                        g.MeasureString(yAxisVal.ToString(yAxisFormat), f);
+                        g.DrawString(yAxisVal.ToString(yAxisFormat), f, blk, origin.X - 7 - size.Width, (float)temp - size.Height / 2);
                     }
 
                 }
@@ -962,15 +962,15 @@ namespace AlneRel
 
                 if (RevYaxis == true)
                 {
-                    g.DrawString(minY.ToString(yAxisFromat), f, blk, origin.X - 7 - size.Width, (float)temp - size.Height / 2);
-                    size = g.MeasureString(maxY.ToString(yAxisFromat), f);
-                    g.DrawString(maxY.ToString(yAxisFromat), f, blk, origin.X - 7 - size.Width, origin.Y - (size.Height / 2));
+                    g.DrawString(minY.ToString(yAxisFormat), f, blk, origin.X - 7 - size.Width, (float)temp - size.Height / 2);
+                    size = g.MeasureString(maxY.ToString(yAxisFormat), f);
+                    g.DrawString(maxY.ToString(yAxisFormat), f, blk, origin.X - 7 - size.Width, origin.Y - (size.Height / 2));
                 }
                 else
                 {
-                    g.DrawString(maxY.ToString(yAxisFromat), f, blk, origin.X - 7 - size.Width, (float)temp - size.Height / 2);
-                    size = g.MeasureString(minY.ToString(yAxisFromat), f);
-                    g.DrawString(minY.ToString(yAxisFromat), f, blk, origin.X - 7 - size.Width, origin.Y - (size.Height / 2));
+                    g.DrawString(maxY.ToString(yAxisFormat), f, blk, origin.X - 7 - size.Width, (float)temp - size.Height / 2);
+                    size = g.MeasureString(minY.ToString(yAxisFormat), f);
+                    g.DrawString(minY.ToString(yAxisFormat), f, blk, origin.X - 7 - size.Width, origin.Y - (size.Height / 2));
                 }
 
                 // From here on spY is pixels per data unit, the scale all the plotting methods
@@ -996,16 +996,16 @@ namespace AlneRel
                     {
 
                         yAxisVal = minX + i * tempd;
-                        sizedr = g.MeasureString(yAxisVal.ToString(xAxisFromat), f);
-                        g.DrawString(yAxisVal.ToString(xAxisFromat), f, blk, (float)temp - sizedr.Width / 2, origin.Y + 7);
+                        sizedr = g.MeasureString(yAxisVal.ToString(xAxisFormat), f);
+                        g.DrawString(yAxisVal.ToString(xAxisFormat), f, blk, (float)temp - sizedr.Width / 2, origin.Y + 7);
                     }
                 }
                 // From here on spX is pixels per data unit. Example: 20 divisions × 30 px / 10
                 // units = 60 px per unit.
                 spX = ((double)xDiv * spX) / (maxX - minX);
-                g.DrawString(maxX.ToString(xAxisFromat), f, blk, (float)temp - sizedr.Width / 2, origin.Y + 7);
-                sizedr = g.MeasureString(minX.ToString(xAxisFromat), f);
-                g.DrawString(minX.ToString(xAxisFromat), f, blk, origin.X - sizedr.Width / 2, origin.Y + 7);
+                g.DrawString(maxX.ToString(xAxisFormat), f, blk, (float)temp - sizedr.Width / 2, origin.Y + 7);
+                sizedr = g.MeasureString(minX.ToString(xAxisFormat), f);
+                g.DrawString(minX.ToString(xAxisFormat), f, blk, origin.X - sizedr.Width / 2, origin.Y + 7);
                 #endregion
 
                 #region dispose
@@ -1024,7 +1024,7 @@ namespace AlneRel
         /// </summary>
         private void getMaxMin(double[][] data,double rutLimit,bool fitData)
         {
-            yAxisFromat = xAxisFromat = "0";
+            yAxisFormat = xAxisFormat = "0";
             maxX = data[0].Max();
             minX = data[0].Min();
             minY = data[1].Min();
@@ -1092,13 +1092,13 @@ namespace AlneRel
 
             if (maxY % yDiv != 0)
             {
-                yAxisFromat = "0.0";
+                yAxisFormat = "0.0";
             }
             // xDiv stays 20, so any maxX that is not a multiple of 20 switches X labels to one
             // decimal place. For example, maxX 10 gives steps of 0.5.
             if (maxX % xDiv != 0)
             {
-                xAxisFromat = "0.0";
+                xAxisFormat = "0.0";
             }
         }
         #endregion
