@@ -909,12 +909,10 @@ namespace AlneRel
                     eq2.b.Y = (float)aryY[eq2.index2];
                     eq2.SlopeIntercpt.X = (float)curr2.Item2;
                     eq2.SlopeIntercpt.Y = (float)curr2.Item1;
-                    double[] x2 = aryX;
-                    double[] y2 = aryY;
                     // The crossing of the two fitted lines is snapped to the curve at that pass
                     // count, and this point is shared as both lines' Intersection.
                     PointF curr = GetIntersect(eq1.SlopeIntercpt, eq2.SlopeIntercpt);
-                    eq2.Intersection = curr = FindPointOnGraph(x2, y2, curr.X);
+                    eq2.Intersection = curr = FindPointOnGraph(aryX, aryY, curr.X);
                     eq1.Intersection = curr;
                     #endregion
                     eq1.c = eq2.c = c;
